@@ -1,0 +1,6 @@
+using UnityEngine;
+//Hero counter code
+public class HeroExpCounter : MonoBehaviour
+{
+
+}

@@ -1,0 +1,83 @@
+// The start: plays the Unity host's part for the game in src/ and no more. It makes the scene's root objects
+// (blank placeholders, as scenes are not written), runs the engine stand-in's player loop and turns the lines
+// on standard input into the player's input (shared/DESIGN.md, "The host's input lines").
+using System;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        Console.OutputEncoding = Encoding.UTF8;
+        Scene.Build();
+        string line;
+        while (!PlayerLoop.QuitRequested && (line = Console.ReadLine()) != null)
+            Run(line.Trim());
+        return 0;
+    }
+
+    /// <summary>Runs one input line.</summary>
+    public static void Run(string line)
+    {
+        if (line.Length == 0 || line.StartsWith("#")) return;
+        string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        switch (w[0])
+        {
+            case "frames": PlayerLoop.RunFrames(int.Parse(w[1])); break;
+            case "key": PlayerLoop.PressKey(Enum.Parse<KeyCode>(w[1])); PlayerLoop.RunFrame(); break;
+            case "tap":
+                PlayerLoop.TouchDown(0, F(w[1]), F(w[2])); PlayerLoop.RunFrame();
+                PlayerLoop.TouchUp(0, F(w[1]), F(w[2])); PlayerLoop.RunFrame();
+                break;
+            case "drag":
+                PlayerLoop.TouchDown(0, F(w[1]), F(w[2])); PlayerLoop.RunFrame();
+                for (int i = 1; i <= 5; i++)
+                {
+                    PlayerLoop.TouchMove(0, F(w[1]) + (F(w[3]) - F(w[1])) * i / 5, F(w[2]) + (F(w[4]) - F(w[2])) * i / 5);
+                    PlayerLoop.RunFrame();
+                }
+                PlayerLoop.TouchUp(0, F(w[3]), F(w[4])); PlayerLoop.RunFrame();
+                break;
+            case "click":
+                var button = Find(w[1])?.GetComponent<Button>();
+                if (button == null) Console.WriteLine("no button at " + w[1]);
+                else { button.onClick.Invoke(); PlayerLoop.RunFrame(); }
+                break;
+            case "type":
+                var field = Find(w[1])?.GetComponent<InputField>();
+                if (field == null) Console.WriteLine("no input field at " + w[1]);
+                else { field.text = line.Substring(line.IndexOf(w[1], 5) + w[1].Length).Trim(); PlayerLoop.RunFrame(); }
+                break;
+            case "dump": Dump(w.Length > 1 ? w[1] : null); break;
+            case "quit": Application.Quit(); break;
+            default: Console.WriteLine("unknown input line: " + line); break;
+        }
+    }
+
+    static float F(string s) => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
+
+    static GameObject Find(string path) => GameObject.Find(path);
+
+    /// <summary>Prints the active objects under path (all roots when null), with what each text shows.</summary>
+    public static void Dump(string path)
+    {
+        if (path == null) { foreach (var root in Scene.Roots()) Dump(root.transform, 0); return; }
+        var go = Find(path);
+        if (go == null) Console.WriteLine("nothing at " + path);
+        else Dump(go.transform, 0);
+    }
+
+    static void Dump(Transform t, int depth)
+    {
+        if (!t.gameObject.activeInHierarchy) return;
+        var sb = new StringBuilder(new string(' ', depth * 2)).Append(t.name);
+        var text = t.GetComponent<Text>();
+        if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(": ").Append(text.text);
+        var tmp = t.GetComponent<TMPro.TextMeshProUGUI>();
+        if (tmp != null && !string.IsNullOrEmpty(tmp.text)) sb.Append(": ").Append(tmp.text);
+        Console.WriteLine(sb.ToString());
+        foreach (Transform child in t) Dump(child, depth + 1);
+    }
+}

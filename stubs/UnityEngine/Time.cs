@@ -1,0 +1,31 @@
+// Stand-in for UnityEngine.Time, Screen, Application and RuntimePlatform (Unity engine): game time advanced one fixed step per frame by the player loop.
+namespace UnityEngine
+{
+    public static class Time
+    {
+        /// <summary>Seconds added per frame (not a Unity member; settable).</summary>
+        public static float step = 1f / 30f;
+        static float s_levelLoad;
+        public static float deltaTime => step;
+        public static float time { get; private set; }
+        public static float realtimeSinceStartup => time;
+        public static float timeSinceLevelLoad => time - s_levelLoad;
+        public static int frameCount { get; private set; }
+        internal static void Advance() { frameCount++; time += step; }
+        internal static void Reset() { time = 0; frameCount = 0; s_levelLoad = 0; }
+    }
+
+    public static class Screen
+    {
+        public static int width { get; set; } = 1280;
+        public static int height { get; set; } = 720;
+    }
+
+    public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, LinuxPlayer = 13 }
+
+    public static class Application
+    {
+        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
+        public static void Quit() => PlayerLoop.Quit();
+    }
+}

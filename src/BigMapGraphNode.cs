@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Extensions;
 using C5;
 using GarnoVik.Loading;
 

@@ -191,7 +191,7 @@ public enum TID
 
 	/// <summary>
 	/// Every big-map node carries an explicit value, so reordering these lines does not change any
-	/// number. A new node still needs an unused value, and the next one in sequence is 70031.
+	/// number. A new node still needs an unused value, and the next one in sequence is 70032.
 	/// </summary>
 	TID_BIG_MAP_NODE_PVP = 70000,
 	TID_BIG_MAP_NODE_QUEST_GUY_A = 70001,
@@ -224,6 +224,7 @@ public enum TID
 	TID_BIG_MAP_NODE_PVE_VOLCANO = 70028,
 	TID_BIG_MAP_NODE_PVE_VOLCANO_BOSS = 70029,
 	TID_BIG_MAP_NODE_PVE_TUTORIAL = 70030,
+	TID_BIG_MAP_TEAM_ACTION_ATTACK = 70031,
 	
 	TID_TREASURE_CHEST_SMALL = 80000,
 	TID_TREASURE_CHEST_MEDIUM,
@@ -846,6 +847,10 @@ public enum TID
     TID_CONFIRMATION_CLOSE,
     TID_PUSH_NOTIFICATION_REPAIR_FINISH,
     TID_TEXT_RECIVER_SUPPORT_ARMY_ARRIVED,
+    TID_GUI_BASE_CONFIRMATION_ACCEPT,
+    TID_GUI_BASE_CONFIRMATION_CANCEL,
+    TID_BUILDING_INFO_DAMAGE_TYPE_AREA,
+    TID_BUILDING_INFO_DAMAGE_TYPE_SINGLE,
     #endregion
 	#region Difficulty
 	/// <summary>
@@ -992,6 +997,8 @@ public enum TID
 	TID_EMPTY_COLOR,
 	TID_PVE_PLAYER_RING_COLOR,
     TID_OTHER_PLAYER_RING_COLOR,
+    TID_PVE_PLAYER_NAME_COLOR,
+    TID_PVE_PLAYER_GUILD_COLOR,
 	#endregion
     #region Terrain - BigMapNodes
     /// <summary>
@@ -1128,6 +1135,8 @@ public enum TID
     TID_WEAPON_MAGIC_HEAL = 340005,
     TID_WEAPON_MAGIC_POSES = 340006,
     TID_WEAPON_EFFECT = 340007,
+    TID_TYPE_USER_UNIT_CHARACTERS = 340008,
+    TID_TYPE_USER_UNIT_CHARACTERS_GUARDSMAN = 340009,
 
     __END_WEAPON = 349999,
     #endregion

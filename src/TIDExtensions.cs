@@ -40,12 +40,12 @@ public static class TIDExtensions
     {
         return 100 < rangeCode && rangeCode < 1000;
     }
-    public static bool isOverlapRangeCode(int rangeCode)
+    public static bool isOverlapRangeCode(this int rangeCode)
     {
         // Integer division drops the last two digits, so this is true exactly for 200 to 299.
         return rangeCode/100*100 == 200;
     }
-    public static int getRangeOfRangeCode(int rangeCodeFound)
+    public static int getRangeOfRangeCode(this int rangeCodeFound)
     {
         return rangeCodeFound % 100;
     }
@@ -65,25 +65,33 @@ public static class TIDExtensions
     /// <summary>
     /// The TID kinds are told apart by fixed numeric bands, with both ends inclusive.
     /// </summary>
-    public static bool isBuildingTid(TID tid)
+    public static bool isBuildingTid(this TID tid)
     {
         return 10000 <= (int)tid && (int)tid <= 19999;
     }
-    public static bool isUnitTid(TID tid)
+    public static bool isUnitTid(this TID tid)
     {
         return 90000 <= (int)tid && (int)tid <= 99999;
     }
-    public static bool isDeadCharacterTID(TID tid)
+    public static bool isDeadCharacterTID(this TID tid)
     {
         return 350000 <= (int)tid && (int)tid <= 359999;
     }
-    public static bool isSpellTid(TID tid)
+    public static bool isSpellTid(this TID tid)
     {
         return 30000 <= (int)tid && (int)tid <= 39999;
     }
     public static bool isTrapTid(TID tid)
     {
         return 210000 <= (int)tid && (int)tid <= 219999;
+    }
+    /// <summary>
+    /// True when found is the TID looked for, or of a kind it names (e.g. ANY_DEFENSE): the test of
+    /// PathFinderExtensions.isTid(found, lookFor).
+    /// </summary>
+    public static bool isTid(this TID lookFor, TID found)
+    {
+        return PathFinderExtensions.isTid(found, lookFor);
     }
     public static string ToStringAsInt(this TID tid)
     {

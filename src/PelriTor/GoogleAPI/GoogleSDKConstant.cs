@@ -1,4 +1,3 @@
-using PelriTor.DataSys;
 
 namespace PelriTor.GoogleAPI
 {

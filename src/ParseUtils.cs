@@ -1,0 +1,10 @@
+using System;
+
+public static class ParseUtils
+{
+    /// <summary>The member of T named prefix + name, e.g. parseEnum&lt;EResource&gt;("GOLD", "") gives EResource.GOLD.</summary>
+    public static T parseEnum<T>(string name, string prefix) where T : struct, Enum
+    {
+        return (T)Enum.Parse(typeof(T), prefix + name);
+    }
+}

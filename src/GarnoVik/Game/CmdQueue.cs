@@ -1,8 +1,5 @@
 using UnityEngine;
 
-using Opencoding.Console;
-using Opencoding.Commands;
-using Opencoding.CommandHandlers;
 
 using C5;
 

@@ -11,6 +11,7 @@ public static class Program
     public static int Main(string[] args)
     {
         Console.OutputEncoding = Encoding.UTF8;
+        PlayerLoop.RealTime = true;
         Scene.Build();
         string line;
         while (!PlayerLoop.QuitRequested && (line = Console.ReadLine()) != null)

@@ -37,7 +37,7 @@ public class AOE
     public static void createDieAOE(Unit unit)
     {
         GameTrigger.TriggerProfile aoeMsgProfile = new GameTrigger.TriggerProfile();
-        aoeMsgProfile.affectTeam = ((int)(unit.getTeamAction()) == (int)TeamActions.ATTACKER) ? AffectToTeam.Attacker : AffectToTeam.Defender;
+        aoeMsgProfile.affectTeam = ((int)(unit.getTeamAction()) == (int)TeamAction.attacker) ? AffectToTeam.Attacker : AffectToTeam.Defender;
         aoeMsgProfile.affectEntities = AffectToEntities.UnitAndBuilding;
         aoeMsgProfile.shared = true;
         aoeMsgProfile.TID = TID.TID_TRIGGER_AOE;
@@ -61,7 +61,7 @@ public class AOE
     public static void createProjectileAOE(Projectile projectile, MessageType msg, object extraInfo)
     {
         GameTrigger.TriggerProfile aoeMsgProfile = new GameTrigger.TriggerProfile();
-        if ((int)projectile.shooter.getTeamAction() == (int)TeamActions.ATTACKER)
+        if ((int)projectile.shooter.getTeamAction() == (int)TeamAction.attacker)
         {
             aoeMsgProfile.affectTeam = AffectToTeam.Attacker;
             // Attacker projectiles affect units only, while defender projectiles also hit

@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GooglePlayGames.BasicApi;
-using GooglePlayGames;
 
 public class AchievementManager
 {

@@ -1,5 +1,5 @@
 using LOM;
-using Prototype2D.GarnoVik;
+using PelriTor.Framework.TriggerSys;
 
 public class AreaQuestSys : QuestSys
 {

@@ -1,4 +1,3 @@
-using MinoVikClient;
 
 /// <summary>
 /// Trigger for attacking buildings; tryTrigger does nothing and getTarget always returns null.

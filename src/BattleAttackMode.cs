@@ -1,6 +1,7 @@
 using System.Collections.Generic;using UnityEngine;
 using System.Text;
 using SimpleJSON;
+using GarnoVik;
 
 using PelriTor.Framework.TriggerSys;
 

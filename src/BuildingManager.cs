@@ -260,7 +260,7 @@ public class BuildingManager : Singleton<BuildingManager>
 		if (!Singleton<Requirements>.Instance.canRemoveEntityForestFull(entity))
 		{
 			string message = TextModel.findByNameAndReplaceLbs(TID.TID_CANT_REMOVE_FOREST_BLOCKED, new KeyValuePair<string, string>[0]);
-			Singleton<BothGUIManager>.Instance.showMessage(message, Color.red, new string[0]);
+			Singleton<BothGUIManager>.Instance.showMessage(message, Color.red);
 			return false;
 		}
 		if (!Singleton<Requirements>.Instance.canRemoveEntityForestTHLevel(entity, this.getMainBaseLevel()))
@@ -271,7 +271,7 @@ public class BuildingManager : Singleton<BuildingManager>
 			{
 				item
 			});
-			Singleton<BothGUIManager>.Instance.showMessage(message2, Color.red, new string[0]);
+			Singleton<BothGUIManager>.Instance.showMessage(message2, Color.red);
 			return false;
 		}
 		if (!Singleton<Requirements>.Instance.haveEnoughResource(resourceCost, cost))
@@ -364,7 +364,7 @@ public class BuildingManager : Singleton<BuildingManager>
 			if (Singleton<GUIManager>.Instance != null)
 			{
 				string message = TextModel.findByNameAndReplaceLbs(TID.TID_TEXT_UPGRADE_MAX_STORAGE, new KeyValuePair<string, string>[0]);
-				Singleton<BothGUIManager>.Instance.showMessage(message, Color.red, new string[0]);
+				Singleton<BothGUIManager>.Instance.showMessage(message, Color.red);
 			}
 			return;
 		}
@@ -505,7 +505,7 @@ public class BuildingManager : Singleton<BuildingManager>
 			Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(EResource.EXPERIENCE, constructionXP, wall);
 		}
 		wall.getController().getListeners().executeFinishUpgradeListener(true);
-		Singleton<DataPersistent>.Instance.getMainPlayer().getTriggerSys().trigger(1048576u, string.Empty, -1, -1L);
+		Singleton<DataPersistent>.Instance.getMainPlayer().getTriggerSys().trigger(1048576, string.Empty, -1, -1);
 		EResource resourceCost = wall.getCommonModel().getResourceCost();
 		// Costs are taken from the level the wall had before the upgrade, while the resource type
 		// is read after it.
@@ -532,7 +532,7 @@ public class BuildingManager : Singleton<BuildingManager>
 			if (Singleton<GUIManager>.Instance != null)
 			{
 				string message = TextModel.findByNameAndReplaceLbs(TID.TID_TEXT_UPGRADE_MAX_STORAGE, new KeyValuePair<string, string>[0]);
-				Singleton<BothGUIManager>.Instance.showMessage(message, Color.red, new string[0]);
+				Singleton<BothGUIManager>.Instance.showMessage(message, Color.red);
 			}
 			return;
 		}
@@ -565,7 +565,7 @@ public class BuildingManager : Singleton<BuildingManager>
 			if (Singleton<GUIManager>.Instance != null)
 			{
 				string message = TextModel.findByNameAndReplaceLbs(TID.TID_TEXT_UPGRADE_MAX_STORAGE, new KeyValuePair<string, string>[0]);
-				Singleton<BothGUIManager>.Instance.showMessage(message, Color.red, new string[0]);
+				Singleton<BothGUIManager>.Instance.showMessage(message, Color.red);
 			}
 			return;
 		}
@@ -694,7 +694,7 @@ public class BuildingManager : Singleton<BuildingManager>
 			if (Singleton<GUIManager>.Instance != null)
 			{
 				string message = TextModel.findByNameAndReplaceLbs(TID.TID_TEXT_UPGRADE_MAX_STORAGE, new KeyValuePair<string, string>[0]);
-				Singleton<BothGUIManager>.Instance.showMessage(message, Color.red, new string[0]);
+				Singleton<BothGUIManager>.Instance.showMessage(message, Color.red);
 			}
 			return;
 		}

@@ -109,7 +109,7 @@ public class DefenseBuilding: Building, ITMemoryStream
 		
 		// Reload time is the inverse of attack speed; a speed of 2 gives 0.5 seconds between
 		// shots.
-		WeaponProjectile weaponPro = new WeaponProjectile(this, BaseModel<ProjectileModel>.FindByName(buildingModel.Projectile), damage, 1f / attackSpeed);
+		WeaponProjectile weaponPro = new WeaponProjectile(this, BaseModel<ProjectileModel>.FindByName(buildingModel.Projectile), damage, 1f / attackSpeed, false);
 
 		this.weaponSys = new WeaponSystem(this, 0, 1, 0, weaponPro);
 		

@@ -1,4 +1,3 @@
-using Assets.Scripts.Chaos.Simulation.Build;
 
 public class DetectUnitsDefenesArmyState : DefenseBuildingState
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System.Collections.Generic;
 using Cocos2D;
-using Server;
 
 /// <summary>
 /// Shows a curved row of context buttons over the selected entity and routes their clicks. The

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Cocos2D;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Linq;

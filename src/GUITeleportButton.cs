@@ -1,4 +1,5 @@
 using UnityEngine;
+using GarnoVik.Loading;
 
 
 using Cocos2D;

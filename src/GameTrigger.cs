@@ -1,11 +1,9 @@
 using System;
-using MinoVikClient;
 using UnityEngine;
-using Unit = MinoVikClient.Unit;
 
 
 
-public delegate void TryGameTrigger(BaseGameEntity entity);
+public delegate void TryGameTrigger(BattleMapGameEntity entity);
 public delegate void RemoveTrigger();
 
 /// <summary>

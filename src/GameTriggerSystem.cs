@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Unit = MinoVikClient.Unit;
 
 /// <summary>
 /// Sorts triggers into lists by the team and entity kind they affect, so each list is tested only

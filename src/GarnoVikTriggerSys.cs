@@ -1,6 +1,5 @@
 using System;
 using GarnoVik.Manager;
-using Prototype2D;
 using PelriTor.Framework.TriggerSys;
 
 /// <summary>
@@ -56,7 +55,7 @@ public class GarnoVikTriggerSys : TriggerSys
 	{
 		if (quest.getQuestModel ().Action == TAction.reach_level.ToString ()) {
 			int lev = DataPersistent.Instance.getMainPlayer ().getPlayerInfo ().getPlayerLevel ();
-			trigger (TAction.reach_level_0002, String.Empty, -1, lev);
+			this.trigger (TAction.reach_level_0002, String.Empty, -1, lev);
 		}
 	}
 
@@ -65,9 +64,9 @@ public class GarnoVikTriggerSys : TriggerSys
 	/// </summary>
 	private void onPlayerLevelChanged (int level)
 	{
-		trigger (TAction.reach_level_0002, String.Empty, -1, level);
-		trigger (TAction.powerup_0001, String.Empty, -1, 1);
-		trigger (TAction.revive_0001, String.Empty, -1, 1);
+		this.trigger (TAction.reach_level_0002, String.Empty, -1, level);
+		this.trigger (TAction.powerup_0001, String.Empty, -1, 1);
+		this.trigger (TAction.revive_0001, String.Empty, -1, 1);
 	}
 
 	/// <summary>

@@ -6,8 +6,8 @@ using UnityEngine;
 /// </summary>
 public class GoalMoveInsideArmyCamp : GoalComposite
 {
-    Point cell;
-    Point oldCell;
+    Point cell = new Point();
+    Point oldCell = new Point();
     EntityLocalArea armycampLocalArea;
     public GoalMoveInsideArmyCamp(Unit pUnit) : base(pUnit, GoalType.goal_move_inside_army_camp)
     {

@@ -1,4 +1,3 @@
-using MinoVikClient;
 
 public class HealTrigger : LimitedLifeTimeTrigger {
 	

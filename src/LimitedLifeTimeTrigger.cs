@@ -1,4 +1,3 @@
-using MinoVikClient;
 using UnityEngine;
 
 /// <summary>

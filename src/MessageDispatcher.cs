@@ -10,12 +10,6 @@ using UnityEngine;
 /// </summary>
 public class MessageDispatcher : Singleton<MessageDispatcher>
 {
-    /// <summary>
-    /// Finds the entity with an id. Until the EntityManager exists nothing sets it, and no receiver
-    /// is found.
-    /// </summary>
-    public Func<int, BaseGameEntity> findEntity;
-
     private readonly IntervalHeap<Telegram> queue = new IntervalHeap<Telegram>();
     private long sent;
 
@@ -72,7 +66,7 @@ public class MessageDispatcher : Singleton<MessageDispatcher>
 
     private void discharge(Telegram telegram)
     {
-        BaseGameEntity receiver = findEntity != null ? findEntity(telegram.receiver) : null;
+        BaseGameEntity receiver = Singleton<EntityManager>.Instance.getEntityFromID(telegram.receiver);
         if (receiver == null)
         {
             if (telegram.warnIfNoReceiver)

@@ -4,12 +4,12 @@
 /// </summary>
 public static class PathFinderExtensions
 {
-    public static bool isAnyBuilding(TID tid)
+    public static bool isAnyBuilding(this TID tid)
     {
         return TIDExtensions.isBuildingTid(tid);
     }
 
-    public static bool isAnyTrap(TID tid)
+    public static bool isAnyTrap(this TID tid)
     {
         return TIDExtensions.isTrapTid(tid);
     }

@@ -29,6 +29,30 @@ public class Point
         return dx * dx + dy * dy;
     }
 
+    /// <summary>Centres the world map's view on this cell (BigMapExtensions.moveToCell).</summary>
+    public void moveToCell()
+    {
+        BigMapExtensions.moveToCell(this);
+    }
+
+    /// <summary>
+    /// The cell of the world-map node nearest to this cell that the main player's quest targets (its
+    /// quest badge shows), or a copy of this cell when the map knows none.
+    /// </summary>
+    public Point getClossestCellTo()
+    {
+        Point best = null;
+        foreach (BigMapGraphNode node in Singleton<BigMap>.Instance.getGraph().getNodes())
+        {
+            if (!node.isQuestBadgeTarget())
+                continue;
+            Point c = node.getBigMapNodeInfo().cell;
+            if (best == null || distSq(c) < distSq(best))
+                best = c;
+        }
+        return best == null ? new Point(x, y) : new Point(best.x, best.y);
+    }
+
     public static Point Zero() { return new Point(0, 0); }
     public static Point Top() { return new Point(0, 1); }
     public static Point Bottom() { return new Point(0, -1); }

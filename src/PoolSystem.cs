@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using GarnoVik.Manager;
 using UnityEngine;
-using AssemblyCSharp;
 using Object = UnityEngine.Object;
 
 /// <summary>

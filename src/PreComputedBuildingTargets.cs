@@ -1,6 +1,4 @@
 using UnityEngine;
-using AssemblyCSharp.GarnoVik;
-using AssemblyCSharp;
 
 /// <summary>
 /// Declares no members, so instances carry no state.

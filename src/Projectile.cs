@@ -286,7 +286,7 @@ public class Projectile : BattleMapGameEntity, ITMemoryStream {
     {
         GameTrigger.TriggerProfile profile = new GameTrigger.TriggerProfile();
 
-        if (this.shooter.getTeamAction() == ETeamAction.Attack)
+        if (this.shooter.getTeamAction() == TeamAction.attack)
         {
             profile.affectTeam = AffectToTeam.Attacker;
             profile.affectEntities = AffectToEntities.Unit;

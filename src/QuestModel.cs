@@ -1,5 +1,5 @@
 /// <summary>
-/// One level of a quest (data/QuestModel.csv): the trigger Action to fulfil with its ActionData
+/// One level of a quest (data/QuestModel.csv): the trigger Action to fulfil ActionCount times with its ActionData
 /// (a world-map node name when UsesGenericNode, shown at level ActionDataFromLevel), and the reward.
 /// </summary>
 public class QuestModel : BaseModel<QuestModel>
@@ -7,6 +7,7 @@ public class QuestModel : BaseModel<QuestModel>
     public string Name;
     public TID TID;
     public string Action;
+    public int ActionCount;
     public string ActionData;
     public int ActionDataFromLevel;
     public bool UsesGenericNode;

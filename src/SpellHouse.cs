@@ -1,5 +1,7 @@
 using UnityEngine;
 using System;
+using GarnoVik.Game;
+using GarnoVik.Loading;
 
 public class SpellHouse : Building {
     public delegate void ListenersDependencies();

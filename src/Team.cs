@@ -23,7 +23,7 @@ public class Team
 
     public delegate void UpdateMethod(float dt);
 
-    public TeamAction action;
+    public TID action;
 
     IList<Unit> units;
     IList<Building> buildings;
@@ -233,7 +233,7 @@ public class Team
     /// The entity is unregistered even when the building is not found; result is false only for a
     /// failed Remove by reference.
     /// </summary>
-    public bool removeBuilding(Building building, bool destroyGameObj, int indx = -1)
+    public bool removeBuilding(Building building, bool destroyGameObj = true, int indx = -1)
     {
         bool result = true;
         Singleton<EntityManager>.Instance.removeEntity(building);
@@ -356,7 +356,7 @@ public class Team
         }
     }
 
-    public void notifyTeamOfBuildingRemoval(Building buildingEntity, Unit sender)
+    public void notifyTeamOfBuildingRemoval(Building buildingEntity, Unit sender = null)
     {
         for (int i = 0; i < units.Count; i++)
         {

@@ -34,6 +34,47 @@ public static class TileUtils
         return gx <= x && x <= gx + ex && gy <= y && y <= gy + ey;
     }
 
+    /// <summary>
+    /// A random free cell of the area from lowerLeft to topRight (both included), each free cell as
+    /// likely; the area's middle cell when none is free.
+    /// </summary>
+    public static Point getRandEmptyCell(Grid navGrid, Point lowerLeft, Point topRight)
+    {
+        int free = 0;
+        for (int y = lowerLeft.y; y <= topRight.y; y++)
+            for (int x = lowerLeft.x; x <= topRight.x; x++)
+                if (navGrid.isValue(x, y, GridFlags.Free)) free++;
+        if (free == 0)
+        {
+            return new Point((lowerLeft.x + topRight.x) / 2, (lowerLeft.y + topRight.y) / 2);
+        }
+        int pick = Random.Range(0, free);
+        for (int y = lowerLeft.y; y <= topRight.y; y++)
+            for (int x = lowerLeft.x; x <= topRight.x; x++)
+                if (navGrid.isValue(x, y, GridFlags.Free) && pick-- == 0) return new Point(x, y);
+        return null;
+    }
+
+    /// <summary>
+    /// True when a cell holding tid lies on the straight line of cells from "from" to "to" (both ends
+    /// included, Bresenham's line), e.g. a wall between a unit and its target.
+    /// </summary>
+    public static bool rayCast(Grid grid, Point from, Point to, TID tid)
+    {
+        int x = from.x, y = from.y;
+        int dx = System.Math.Abs(to.x - x), dy = -System.Math.Abs(to.y - y);
+        int sx = x < to.x ? 1 : -1, sy = y < to.y ? 1 : -1;
+        int err = dx + dy;
+        while (true)
+        {
+            if (grid.getValue(x, y) == (int)tid) return true;
+            if (x == to.x && y == to.y) return false;
+            int e2 = 2 * err;
+            if (e2 >= dy) { err += dy; x += sx; }
+            if (e2 <= dx) { err += dx; y += sy; }
+        }
+    }
+
     /// <summary>World size (width, height) of the box around a footprint of cellsH by cellsW battle-map cells; one cell gives (0.275, 0.16375).</summary>
     public static Vector2 convertCellInUnitDist(int cellsH, int cellsW)
     {

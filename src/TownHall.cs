@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using GarnoVik.Game;
 
 public class TownHall : BuildingResource
 {

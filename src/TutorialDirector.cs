@@ -393,12 +393,12 @@ public class TutorialDirector : Singleton<TutorialDirector>
 		}
 	}
 
-	public void showOldGuyImage(bool show, float delay = 0)
+	public void showOldGuyImage(bool show = true, float delay = 0)
 	{
 		_oldGuyTutorial.show(show, delay);
 	}
 	
-	public void showOldGuyRightImage(bool show, float delay = 0)
+	public void showOldGuyRightImage(bool show = true, float delay = 0)
 	{
 		_oldGuyRightTutorial.show(show, delay);
 	}
@@ -416,12 +416,12 @@ public class TutorialDirector : Singleton<TutorialDirector>
 		_oldGuyTutorialCaged.flip(original);
 	}
 
-	public void showTextBox(bool show, float delay = 0, bool force = false)
+	public void showTextBox(bool show = true, float delay = 0, bool force = false)
 	{
 		_textBox.show(show, delay, force);
 	}
 
-	public void showTextBoxRight(bool show, float delay = 0, bool force = false)
+	public void showTextBoxRight(bool show = true, float delay = 0, bool force = false)
 	{
 		_textBoxRight.show(show, delay, force);
 	}
@@ -429,7 +429,7 @@ public class TutorialDirector : Singleton<TutorialDirector>
 	/// <summary>
 	/// Shows the text and restarts it at the first of the three lines of the event.
 	/// </summary>
-	public void showText(bool show, float delay = 0)
+	public void showText(bool show = true, float delay = 0)
 	{
 		_text.gameObject.SetActive(show);
 		if(show) {
@@ -437,7 +437,7 @@ public class TutorialDirector : Singleton<TutorialDirector>
 		}
 	}
 	
-	public void showTextRight(bool show, float delay = 0)
+	public void showTextRight(bool show = true, float delay = 0)
 	{
 		_text.gameObject.SetActive(show);
 		if(show) {
@@ -518,7 +518,7 @@ public class TutorialDirector : Singleton<TutorialDirector>
 		_background.show(show, delay);
 	}
 
-	public void showArrow(bool show, float delay = 0, bool force = false)
+	public void showArrow(bool show = true, float delay = 0, bool force = false)
 	{
 		_arrow.show(show, delay, force);
 	}
@@ -533,7 +533,7 @@ public class TutorialDirector : Singleton<TutorialDirector>
 		return _arrowWorld;
 	}
 
-	public void showArrowWorld(bool show, float delay = 0, bool force = false)
+	public void showArrowWorld(bool show = true, float delay = 0, bool force = false)
 	{
 		_arrowWorld.show(show, delay, force);
 	}

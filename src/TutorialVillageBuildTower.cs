@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
+using GarnoVik;
 
 /// <summary>
 /// Tutorial step chain for building the archer tower: open the shop, pick Defense, pick Archer

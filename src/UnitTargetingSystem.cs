@@ -60,7 +60,7 @@ TargetingSystem {
 		float aggroRangeSq = owner.unitModel.AggroRange * owner.unitModel.AggroRange + 20; //circular radius
 		float maxAggro = 0;
 
-		TeamAction ownerTeamAction = owner.getTeamAction();
+		TID ownerTeamAction = owner.getTeamAction();
 		// The wall check only runs for units of the attacking team that cannot see through walls.
 		bool doAttackSeeThroughWallCheck = (ownerTeamAction == TeamAction.attack) && (!owner.unitModel.CanSeeThroughWall);
 		Grid hrchyNavGrid = null;

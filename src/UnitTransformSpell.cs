@@ -3,7 +3,7 @@ using UnityEngine;
 using System.Collections;
 using GarnoVik;
 
-using UnitArrayList = C5.ArrayList<GarnoVik.Unit>;
+using UnitArrayList = C5.ArrayList<Unit>;
 
 /// <summary>
 /// Applies a transform to the units in the radius, capped at MaxUnits, through a separate area

@@ -22,6 +22,26 @@
 //     (sector index = (y / sectorSize) * sectorsPerRow + x / sectorSize, cells as in the nodes' "m")
 //   client 42["NodeUpdate",{"i":pid,"m":{"x":..,"y":..},"n":{fields}}] -> the node at "m" takes the fields, then every
 //     authenticated socket gets 42["NodeUpdate",{"n":<whole node>}]
+// Clans (world.json "clans", see clanCmd) answer these commands: RequestClanInfo [clan id] -> {"c":clan with members};
+//   SearchClan [text] -> {"c":[clans whose name or tag holds it]}; JoinClan [clan id, player id, name, crowns, honor,
+//   level]; LeaveClan [clan id, player id] (leaving, or a kick); ChangeClanRole [clan id, member id, role];
+//   IdToCell [player id] -> {"m":{"x","y"}} of its village (-1: none); RequestSupportDetails [player id] -> {"occupied","total"}.
+// World-map moves (the game's move JSON: "i" id, "t" kind, "pid" player, "oid"/"did" origin/destination node, "ox","oy","dx","dy"
+//   cells, "ct" arrival time, "u"/"su" troops ...), commands [args] -> answer, then the socket event every authenticated socket gets:
+//   CreateMove [move] -> {"i":new id}, 42["CreateMove",move with that id]. A village move (t 70017) onto or next to another node
+//     (or onto another village move's cell) is refused at once: 42["CancelMove",{"i":id}]. It sets the player's "mbcdct" to now
+//     + world.json "moveBaseCooldownSec"; when it is due (2 s after "ct") the village goes there: 42["NodeRemoved",{"n":{"x","y"}}]
+//     of the old cell and 42["NodeUpdate",{"n":node}]
+//   RecallMove [move, reason], BoostMove [move] -> {}, the player's move of that "i" is replaced: 42["RecallMove"|"BoostMove",move]
+//   CancelMove [id] (the move goes), FinishNowMove [id] ("ct" becomes now) -> {}, 42["CancelMove"|"FinishNowMove",{"i":id}]
+//   FinishNowMoveBaseColdDownTime -> {}, "mbcdct" 0
+//   Teleport -> {"m":{"x","y"}}: the village goes to the first free cell from world.json "teleportCell" on (x + 2 each step),
+//     with the same two node events
+//   client 42["AllMoves"] (and, unasked, right after "authenticated") -> 42["AllMoves",{"m":[moves]}]: those not arrived yet, and
+//     the armies and scouts waiting where they went (until recalled or canceled)
+// Chat: client 42["ChatJoin",{}] -> 42["ChatHistory",{"m":[messages]}] and 42["ClanChatHistory",{"m":[its clan's messages]}];
+//   client 42["ChatMessage",{message}] -> every authenticated socket gets 42["ChatMessage",{message + "t":<time, s>}];
+//   client 42["ClanChatMessage",{message}] -> the sockets of the members of the message's clan "ci" and the sender get it.
 // Each request, command and socket event is printed on one line.
 using System;
 using System.Collections.Generic;
@@ -50,6 +70,15 @@ var players = new Dictionary<string, Player>();
 var sockets = new List<Peer>();
 var gate = new object();
 int lastUid = 0;
+var clans = world["clans"]?.AsArray() ?? new JsonArray();
+var chat = new List<JsonNode>();
+var clanChat = new Dictionary<string, List<JsonNode>>();
+var supports = new Dictionary<string, JsonObject>();
+var moves = new List<JsonObject>();
+int lastMoveId = 1000000;
+const int MOVE_BASE = 70017;
+var inv = System.Globalization.CultureInfo.InvariantCulture;
+foreach (var c in clans) foreach (var m in c["m"].AsArray()) setPlayerClan((string)m["i"], c.AsObject());
 
 var builder = WebApplication.CreateBuilder(args);
 builder.Logging.ClearProviders();
@@ -71,6 +100,7 @@ app.Run(async ctx =>
     if (req.Path != "/cmd") Console.WriteLine($"req {req.Method} {req.Path}{(uid != null ? " uid=" + uid : "")} {body}".TrimEnd());
     int status = 200;
     JsonNode answer;
+    var pushes = new List<(string, JsonNode)>();
     lock (gate)
     {
         Player p = find(uid, token, session);
@@ -102,7 +132,10 @@ app.Run(async ctx =>
                 var cmd = JsonNode.Parse(body);
                 Console.WriteLine($"cmd {cmd["cmd"]} uid={uid} args={text(cmd["args"] ?? new JsonArray())}");
                 if (p == null) { status = 403; answer = new JsonObject(); break; }
-                runCmd(p, (string)cmd["cmd"], cmd["args"]?.AsArray().Select(a => (string)a).ToArray() ?? new string[0]);
+                string[] cmdArgs = cmd["args"]?.AsArray().Select(a => (string)a).ToArray() ?? new string[0];
+                answer = clanCmd((string)cmd["cmd"], cmdArgs, ref status) ?? moveCmd(p, (string)cmd["cmd"], cmdArgs, pushes);
+                if (answer != null) break;
+                runCmd(p, (string)cmd["cmd"], cmdArgs);
                 answer = new JsonObject();
                 break;
             default: status = 404; answer = new JsonObject(); break;
@@ -111,8 +144,19 @@ app.Run(async ctx =>
     ctx.Response.StatusCode = status;
     ctx.Response.ContentType = "application/json";
     await ctx.Response.WriteAsync(text(answer));
+    await push(pushes);
 });
 app.Start();
+_ = Task.Run(async () =>
+{
+    while (true)
+    {
+        await Task.Delay(1000);
+        var due = new List<(string, JsonNode)>();
+        lock (gate) settleMoves(due);
+        await push(due);
+    }
+});
 Console.WriteLine($"GameServer listening on http://127.0.0.1:{port}");
 app.WaitForShutdown();
 
@@ -179,6 +223,225 @@ void runCmd(Player p, string cmd, string[] a)
     }
 }
 
+// The move commands' answers (null: not a move command); pushes gets the socket events they cause.
+JsonNode moveCmd(Player p, string cmd, string[] a, List<(string, JsonNode)> pushes)
+{
+    switch (cmd)
+    {
+        case "CreateMove":
+        {
+            var m = JsonNode.Parse(a[0]).AsObject();
+            m["i"] = (++lastMoveId).ToString();
+            m["pid"] = p.uid;
+            moves.Add(m);
+            pushes.Add(("CreateMove", m.DeepClone()));
+            if (num(m["t"]) == MOVE_BASE)
+            {
+                p.state["mbcdct"] = ((int)now() + num(world["moveBaseCooldownSec"])).ToString();
+                int dx = num(m["dx"]), dy = num(m["dy"]);
+                if (!freeCell(dx, dy, p.uid) || moves.Any(o => o != m && num(o["t"]) == MOVE_BASE && num(o["dx"]) == dx && num(o["dy"]) == dy))
+                {
+                    moves.Remove(m);
+                    pushes.Add(("CancelMove", new JsonObject { ["i"] = (string)m["i"] }));
+                }
+            }
+            return new JsonObject { ["i"] = (string)m["i"] };
+        }
+        case "RecallMove":
+        case "BoostMove":
+        {
+            var m = JsonNode.Parse(a[0]).AsObject();
+            int i = moves.FindIndex(o => num(o["i"]) == num(m["i"]) && (string)o["pid"] == p.uid);
+            if (i == -1) return new JsonObject();
+            m["pid"] = p.uid;
+            moves[i] = m;
+            pushes.Add((cmd, m.DeepClone()));
+            return new JsonObject();
+        }
+        case "CancelMove":
+        case "FinishNowMove":
+        {
+            int i = moves.FindIndex(o => num(o["i"]) == num(a[0]) && (string)o["pid"] == p.uid);
+            if (i == -1) return new JsonObject();
+            if (cmd == "CancelMove") moves.RemoveAt(i);
+            else moves[i]["ct"] = now().ToString(inv);
+            pushes.Add((cmd, new JsonObject { ["i"] = a[0] }));
+            return new JsonObject();
+        }
+        case "FinishNowMoveBaseColdDownTime":
+            p.state["mbcdct"] = "0";
+            return new JsonObject();
+        case "Teleport":
+        {
+            int x = num(world["teleportCell"]["x"]), y = num(world["teleportCell"]["y"]);
+            while (!freeCell(x, y, p.uid)) x += 2;
+            moveVillage(p.uid, x, y, pushes);
+            return new JsonObject { ["m"] = new JsonObject { ["x"] = x.ToString(), ["y"] = y.ToString() } };
+        }
+    }
+    return null;
+}
+
+// No node but the player's own on the cell or next to it.
+bool freeCell(int x, int y, string pid) =>
+    !nodes.Any(n => (string)n["_id"] != pid && Math.Abs(num(n["m"]["x"]) - x) <= 1 && Math.Abs(num(n["m"]["y"]) - y) <= 1);
+
+double dbl(JsonNode n) => n == null ? 0 : n.GetValueKind() == System.Text.Json.JsonValueKind.String ? double.Parse((string)n, inv) : (double)n;
+
+// The player's village (its node and "pi" "m") goes to the cell.
+void moveVillage(string pid, int x, int y, List<(string, JsonNode)> pushes)
+{
+    var node = nodes.FirstOrDefault(n => (string)n["_id"] == pid);
+    var cell = new JsonObject { ["x"] = x.ToString(), ["y"] = y.ToString() };
+    if (players.TryGetValue(pid, out var owner)) owner.state["pi"]["m"] = cell.DeepClone();
+    if (node == null) return;
+    pushes.Add(("NodeRemoved", new JsonObject { ["n"] = node["m"].DeepClone() }));
+    node["m"] = cell;
+    pushes.Add(("NodeUpdate", new JsonObject { ["n"] = node.DeepClone() }));
+}
+
+// Village moves that are due move their village; moves that have arrived and do not wait there are dropped.
+void settleMoves(List<(string, JsonNode)> pushes)
+{
+    double t = now();
+    foreach (var m in moves.ToArray())
+    {
+        if (dbl(m["ct"]) > t) continue;
+        if (num(m["t"]) == MOVE_BASE)
+        {
+            if (dbl(m["ct"]) + 2 > t) continue;
+            moveVillage((string)m["pid"], num(m["dx"]), num(m["dy"]), pushes);
+            moves.Remove(m);
+        }
+        else if (!waits(m)) moves.Remove(m);
+    }
+}
+
+// An army or a scout that went to another node waits there.
+bool waits(JsonNode m) => (num(m["t"]) == 70013 || num(m["t"]) == 70014) && (string)m["did"] != (string)m["pid"];
+
+JsonObject allMoves()
+{
+    double t = now();
+    return new JsonObject { ["m"] = new JsonArray(moves.Where(m => dbl(m["ct"]) > t || waits(m)).Select(m => m.DeepClone()).ToArray()) };
+}
+
+// Sends each event to every authenticated socket.
+async Task push(List<(string, JsonNode)> events)
+{
+    if (events.Count == 0) return;
+    Peer[] all;
+    lock (gate) all = sockets.ToArray();
+    foreach (var (name, data) in events)
+        foreach (var s in all) await s.emit(name, data.DeepClone());
+}
+
+// Clans: world.json "clans": [{"ci" id,"cn" name,"ct" tag,"cd" description,"cco" country,"crc" crowns needed,"ch" honor,
+// "cbc","cic","cicc" flag,"m":[{"i" player id,"n" name,"r" role (4 leader),"cr" crowns,"h" honor,"l" level}]}].
+JsonObject clanById(string id) => clans.FirstOrDefault(c => (string)c["ci"] == id)?.AsObject();
+JsonObject clanOf(string pid) => clans.FirstOrDefault(c => c["m"].AsArray().Any(m => (string)m["i"] == pid))?.AsObject();
+
+// A clan as the answers carry it: with its number of members "cnm" and crowns "ccr", its members only when asked.
+JsonObject clanAnswer(JsonObject c, bool withMembers)
+{
+    var a = c.DeepClone().AsObject();
+    a["cnm"] = c["m"].AsArray().Count.ToString();
+    a["ccr"] = c["m"].AsArray().Sum(m => num(m["cr"])).ToString();
+    if (!withMembers) a.Remove("m");
+    return a;
+}
+
+// The player's clan (null: none) in its game state ("clan", as GameStateVP400 reads it) and on its world map node ("c").
+void setPlayerClan(string pid, JsonObject c)
+{
+    if (players.TryGetValue(pid, out var pl))
+    {
+        if (c == null) pl.state.Remove("clan");
+        else pl.state["clan"] = new JsonObject { ["ci"] = (string)c["ci"], ["cn"] = (string)c["cn"], ["ct"] = (string)c["ct"],
+            ["cbc"] = (string)c["cbc"], ["cic"] = (string)c["cic"], ["cicc"] = (string)c["cicc"], ["ch"] = (string)c["ch"] };
+    }
+    var node = nodes.FirstOrDefault(n => (string)n["_id"] == pid);
+    if (node != null) { node["c"]["i"] = c == null ? "" : (string)c["ci"]; node["c"]["n"] = c == null ? "" : (string)c["cn"]; }
+}
+
+// The clan commands' answers (null: not a clan command). A clan holds at most 50 members (the game's CLAN_MAX_MEMBERS).
+JsonNode clanCmd(string cmd, string[] a, ref int status)
+{
+    string arg(int i) => i < a.Length ? a[i] : "";
+    JsonObject clan = clanById(arg(0));
+    JsonNode member = clan?["m"].AsArray().FirstOrDefault(m => (string)m["i"] == arg(1));
+    switch (cmd)
+    {
+        case "RequestClanInfo":
+            if (clan == null) { status = 404; return new JsonObject(); }
+            return new JsonObject { ["c"] = clanAnswer(clan, true) };
+        case "SearchClan":
+            string q = arg(0).ToLowerInvariant();
+            return new JsonObject { ["c"] = new JsonArray(clans.Where(c => ((string)c["cn"]).ToLowerInvariant().Contains(q) || ((string)c["ct"]).ToLowerInvariant().Contains(q))
+                .Select(c => (JsonNode)clanAnswer(c.AsObject(), false)).OrderByDescending(c => num(c["ccr"])).Take(50).ToArray()) };
+        case "JoinClan":
+            if (clan == null) { status = 404; return new JsonObject(); }
+            var members = clan["m"].AsArray();
+            if (clanOf(arg(1)) != null || members.Count >= 50 || num(arg(3)) < num(clan["crc"])) { status = 409; return new JsonObject(); }
+            members.Add(new JsonObject { ["i"] = arg(1), ["n"] = arg(2), ["r"] = members.Count == 0 ? "4" : "0", ["cr"] = arg(3), ["h"] = arg(4), ["l"] = arg(5) });
+            setPlayerClan(arg(1), clan);
+            return new JsonObject();
+        case "LeaveClan":
+            if (member == null) { status = 404; return new JsonObject(); }
+            clan["m"].AsArray().Remove(member);
+            setPlayerClan(arg(1), null);
+            return new JsonObject();
+        case "ChangeClanRole":
+            if (member == null) { status = 404; return new JsonObject(); }
+            member["r"] = arg(2);
+            return new JsonObject();
+        case "IdToCell":
+            var village = nodes.FirstOrDefault(n => (string)n["_id"] == arg(0));
+            return new JsonObject { ["m"] = village != null ? village["m"].DeepClone() : new JsonObject { ["x"] = "-1", ["y"] = "-1" } };
+        case "RequestSupportDetails": // room for troops sent by clan mates: 20 housing space each player
+            if (!supports.TryGetValue(arg(0), out var support)) supports[arg(0)] = support = new JsonObject { ["occupied"] = 0, ["total"] = 20 };
+            return support.DeepClone();
+    }
+    return null;
+}
+
+// Chat: the last 100 messages of the global channel and of each clan's.
+async Task chatEvent(Peer peer, string name, JsonNode data)
+{
+    if (name == "ChatJoin")
+    {
+        JsonArray global, own;
+        lock (gate)
+        {
+            global = new JsonArray(chat.Select(m => m.DeepClone()).ToArray());
+            var c = clanOf(peer.uid);
+            own = new JsonArray(c != null && clanChat.TryGetValue((string)c["ci"], out var l) ? l.Select(m => m.DeepClone()).ToArray() : new JsonNode[0]);
+        }
+        await peer.emit("ChatHistory", new JsonObject { ["m"] = global });
+        await peer.emit("ClanChatHistory", new JsonObject { ["m"] = own });
+        return;
+    }
+    if (data is not JsonObject) return;
+    var msg = data.DeepClone().AsObject();
+    msg["t"] = now();
+    Peer[] to;
+    lock (gate)
+    {
+        List<JsonNode> kept = chat;
+        to = sockets.ToArray();
+        if (name == "ClanChatMessage")
+        {
+            var c = clanById((string)msg["ci"]);
+            if (c == null) return;
+            if (!clanChat.TryGetValue((string)c["ci"], out kept)) clanChat[(string)c["ci"]] = kept = new List<JsonNode>();
+            to = to.Where(s => s == peer || c["m"].AsArray().Any(m => (string)m["i"] == s.uid)).ToArray();
+        }
+        kept.Add(msg);
+        if (kept.Count > 100) kept.RemoveAt(0);
+    }
+    foreach (var s in to) await s.emit(name, msg.DeepClone());
+}
+
 // One engine.io/socket.io connection: handshake, pings, events.
 async Task runSocket(WebSocket ws)
 {
@@ -225,13 +488,29 @@ async Task onEvent(Peer peer, JsonArray ev)
             ok = find((string)data?["uid"], (string)data?["token"], (string)data?["session"]) != null;
             if (ok) { peer.uid = (string)data["uid"]; sockets.Add(peer); }
         }
-        if (ok) await peer.emit("authenticated", new JsonObject());
+        if (ok)
+        {
+            await peer.emit("authenticated", new JsonObject());
+            JsonObject all;
+            lock (gate) all = allMoves();
+            await peer.emit("AllMoves", all);
+        }
         else { await peer.emit("unauthorized", new JsonObject()); await peer.send("41"); }
         return;
     }
     if (peer.uid == null) return;
     switch (name)
     {
+        case "ChatJoin":
+        case "ChatMessage":
+        case "ClanChatMessage":
+            await chatEvent(peer, name, data);
+            break;
+        case "AllMoves":
+            JsonObject current;
+            lock (gate) current = allMoves();
+            await peer.emit("AllMoves", current);
+            break;
         case "GetBigMapCellState":
             int cell = num(data["i"]);
             JsonArray inCell;

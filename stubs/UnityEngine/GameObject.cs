@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.GameObject (Unity engine): components, activity, Find; placeholders (blank engine assets) fill in what is asked of them.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine
 {
@@ -60,6 +61,7 @@ namespace UnityEngine
             if (typeof(Transform).IsAssignableFrom(type)) return _transform.GetType() == type ? _transform : Transform.Replace(this, type);
             var c = Attach(type);
             if (c is UI.Graphic && !(_transform is RectTransform)) Transform.Replace(this, typeof(RectTransform)); // UI graphics require a RectTransform
+            if (_lenient && c is MonoBehaviour) FillInspectorFields(c);
             (c as MonoBehaviour)?.Sync();
             return c;
         }
@@ -74,6 +76,33 @@ namespace UnityEngine
             foreach (var c in _components) if (type.IsInstanceOfType(c)) return c;
             return _lenient ? MakeFor(type) : null;
         }
+        // Placeholder: what a scene or prefab would have set in the inspector, before Awake: references to objects
+        // and components are blank children named after the field, arrays and lists are empty, strings empty.
+        static int s_fillDepth;
+        void FillInspectorFields(Component c)
+        {
+            if (s_fillDepth > 2) return;
+            s_fillDepth++;
+            try
+            {
+                for (var t = c.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+                    foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    {
+                        if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(c) != null) continue;
+                        var ft = f.FieldType;
+                        if (ft == typeof(string)) f.SetValue(c, "");
+                        else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+                        else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+                        else if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
+                        {
+                            var child = _transform.Find(f.Name).gameObject;
+                            f.SetValue(c, ft == typeof(GameObject) ? child : (object)child.GetComponent(ft));
+                        }
+                    }
+            }
+            finally { s_fillDepth--; }
+        }
+
         // Placeholder: a concrete component type asked for is added on first use (its Awake runs).
         Component MakeFor(Type type)
         {

@@ -17,9 +17,20 @@ namespace UnityEngine
         /// <summary>True once Application.Quit (or Quit) has run.</summary>
         public static bool QuitRequested { get; private set; }
 
+        /// <summary>When set (the host), a frame waits until its time has come on the wall clock, as a device's frames do,
+        /// so what runs outside the loop (the network) keeps pace with the game's time.</summary>
+        public static bool RealTime;
+        static readonly System.Diagnostics.Stopwatch s_clock = new System.Diagnostics.Stopwatch();
+
         /// <summary>One frame: time step, this frame's input, Start, Update, coroutines, invokes, LateUpdate, then due destroys.</summary>
         public static void RunFrame()
         {
+            if (RealTime)
+            {
+                if (!s_clock.IsRunning) s_clock.Start();
+                double wait = (Time.time + Time.step) * 1000 - s_clock.Elapsed.TotalMilliseconds;
+                if (wait > 0) System.Threading.Thread.Sleep((int)wait);
+            }
             Time.Advance();
             Input.NextFrame();
             foreach (var b in s_behaviours.ToArray())

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Purchasing (Unity IAP): the types and members the game calls. Initialize only records the listener and catalog; no store answers yet.
+// Stand-in for UnityEngine.Purchasing (Unity IAP): the types and members the game calls. Initialize answers at once with every product for sale; the store answers UNPAID: each purchase fails (OnPurchaseFailed, PaymentDeclined) unless a test itself sets UnityPurchasing.testAnswersPaid, and then the purchase goes through with a Google Play order id.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -87,6 +87,32 @@ namespace UnityEngine.Purchasing
     {
         internal static IStoreListener s_listener;
         internal static ConfigurationBuilder s_builder;
-        public static void Initialize(IStoreListener listener, ConfigurationBuilder builder) { s_listener = listener; s_builder = builder; }
+        /// <summary>Test-only: set by a test's own call to make purchases answer paid. Off by default; nothing else sets it.</summary>
+        public static bool testAnswersPaid;
+
+        public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            s_listener = listener;
+            s_builder = builder;
+            var products = builder._products.ConvertAll(d => new Product(d) { availableToPurchase = true }).ToArray();
+            listener.OnInitialized(new StoreController(listener, new ProductCollection(products)), new NoExtensions());
+        }
+
+        class StoreController : IStoreController
+        {
+            readonly IStoreListener _listener;
+            int _orders;
+            public StoreController(IStoreListener listener, ProductCollection products) { _listener = listener; this.products = products; }
+            public ProductCollection products { get; }
+            public void InitiatePurchase(Product product)
+            {
+                if (!testAnswersPaid) { _listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined); return; }
+                product.transactionID = "GPA.0000-0000-0000-" + (++_orders).ToString("00000");
+                product.receipt = "{\"Store\":\"GooglePlay\",\"TransactionID\":\"" + product.transactionID + "\"}";
+                _listener.ProcessPurchase(new PurchaseEventArgs(product));
+            }
+        }
+
+        class NoExtensions : IExtensionProvider { public T GetExtension<T>() where T : IStoreExtension => default; }
     }
 }

@@ -4,7 +4,16 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Sprite : Object { }
+    // A sprite's box in world units (blank sprites: zero size).
+    public class Sprite : Object { public Bounds bounds; }
+
+    public struct Bounds
+    {
+        public Vector3 center;
+        public Vector3 size;
+        public Bounds(Vector3 center, Vector3 size) { this.center = center; this.size = size; }
+        public Vector3 extents => size * 0.5f;
+    }
 
     public class Material : Object
     {

@@ -1,11 +1,28 @@
-// Stand-in for UnityEngine.Social (Unity engine): no sign-in service is here, so reports answer "not sent".
+// Stand-in for UnityEngine.Social and UnityEngine.SocialPlatforms.ILocalUser (Unity engine): no sign-in service is here, so the local user signs in on the device (as Unity's Local platform does) and reports answer "not sent".
 using System;
+using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine
 {
     public static class Social
     {
+        public static ILocalUser localUser { get; } = new LocalUser();
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => callback?.Invoke(false);
         public static void ShowAchievementsUI() { }
+
+        class LocalUser : ILocalUser
+        {
+            public bool authenticated { get; private set; }
+            public void Authenticate(Action<bool> callback) { authenticated = true; callback?.Invoke(true); }
+        }
+    }
+}
+
+namespace UnityEngine.SocialPlatforms
+{
+    public interface ILocalUser
+    {
+        bool authenticated { get; }
+        void Authenticate(Action<bool> callback);
     }
 }

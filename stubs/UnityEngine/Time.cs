@@ -27,5 +27,9 @@ namespace UnityEngine
     {
         public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
         public static void Quit() => PlayerLoop.Quit();
+        /// <summary>The app's id in its store; Unity's default when none is set.</summary>
+        public static string identifier { get; set; } = "com.Company.ProductName";
+        /// <summary>No browser here: the address is printed as the one line that opening it gives.</summary>
+        public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
     }
 }

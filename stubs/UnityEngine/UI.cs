@@ -49,7 +49,19 @@ namespace UnityEngine.UI
     {
         public RectTransform content;
         public bool horizontal = true, vertical = true;
-        public Vector2 normalizedPosition { get; set; }
+        public class ScrollRectEvent : UnityEvent<Vector2> { }
+        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+        public Vector2 velocity { get; set; }
+        Vector2 _normalizedPosition;
+        public Vector2 normalizedPosition { get => _normalizedPosition; set { SetNormalizedPosition(value.x, 0); SetNormalizedPosition(value.y, 1); } }
+        public float verticalNormalizedPosition { get => _normalizedPosition.y; set => SetNormalizedPosition(value, 1); }
+        // Sets one axis (0: x, 1: y; 0 is left/bottom, 1 right/top) and raises onValueChanged, as a scroll does.
+        protected virtual void SetNormalizedPosition(float value, int axis)
+        {
+            value = Mathf.Clamp01(value);
+            if (axis == 0) _normalizedPosition.x = value; else _normalizedPosition.y = value;
+            onValueChanged.Invoke(_normalizedPosition);
+        }
     }
 
     public class ContentSizeFitter : UIBehaviour { }

@@ -6,7 +6,6 @@ using UnityEngine;
 using SimpleJSON;
 using SocketIO;
 using GarnoVik.GridCode;
-using GarnoVik.CSV;
 
 namespace GarnoVik.Game
 {

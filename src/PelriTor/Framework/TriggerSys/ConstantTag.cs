@@ -13,7 +13,7 @@ namespace PelriTor.Framework.TriggerSys
 
 	/// <summary>
 	/// Bit flags: each base action owns one bit so a trigger can test several actions with a
-	/// bitwise AND. Bits 14 to 19 and 27 to 29 are free for new actions.
+	/// bitwise AND. Bits 16 to 19 and 27 to 29 are free for new actions.
 	/// </summary>
 	public enum TAction
 	{
@@ -52,5 +52,22 @@ namespace PelriTor.Framework.TriggerSys
 		/// comparisons, on TAction.
 		/// </summary>
 		unlock_daily_quest			= int.MinValue, // = 1 << 31
+		powerup_0001				= 1 << 14,
+		revive_0001					= 1 << 15,
+		/// <summary>
+		/// The events the game fires, by the base action (or mask) whose triggers they reach. A level
+		/// reached counts for the level, the daily quest unlock and the sector teleport together.
+		/// </summary>
+		reach_level_0002			= reach_level | unlock_daily_quest | teleport_next_area,
+		unit_produced				= deploy_troop,
+		housing_space				= reach_housing_deployed,
+		spell_casted				= deploy_spell,
+		mana_spent					= reach_mana_deployed,
+		building_destroyed			= destroy_building,
+		unit_died					= kill_troop,
+		destroy_3					= win_battle,
+		destroy_1_2					= win_stars,
+		attack_win					= win_rank,
+		completed_quests_0003		= ach_finish_quest,
 	}
 }

@@ -67,7 +67,7 @@ namespace PelriTor.Framework.TriggerSys
         /// Iterates backwards so RemoveAt on a fired single-shot trigger does not shift the
         /// triggers still to be visited.
         /// </summary>
-        public void trigger(int action, string actionData, int actionDataLvl, int value)
+        public void trigger(int action, string actionData, int actionDataLvl = -1, int value = 1)
         {
             int i = triggers.Count;
             while (i-- > 0)

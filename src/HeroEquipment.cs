@@ -1,0 +1,6 @@
+/// <summary>
+/// The equipment a hero unit carries into battle (set on the unit with setEquipment).
+/// </summary>
+public class HeroEquipment
+{
+}

@@ -74,10 +74,11 @@ public static class Program
     {
         if (!t.gameObject.activeInHierarchy) return;
         var sb = new StringBuilder(new string(' ', depth * 2)).Append(t.name);
-        var text = t.GetComponent<Text>();
-        if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(": ").Append(text.text);
-        var tmp = t.GetComponent<TMPro.TextMeshProUGUI>();
-        if (tmp != null && !string.IsNullOrEmpty(tmp.text)) sb.Append(": ").Append(tmp.text);
+        // GetComponents: a placeholder would make what GetComponent asks for.
+        foreach (var text in t.GetComponents<Text>())
+            if (!string.IsNullOrEmpty(text.text)) sb.Append(": ").Append(text.text);
+        foreach (var tmp in t.GetComponents<TMPro.TextMeshProUGUI>())
+            if (!string.IsNullOrEmpty(tmp.text)) sb.Append(": ").Append(tmp.text);
         Console.WriteLine(sb.ToString());
         foreach (Transform child in t) Dump(child, depth + 1);
     }

@@ -4,6 +4,7 @@
 // objects (shared references, the buttons' onClick) is set here.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using GarnoVik.Data;
 using GarnoVik.Game;
 using GarnoVik.Loading;
@@ -33,6 +34,11 @@ public static class Scene
             c => c.GetComponent<ScenesTransition>()._clouds = clouds.GetComponent<CloudsController>());
         Make("ModalPanel", typeof(ModalPanel));
         Make("SpawnProtectionArea", typeof(SpawnProtectionArea));
+        Make("BuildingTargetCrossPool", new Type[0]);
+        Make("BattleMap", typeof(BattleMap), c => c.GetComponent<BattleMap>().grids = new[]
+        {
+            c.transform.Find("Grid1").GetComponent<SpriteRenderer>(), c.transform.Find("Grid2").GetComponent<SpriteRenderer>()
+        });
 
         var both = Make("BothGUIManager", typeof(BothGUIManager), c =>
         {
@@ -86,10 +92,25 @@ public static class Scene
         var go = PlayerLoop.Placeholder(name);
         go.SetActive(false);
         if (parent != null) go.transform.SetParent(parent);
-        foreach (var c in components) go.AddComponent(c);
+        foreach (var c in components) Wire(go.AddComponent(c));
         setFields?.Invoke(go);
         go.SetActive(true);
         return go;
+    }
+
+    // The inspector's references to the game's own components: a prefab ("_prefab..." fields) is a blank asset
+    // with that component; anything else is a child of that name holding it.
+    static void Wire(Component c)
+    {
+        for (var t = c.GetType(); t != null && t.Assembly == typeof(GUIManager).Assembly; t = t.BaseType)
+            foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+            {
+                if ((!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(c) != null
+                    || !typeof(Component).IsAssignableFrom(f.FieldType) || f.FieldType.Assembly != typeof(GUIManager).Assembly || f.FieldType.IsAbstract) continue;
+                GameObject holder = f.Name.ToLower().Contains("prefab") ? Resources.Load<GameObject>("gui/" + f.Name.TrimStart('_'))
+                    : c.transform.Find(f.Name.TrimStart('_')).gameObject;
+                f.SetValue(c, holder.GetComponent(f.FieldType));
+            }
     }
 
     // What the scene's persistent onClick listeners do.

@@ -29,9 +29,10 @@ public class MoveController
             BigMapUnitMoveInfo info = new BigMapUnitMoveInfo();
             info.army = army;
             info.supportArmy = supportArmy;
-            int housing = (army == null ? 0 : army.getHousingSpace()) + (supportArmy == null ? 0 : supportArmy.getHousingSpace());
-            if (moveTID == TID.TID_BIG_MAP_MOVABLE_UNIT_SCOUT || moveTID == TID.TID_BIG_MAP_MOVABLE_BASE)
-                housing = 0;
+            // A scout's or a village's journey does not depend on troops (its army is a scouter or a donkey).
+            int housing = 0;
+            if (moveTID != TID.TID_BIG_MAP_MOVABLE_UNIT_SCOUT && moveTID != TID.TID_BIG_MAP_MOVABLE_BASE)
+                housing = (army == null ? 0 : army.getHousingSpace()) + (supportArmy == null ? 0 : supportArmy.getHousingSpace());
             fill(info, id, name, playerID, nodeOriginID, nodeDestinationID, origin, dest, actionOnStart, actionOnComplete, completeTime, moveTID, level, housing, posGroup);
             return info;
         }
@@ -222,6 +223,7 @@ public class MoveController
         if (item.moveInfo.moveState == BigMapMoveInfo.MoveState.ToBeDestroyed)
             return;
         new MovableItemFinishBehaviour(item).moveCanceled();
+        ended(item.moveInfo);
     }
 
     /// <summary>The move arrives now (on the next update).</summary>
@@ -273,6 +275,7 @@ public class MoveController
                 continue;
             Client.sendCmd(CMD.CancelMove, item.moveInfo.moveID.ToString());
             new MovableItemFinishBehaviour(item).moveCanceled();
+            ended(item.moveInfo);
         }
     }
 
@@ -317,6 +320,14 @@ public class MoveController
     public void moveArrived(MovableItem item)
     {
         new MovableItemFinishBehaviour(item).moveArrivedDestination();
+        ended(item.moveInfo);
+    }
+
+    /// <summary>The main player's army or support move ended: the population is counted again (losses and troops left behind).</summary>
+    private static void ended(BigMapMoveInfo m)
+    {
+        if ((m.moveTID == TID.TID_BIG_MAP_MOVABLE_UNIT_ARMY || m.moveTID == TID.TID_BIG_MAP_MOVABLE_UNIT_SUPPORT) && m.isMainPlayer())
+            Singleton<DataPersistent>.Instance.getMainPlayer().getAttackSys().updatePoblation();
     }
 
     private void remove(int indx)

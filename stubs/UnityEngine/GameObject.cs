@@ -77,7 +77,8 @@ namespace UnityEngine
             return _lenient ? MakeFor(type) : null;
         }
         // Placeholder: what a scene or prefab would have set in the inspector, before Awake: references to objects
-        // and components are blank children named after the field, arrays and lists are empty, strings empty.
+        // and engine components are blank children named after the field, arrays and lists are empty, strings empty.
+        // References to the game's own components are left to the host, which knows which object the scene meant.
         static int s_fillDepth;
         void FillInspectorFields(Component c)
         {
@@ -88,12 +89,12 @@ namespace UnityEngine
                 for (var t = c.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
                     foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                     {
-                        if (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(c) != null) continue;
+                        if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute)) || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) || f.GetValue(c) != null) continue;
                         var ft = f.FieldType;
                         if (ft == typeof(string)) f.SetValue(c, "");
                         else if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
                         else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
-                        else if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract)
+                        else if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft.Assembly == typeof(GameObject).Assembly)
                         {
                             var child = _transform.Find(f.Name).gameObject;
                             f.SetValue(c, ft == typeof(GameObject) ? child : (object)child.GetComponent(ft));

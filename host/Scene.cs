@@ -11,7 +11,7 @@ using GarnoVik.Loading;
 using UnityEngine;
 using UnityEngine.UI;
 
-public static class Scene
+public static partial class Scene
 {
     /// <summary>Makes the scene's root objects, in the order the scene holds them.</summary>
     public static void Build()
@@ -78,7 +78,21 @@ public static class Scene
             Make("TouchOnBigMap", typeof(TouchOnBigMap), d => d.GetComponent<TouchOnBigMap>()._whenBattleField.Add(EScene.BigMap), c.transform);
         });
         Make("GameApplication", typeof(GameApplication));
+        BuildVillage();
+        BuildArmy();
+        BuildWorldMap();
+        BuildBattle();
+        BuildSocial();
+        BuildProgress();
     }
+
+    // The parts of the scene that each area of the game needs (host/Scene.<Area>.cs).
+    static partial void BuildVillage();
+    static partial void BuildArmy();
+    static partial void BuildWorldMap();
+    static partial void BuildBattle();
+    static partial void BuildSocial();
+    static partial void BuildProgress();
 
     /// <summary>The active root objects, in the order they were made.</summary>
     public static IEnumerable<GameObject> Roots() => PlayerLoop.Roots();

@@ -81,7 +81,7 @@ namespace UnityEngine
             DestroyAll();
             s_objects.Clear(); s_behaviours.Clear(); s_coroutines.Clear(); s_invokes.Clear(); s_destroys.Clear();
             QuitRequested = false;
-            Time.Reset(); Input.Reset(); Resources.Reset(); Camera.s_main = null;
+            Time.Reset(); Input.Reset(); Resources.Reset(); Camera.s_main = null; s_clock.Reset();
         }
 
         static void DestroyAll()

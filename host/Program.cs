@@ -42,8 +42,8 @@ public static class Program
                 PlayerLoop.TouchUp(0, F(w[3]), F(w[4])); PlayerLoop.RunFrame();
                 break;
             case "click":
-                var button = Find(w[1])?.GetComponent<Button>();
-                if (button == null) Console.WriteLine("no button at " + w[1]);
+                var button = Find(line.Substring(6).Trim())?.GetComponent<Button>(); // the path may hold spaces ("Unit Footman")
+                if (button == null) Console.WriteLine("no button at " + line.Substring(6).Trim());
                 else { button.onClick.Invoke(); PlayerLoop.RunFrame(); }
                 break;
             case "type":
@@ -77,7 +77,7 @@ public static class Program
         // GetComponents: a placeholder would make what GetComponent asks for.
         foreach (var text in t.GetComponents<Text>())
             if (!string.IsNullOrEmpty(text.text)) sb.Append(": ").Append(text.text);
-        foreach (var tmp in t.GetComponents<TMPro.TextMeshProUGUI>())
+        foreach (var tmp in t.GetComponents<TMPro.TMP_Text>())
             if (!string.IsNullOrEmpty(tmp.text)) sb.Append(": ").Append(tmp.text);
         Console.WriteLine(sb.ToString());
         foreach (Transform child in t) Dump(child, depth + 1);

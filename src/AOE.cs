@@ -31,13 +31,13 @@ public class AOE
     }
 
     /// <summary>
-    /// Damage from a dying unit is centred on its own footprint with its DamageRadius. The team
-    /// mapping is the same as the unit's team action.
+    /// Damage from a dying unit is centred on its own footprint with its DamageRadius and hits the
+    /// other team (the trigger's affectTeam is the team it acts on).
     /// </summary>
     public static void createDieAOE(Unit unit)
     {
         GameTrigger.TriggerProfile aoeMsgProfile = new GameTrigger.TriggerProfile();
-        aoeMsgProfile.affectTeam = ((int)(unit.getTeamAction()) == (int)TeamAction.attacker) ? AffectToTeam.Attacker : AffectToTeam.Defender;
+        aoeMsgProfile.affectTeam = ((int)(unit.getTeamAction()) == (int)TeamAction.attacker) ? AffectToTeam.Defender : AffectToTeam.Attacker;
         aoeMsgProfile.affectEntities = AffectToEntities.UnitAndBuilding;
         aoeMsgProfile.shared = true;
         aoeMsgProfile.TID = TID.TID_TRIGGER_AOE;
@@ -61,11 +61,11 @@ public class AOE
     public static void createProjectileAOE(Projectile projectile, MessageType msg, object extraInfo)
     {
         GameTrigger.TriggerProfile aoeMsgProfile = new GameTrigger.TriggerProfile();
-        if ((int)projectile.shooter.getTeamAction() == (int)TeamAction.attacker)
+        if ((int)projectile.shooter.getTeamAction() != (int)TeamAction.attacker)
         {
             aoeMsgProfile.affectTeam = AffectToTeam.Attacker;
-            // Attacker projectiles affect units only, while defender projectiles also hit
-            // buildings.
+            // Defender projectiles affect the attacker's units (it has nothing else), while
+            // attacker projectiles also hit the defender's buildings.
             aoeMsgProfile.affectEntities = AffectToEntities.Unit;
         }
         else

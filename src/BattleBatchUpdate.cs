@@ -3,7 +3,7 @@ using System.Collections.Generic;
 /// <summary>
 /// Runs, once a battle-map frame (BattleMap.Update), the systems that entities schedule instead of
 /// updating themselves: the sensor memories (vision), then the targeting systems, then the
-/// animators. A system runs while its owner allows it (allowUpdate, set by the owner's update).
+/// animators, then the steerings (units move). A system runs while its owner allows it (allowUpdate, set by the owner's update).
 /// </summary>
 public class BattleBatchUpdate
 {
@@ -19,6 +19,7 @@ public class BattleBatchUpdate
         sensorMemoryBBU.update();
         TargetingSystem.updateScheduled();
         AnimatorSystem.updateScheduled(dt);
+        SteeringBehavior2.updateScheduled(dt);
     }
 
     /// <summary>Forgets every scheduled system (the battle map is closed).</summary>
@@ -27,6 +28,7 @@ public class BattleBatchUpdate
         sensorMemoryBBU.clear();
         TargetingSystem.clearScheduled();
         AnimatorSystem.clearScheduled();
+        SteeringBehavior2.clearScheduled();
     }
 
     /// <summary>The sensor memories that see each frame: an active one whose owner allows it updates its vision.</summary>

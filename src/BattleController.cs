@@ -112,6 +112,9 @@ public class BattleController
 
     public bool isBattleStarted() { return started; }
 
+    /// <summary>Seconds left on the clock that runs: the pre-battle countdown, then the battle's.</summary>
+    public float getTimeLeft() { return started ? info.getTotalSec() - battleTime : info.getPreBattleSec() - preBattleTime; }
+
     public bool isBattleEnded() { return ended; }
 
     public BattleInfo getBattleInfo() { return info; }

@@ -290,6 +290,7 @@ public class BattleMapEntityController : MonoBehaviour
             if (_selected)
                 Singleton<GUIManager>.Instance.hideButtons();
             Singleton<BuildingManager>.Instance.destroyEntity(_entity);
+            Singleton<DataPersistent>.Instance.getMainPlayer().getTriggerSys().trigger(2097152, string.Empty, -1, -1);
         }
     }
 

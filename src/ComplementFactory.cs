@@ -10,11 +10,19 @@ public class ComplementFactory
     private const string HERO_HPBAR_PREFAB = "items/complements/hpbar/HeroHPBar";
     private const string RANGE_PREFAB = "items/complements/attackrange/Range";
     private const string ENTITY_GUI_PREFAB = "items/complements/EntityGUI";
+    private const string CONSTRUCTION_POLE_PREFAB = "items/complements/ConstructionPole";
 
     // Height of the bar above the top of the footprint, in world units.
     private const float UNIT_HPBAR_HEIGHT = 0.3f;
     private const float HERO_HPBAR_HEIGHT = 0.4f;
     private const float BUILDING_HPBAR_HEIGHT = 0.5f;
+
+    /// <summary>Makes the construction poles' pool, beside the battle map's other pools.</summary>
+    public ComplementFactory()
+    {
+        PoolSystem.initBuildingConstructionPolesPrefabPool(Resources.Load<GameObject>(CONSTRUCTION_POLE_PREFAB),
+            Singleton<BattleMap>.Instance.transform.Find("SwapActive/Pools/ConstructionPolesPool"));
+    }
 
     public GameObject createHPBar(bool isHero)
     {

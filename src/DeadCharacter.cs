@@ -96,8 +96,9 @@ public class DeadCharacter : BattleMapGameEntity
 
 		Unit[] revivedUnits = new Unit [count];
 		while (count-- > 0) {
-			if (team.action == TeamAction.attacker) {
-				// Both branches spawn on this corpse's cell.
+			if (team.action == TeamAction.attacker && building != null) {
+				// Both branches spawn on this corpse's cell; a revive without a house building (the
+				// revive spell) spawns straight into the team.
 				revivedUnits[count] = building.createUnitAt (AdminID.getNextValidID(), unitModel, cell, -2);
 			} else {
 				revivedUnits[count] = battleMap.preSpawnUnitForBattle (unitModel, AdminID.getNextValidID(), team);

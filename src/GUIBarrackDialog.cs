@@ -4,10 +4,10 @@ using UnityEngine.UI;
 using TMPro;
 
 /// <summary>
-/// The barrack's training dialog: a button per attack unit (Dialog/Content/Units/&lt;unit name&gt;) that
-/// trains one, the training queue with a row per kind of unit (Dialog/Content/Queue/List, from
-/// _prefabProductionElement; a row's remove control takes one back), the time left and the gems to
-/// finish it all now.
+/// The barrack's training dialog: a button per attack unit (Dialog/Content/Units/Unit &lt;unit name&gt;, a
+/// GUIHoldElement, as the tutorial finds it) that trains one, the training queue with a row per kind of
+/// unit (Dialog/Content/Queue/List, from _prefabProductionElement; a row's remove control takes one
+/// back), the time left and the gems to finish it all now (Dialog/Content/Queue/FinishButton).
 /// </summary>
 public class GUIBarrackDialog : GUIBuildingDialog
 {
@@ -27,7 +27,7 @@ public class GUIBarrackDialog : GUIBuildingDialog
         _units = transform.Find("Dialog/Content/Units");
         _queue = transform.Find("Dialog/Content/Queue/List");
         _timeText = transform.Find("Dialog/Content/Queue/Time").GetComponent<TextMeshProUGUI>();
-        _finishNowCost = transform.Find("Dialog/Content/Queue/FinishNowButton/Cost").GetComponent<TextMeshProUGUI>();
+        _finishNowCost = transform.Find("Dialog/Content/Queue/FinishButton/Cost").GetComponent<TextMeshProUGUI>();
         _infoButton = transform.Find("Dialog/Content/InfoButton").gameObject;
         foreach (UnitModel model in BaseModel<UnitModel>.getAllExcelRowsFirstLevel())
         {
@@ -40,10 +40,11 @@ public class GUIBarrackDialog : GUIBuildingDialog
 
     private void addUnitButton(UnitModel model)
     {
-        GameObject go = new GameObject(model.Name);
+        GameObject go = new GameObject("Unit " + model.Name);
         go.transform.SetParent(_units, false);
         go.AddComponent<Image>().sprite = SpriteCache<GarnoVikSpriteCache>.Instance.getGUISprite(model.IconExportName);
-        go.AddComponent<Button>().onClick.AddListener(() => clickInUnit(model));
+        go.AddComponent<Button>();
+        go.AddComponent<GUIHoldElement>().init(() => clickInUnit(model));
     }
 
     public override void updateData(BattleMapGameEntity entity)
@@ -58,7 +59,7 @@ public class GUIBarrackDialog : GUIBuildingDialog
         }
         foreach (Transform button in _units)
         {
-            UnitModel model = BaseModel<UnitModel>.FindByName(button.name);
+            UnitModel model = BaseModel<UnitModel>.FindByName(button.name.Substring("Unit ".Length));
             button.GetComponent<Image>().color = model != null && _barrack.isUnlocked(model) ? Color.white : Color.gray;
         }
         refreshQueue();

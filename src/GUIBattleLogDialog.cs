@@ -6,7 +6,8 @@ using GarnoVik.Replay;
 /// <summary>
 /// The battle log (GUIManager.showAttackHistory): a line (the _battleLogElementPrefab) for each
 /// recorded battle of the main player, newest first, or the no-data notice. Showing it marks the
-/// battles not seen yet as seen.
+/// battles not seen yet as seen. A line's click watches that battle's replay: the replay scene, with the long log
+/// asked from the server (GetReplay).
 /// </summary>
 public class GUIBattleLogDialog : GUIElement
 {
@@ -52,5 +53,17 @@ public class GUIBattleLogDialog : GUIElement
         _list.resize(0, 0);
 
         replaySys.setAllReplaysState(ReplayLog.State.NotSeen, ReplayLog.State.Seen);
+    }
+
+    public void watchReplay(ReplayLog log)
+    {
+        if (Singleton<SceneManager>.Instance.isLoadingScene())
+            return;
+        hide();
+        GarnoVik.Game.GameClient client = GarnoVik.Game.Client.getClientSingleton();
+        BattleMapScene scene = new BattleMapScene(log.getDefenderID(), EScene.Replay);
+        scene.clientAction = new GarnoVik.Game.GetReplay(client, log.getID(), null);
+        client.sendAction(scene.clientAction);
+        Singleton<SceneManager>.Instance.loadBattleMapScene(scene);
     }
 }

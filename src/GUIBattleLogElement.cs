@@ -5,7 +5,8 @@ using GarnoVik.Replay;
 
 /// <summary>
 /// One line of a battle log: attacker and defender, how long ago the battle ended, the destruction,
-/// the stars, the gold and food stolen and the crowns the defender lost.
+/// the stars, the gold and food stolen and the crowns the defender lost. In the battle log a click on the line
+/// watches its replay (GUIBattleLogDialog.watchReplay).
 /// </summary>
 public class GUIBattleLogElement : MonoBehaviour
 {
@@ -17,6 +18,8 @@ public class GUIBattleLogElement : MonoBehaviour
     private TextMeshProUGUI _gold;
     private TextMeshProUGUI _food;
     private TextMeshProUGUI _crowns;
+    private GUIBattleLogDialog _dialog;
+    private IShortReplayLog _log;
 
     /// <summary>dialog: the battle log that shows the line, or null (the alert dialog); the line looks the same in both.</summary>
     public void init(GUIBattleLogDialog dialog)
@@ -29,10 +32,20 @@ public class GUIBattleLogElement : MonoBehaviour
         _gold = transform.Find("Gold").GetComponent<TextMeshProUGUI>();
         _food = transform.Find("Food").GetComponent<TextMeshProUGUI>();
         _crowns = transform.Find("Crowns").GetComponent<TextMeshProUGUI>();
+        _dialog = dialog;
+        if (dialog != null)
+            GetComponent<UIButton>().onClick.AddListener(clickInReplay);
+    }
+
+    public void clickInReplay()
+    {
+        if (_dialog != null && _log is ReplayLog)
+            _dialog.watchReplay((ReplayLog)_log);
     }
 
     public void updateData(IShortReplayLog log)
     {
+        _log = log;
         _attacker.text = log.getAttackerName();
         _defender.text = log.getDefenderName();
 

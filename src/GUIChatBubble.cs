@@ -102,21 +102,21 @@ public class GUIChatBubble : MonoBehaviour
 			KeyValuePair<string, string> keyValuePair = new KeyValuePair<string, string>("<current>", listPositions[0].x + "," + listPositions[0].y);
 			string finalText = TextModel.findByNameAndReplaceLbs(TID.TID_CHAT_BUBBLE_GO_BUTTON, new KeyValuePair<string, string>[] { keyValuePair });
 
-			_pos1Button.GetComponentInChildren<TextMeshProUGUI>().text = finalText;
+			_pos1Button.GetComponentInChildren<TextMeshProUGUI>(true).text = finalText;
 
 			if (listPositions.Count > 1)
 			{
 				_pos2Button.SetActive(true);
 				keyValuePair = new KeyValuePair<string, string>("<current>", listPositions[1].x + "," + listPositions[1].y);
 				finalText = TextModel.findByNameAndReplaceLbs(TID.TID_CHAT_BUBBLE_GO_BUTTON, new KeyValuePair<string, string>[] { keyValuePair });
-				_pos2Button.GetComponentInChildren<TextMeshProUGUI>().text = finalText;
+				_pos2Button.GetComponentInChildren<TextMeshProUGUI>(true).text = finalText;
 
 				if (listPositions.Count > 2)
 				{
 					_pos3Button.SetActive(true);
 					keyValuePair = new KeyValuePair<string, string>("<current>", listPositions[2].x + "," + listPositions[2].y);
 					finalText = TextModel.findByNameAndReplaceLbs(TID.TID_CHAT_BUBBLE_GO_BUTTON, new KeyValuePair<string, string>[] { keyValuePair });
-					_pos3Button.GetComponentInChildren<TextMeshProUGUI>().text = finalText;
+					_pos3Button.GetComponentInChildren<TextMeshProUGUI>(true).text = finalText;
 				}
 				else
 				{

@@ -3,8 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The defense army's dialog: a choice (GUIDefenseArmyElemnt, from _prefabElement, in
-/// Dialog/Content/Bot/Scroll/List) per unit the building can hold (DefenseArmyLevelModel), to pick the
-/// building's unit or see a unit's info.
+/// Dialog/Content/Bot/Scroll/List/&lt;unit name&gt;) per unit the building can hold (DefenseArmyLevelModel),
+/// to pick the building's unit or see a unit's info.
 /// </summary>
 public class GUIDefenseArmyDialog : GUIBuildingDialog
 {
@@ -25,6 +25,7 @@ public class GUIDefenseArmyDialog : GUIBuildingDialog
             if (model == null)
                 continue;
             GUIDefenseArmyElemnt element = Instantiate(_prefabElement);
+            element.name = model.Name;
             element.transform.SetParent(_list.transform, false);
             element.init(this, model);
             _elements.Add(element);

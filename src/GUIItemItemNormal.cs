@@ -14,7 +14,10 @@ public class GUIItemItemNormal : MonoBehaviour
     private Image _image;
     private TextMeshProUGUI _name;
 
-    /// <summary>The dialog is null for a picture that is not an inventory slot.</summary>
+    /// <summary>
+    /// The dialog is null for a picture that is not an inventory slot. A picture shown without it (the
+    /// chest's prize) looks up its parts on its first update.
+    /// </summary>
     public void init(GUIItemDialog dialog, int index)
     {
         _dialog = dialog;
@@ -25,6 +28,10 @@ public class GUIItemItemNormal : MonoBehaviour
 
     public void updateData(ItemModel model)
     {
+        if (_name == null)
+        {
+            init(_dialog, _index);
+        }
         _model = model;
         _name.text = model.getName();
         _image.sprite = SpriteCache<GarnoVikSpriteCache>.Instance.getGUISprite(model.TID.ToString().ToLower());

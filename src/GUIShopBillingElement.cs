@@ -4,8 +4,9 @@ using TMPro;
 using PelriTor.IAP;
 
 /// <summary>
-/// A gem pack in the shop (BillingShopModel): "Name" and "Price/Text" (US dollars). A click asks the
-/// store to buy it (vg_IAPManagers); what the purchase gives is the store's business.
+/// A gem pack in the shop (BillingShopModel): "Name" and "Price/Text" (US dollars). Listing a pack starts
+/// the store (vg_IAPManagers) if it has not started; a click asks the store to buy it, and a pack paid
+/// for adds its gems.
 /// </summary>
 public class GUIShopBillingElement : MonoBehaviour
 {
@@ -22,6 +23,18 @@ public class GUIShopBillingElement : MonoBehaviour
         }
         transform.Find("Name").GetComponent<TextMeshProUGUI>().text = TextModel.findByNameAndReplaceLbs(pack.TIDName);
         transform.Find("Price/Text").GetComponent<TextMeshProUGUI>().text = "$" + pack.USD.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
+        vg_IAPManagers store = Singleton<vg_IAPManagers>.Instance;
+        store.Init();
+        store.onPurchase.RemoveListener(addPackGems);
+        store.onPurchase.AddListener(addPackGems);
+    }
+
+    /// <summary>The pack bought: its gems to the player and to the server (AddResource: gold, food, gems, stones).</summary>
+    private static void addPackGems(vg_IAPManagers.IAPProduct product)
+    {
+        BillingShopModel pack = BaseModel<BillingShopModel>.FindByName(product.productID, 1);
+        Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(EResource.GEMS, pack.Gems, null);
+        GarnoVik.Game.Client.sendCmd(GarnoVik.Game.CMD.AddResource, "0", "0", pack.Gems.ToString(), "0");
     }
 
     public void clickInElement()

@@ -8,7 +8,7 @@ using UnityEngine;
 /// sends its squad at them. In the village, moving the building tells the squad to take its place
 /// again.
 /// </summary>
-public class HouseBuilding : DefenseBuilding
+public class HouseBuilding : DefenseBuilding, IUnitHolder
 {
     /// <summary>Slot value for a unit that has no place of its own in the building.</summary>
     public const int NO_SLOT = -2;

@@ -6,7 +6,8 @@ using UnityEngine;
 /// is), with its MovableItemLine drawn along the road, and moves of the same road side by side
 /// (BigMapPositionGroup). On arrival it tells OnBigMapMoveArrivedAtDest; a move that waits and then
 /// returns (an attack or a scout) waits at the destination, and the main player's own goes home by
-/// itself WAIT_AT_DEST_SEC later; any other move ends (MoveController.moveArrived).
+/// itself WAIT_AT_DEST_SEC later; any other move ends (MoveController.moveArrived) before the listeners
+/// hear of it (e.g. a moved village is on its new cell when Teleport checks its sector).
 /// </summary>
 public class MovableItem : MonoBehaviour
 {
@@ -77,16 +78,18 @@ public class MovableItem : MonoBehaviour
         {
             arrived = true;
             place();
+            bool ends = moveInfo.actionOnComplete != BigMapMoveInfo.Action.WaitThenReturn;
+            if (ends)
+                controller.moveArrived(this);
+            else
+                moveInfo.moveState = BigMapMoveInfo.MoveState.WaitAtDest;
             if (OnBigMapMoveArrivedAtDest != null)
                 OnBigMapMoveArrivedAtDest(this);
-            if (moveInfo.actionOnComplete != BigMapMoveInfo.Action.WaitThenReturn)
-            {
-                controller.moveArrived(this);
+            if (ends)
                 return;
-            }
-            moveInfo.moveState = BigMapMoveInfo.MoveState.WaitAtDest;
         }
-        if (moveInfo.moveState == BigMapMoveInfo.MoveState.WaitAtDest && moveInfo.isMainPlayer()
+        // Not while the main player fights the battle there (the battle's end sends the army home).
+        if (moveInfo.moveState == BigMapMoveInfo.MoveState.WaitAtDest && moveInfo.isMainPlayer() && !Singleton<SceneManager>.Instance.isAttack()
             && SingletonEntity<GlobalTimePlanner>.Instance.isComplete(moveInfo.completeTime + WAIT_AT_DEST_SEC))
         {
             MovableItem back = null;

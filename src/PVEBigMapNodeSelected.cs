@@ -10,11 +10,13 @@ using UnityEngine.UI;
 /// (BigMap.getLastVisitedNodeInfo). The options show as buttons of the panel NodeOptions under the
 /// world map (a child per option, named after it, with its label); a click on one, like choose,
 /// checks ActionConstraints and sends the army or the scout, opens the troop donation to the clan
-/// mate, or asks to move the village there. Deselecting the node hides the panel.
+/// mate, or asks to move the village there. When the army (the scout) waits at the node, its option
+/// is to enter the battle (the scout) there: the attack (scout) scene of that base. Deselecting the
+/// node hides the panel.
 /// </summary>
 public class PVEBigMapNodeSelected
 {
-    public enum Option { Attack, Scout, Support, MoveBase }
+    public enum Option { Attack, Scout, Support, MoveBase, EnterBattle, EnterScout }
 
     public const string PANEL = "NodeOptions";
 
@@ -83,6 +85,9 @@ public class PVEBigMapNodeSelected
             case Option.MoveBase:
                 p.getBigMapMoveBaseSys().tryToMove();
                 return true;
+            case Option.EnterBattle:
+            case Option.EnterScout:
+                return enterBattleMap(info, option == Option.EnterBattle ? EScene.Attack : EScene.Scout);
         }
         return false;
     }
@@ -105,8 +110,7 @@ public class PVEBigMapNodeSelected
             return;
         if (info.model.isPVE() && tid != TID.TID_BIG_MAP_NODE_PVE_DESTROYED && tid != TID.TID_BIG_MAP_NODE_PVE_RESPAWN)
         {
-            options.Add(Option.Attack);
-            options.Add(Option.Scout);
+            addAttackAndScout(info);
         }
         else if (info.model.isPVP())
         {
@@ -114,10 +118,36 @@ public class PVEBigMapNodeSelected
                 options.Add(Option.Support);
             else
             {
-                options.Add(Option.Attack);
-                options.Add(Option.Scout);
+                addAttackAndScout(info);
             }
         }
+    }
+
+    /// <summary>Attack and scout send the army and the scout; once one waits at the node, entering its battle or scout takes their place.</summary>
+    private void addAttackAndScout(BigMapNodeInfo info)
+    {
+        Player p = Singleton<DataPersistent>.Instance.getMainPlayer();
+        options.Add(waitsAt(p.getAttackSys(), info) ? Option.EnterBattle : Option.Attack);
+        options.Add(waitsAt(p.getScoutSys(), info) ? Option.EnterScout : Option.Scout);
+    }
+
+    private static bool waitsAt(UnitsSys sys, BigMapNodeInfo info)
+    {
+        BigMapUnitMoveInfo m = sys.getMoveInfo();
+        return m != null && m.nodeDestinationID == info.ID && m.moveState == BigMapMoveInfo.MoveState.WaitAtDest;
+    }
+
+    /// <summary>The attack or scout scene of the node, with its base asked from the server (GetEnemyGameState).</summary>
+    private static bool enterBattleMap(BigMapNodeInfo info, EScene mode)
+    {
+        if (Singleton<SceneManager>.Instance.isLoadingScene())
+            return false;
+        GarnoVik.Game.GameClient client = GarnoVik.Game.Client.getClientSingleton();
+        BattleMapScene scene = new BattleMapScene(info.ID, mode);
+        scene.clientAction = new GarnoVik.Game.GetEnemyGameState(client, info.ID, null);
+        client.sendAction(scene.clientAction);
+        Singleton<SceneManager>.Instance.loadBattleMapScene(scene);
+        return true;
     }
 
     /// <summary>Shows the options of sel on the panel (made under the world map on first use); null hides it.</summary>
@@ -164,6 +194,8 @@ public class PVEBigMapNodeSelected
             case Option.Attack: return TID.TID_BUTTON_HEADER_ATTACK;
             case Option.Scout: return TID.TID_BUTTON_HEADER_SCOUT;
             case Option.Support: return TID.TID_BUTTON_HEADER_DONATE;
+            case Option.EnterBattle: return TID.TID_BUTTON_HEADER_ENTER_BATTLE;
+            case Option.EnterScout: return TID.TID_BUTTON_HEADER_ENTER_SCOUT;
             default: return TID.TID_BUTTON_HEADER_MOVE_BASE;
         }
     }

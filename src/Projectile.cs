@@ -76,6 +76,7 @@ public class Projectile : BattleMapGameEntity, ITMemoryStream {
 
         // Gives a fresh ID on each init, so a recycled projectile never keeps an old ID.
         init(AdminID.getNextValidID(), world);
+        this.world = world;
 
         this.targetPos = targetPos;
 

@@ -62,7 +62,27 @@ public class ResourceManager
         }
         currentValues[(int)resource] = value;
         notify(resource);
+        if (resource == EResource.EXPERIENCE && amount > 0)
+        {
+            checkLevelUp();
+        }
         return amount - (value - old);
+    }
+
+    /// <summary>Experience that reaches the next player level levels the main player up, once a level.</summary>
+    private void checkLevelUp()
+    {
+        Player player = Singleton<DataPersistent>.Instance.getMainPlayer();
+        if (player == null || player.getResourceM() != this)
+        {
+            return;
+        }
+        int level, remainingXP;
+        PowerLevelExperienceModel.getLevelAndRemainingXP(getCurrentValue(EResource.EXPERIENCE), out level, out remainingXP);
+        while (player.getPlayerInfo().getPlayerLevel() < level)
+        {
+            player.levelUp();
+        }
     }
 
     /// <summary>Gives the current value of the resource to the village's storages of it.</summary>

@@ -184,6 +184,7 @@ public class SceneManager : Singleton<SceneManager>
             }
             battleMap.onGameOpen();
             battleMapOpen = true;
+            Singleton<BuildingManager>.Instance.init(isVillage());
             Singleton<JSONManager>.Instance.loadPlayerGameState(action.getResponse());
         }
         else
@@ -196,6 +197,7 @@ public class SceneManager : Singleton<SceneManager>
         {
             OnBattleMapSceneWasLoaded();
         }
+        initTouch();
         mainPlayerBattleMapCached = isVillage();
         loadingForTheFirstTime = false;
         if (transition != null)
@@ -231,10 +233,21 @@ public class SceneManager : Singleton<SceneManager>
         {
             OnQuestGuySceneWasLoaded();
         }
+        initTouch();
         if (transition != null)
         {
             yield return transition.open();
         }
+    }
+
+    /// <summary>
+    /// The touch listeners register for the scene that has loaded. The world map's listener is looked up by name
+    /// first, while it is still active: init turns it off outside the world map, and the world map's nodes ask for it.
+    /// </summary>
+    private void initTouch()
+    {
+        Singleton<TouchController>.Instance.getTouchOnBigMap();
+        Singleton<TouchController>.Instance.init();
     }
 
     /// <summary>A state that could not be had: the connection error prompt, whose button starts the game again.</summary>

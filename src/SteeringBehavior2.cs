@@ -7,7 +7,7 @@ using GarnoVik.Replay;
 /// Moves a unit: moveTo heads it straight for a world position at its speed (battle cells a second)
 /// and stops it there. As it goes it faces its way in its walk animation, its cell follows its
 /// position, and the navigation grid marks the cells it covers as a walking unit. Steerings that
-/// scheduleUpdate are moved by updateScheduled, once a battle frame.
+/// scheduleUpdate are moved by updateScheduled, once a battle frame; a sleeping unit stays where it is.
 /// </summary>
 public class SteeringBehavior2
 {
@@ -98,7 +98,7 @@ public class SteeringBehavior2
 
     public void update(float dt)
     {
-        if (!moveToOn || owner == null)
+        if (!moveToOn || owner == null || owner.isSleeping())
         {
             return;
         }

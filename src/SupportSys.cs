@@ -118,7 +118,7 @@ public class SupportSys : UnitsSys
     {
         attackSys.removeAnyUnitsProf(profiles);
         attackSys.updatePoblation();
-        return sendUnitsToDest(playerID, null, profiles, BigMapMoveInfo.Action.Occupy);
+        return sendUnitsToDest(playerID, cell, null, profiles, BigMapMoveInfo.Action.Occupy);
     }
 
     private void notifyChange()

@@ -110,7 +110,11 @@ public class TouchOnBattleMapEntity : TouchDelegate
         {
             GUIManager gui = Singleton<GUIManager>.Instance;
             if (_walls != null)
+            {
+                // A rotated selection keeps its new cells (MoveBuilding) or goes back to the last free ones.
+                _walls.finishMovementAndRotation(true, Point.Zero());
                 _walls.cancel();
+            }
             _selected.getController().setSelected(false);
             gui.showSharedNameText(_selected, false);
             gui.showSharedLevelText(_selected, false);

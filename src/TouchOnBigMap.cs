@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// The world map's selection: one node (a village or camp) and one moving item (a caravan or an
-/// army on its way). A tap selects the node under it or clears the node selection. Other scenes can
+/// army on its way). A tap selects the node under it; on an empty cell it puts the move-base marker
+/// there (MoveBaseSys.createMoveBaseSelectionNode) and selects it. Other scenes can
 /// ask for a node by cell; when that node is not on the map yet it is selected as soon as it loads
 /// (every node asks mayISelect when it is made).
 /// </summary>
@@ -38,7 +39,8 @@ public class TouchOnBigMap : TouchDelegate
         {
             if (_selectedNode != null)
                 removeNodeSelection(_selectedNode.cell);
-            return false;
+            select(Singleton<DataPersistent>.Instance.getMainPlayer().getBigMapMoveBaseSys().createMoveBaseSelectionNode(world));
+            return true;
         }
         selectNodeAt(cell);
         return true;
@@ -104,6 +106,12 @@ public class TouchOnBigMap : TouchDelegate
 
     private void select(BigMapGraphNode node)
     {
+        // A tap on the node selected shows its options again: they change when a move arrives there.
+        if (_selectedNode == node && node.isSelected())
+        {
+            new PVEBigMapNodeSelected(node);
+            return;
+        }
         if (_selectedNode != null && _selectedNode != node)
             _selectedNode.setSelected(false);
         _selectedNode = node;

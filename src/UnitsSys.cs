@@ -85,8 +85,9 @@ public class UnitsSys
 
     /// <summary>
     /// Turns the system's move home: from where it is, the way back takes as long as the way there
-    /// took so far (all of it from the destination). It starts with actionOnStart and ends at the base;
-    /// reason goes to the server with it. False (item untouched) when there is no move out.
+    /// took so far (all of it from the destination), with the losses of its battle. It starts with
+    /// actionOnStart and ends at the base; reason goes to the server with it. False (item untouched)
+    /// when there is no move out.
     /// </summary>
     public bool sendUnitMoveToMyBase(ref MovableItem item, BigMapMoveInfo.Action actionOnStart, BigMapMoveInfo.Action reason)
     {
@@ -101,6 +102,8 @@ public class UnitsSys
         double back = SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + m.elapsedMove;
         BigMapUnitMoveInfo home = mc.getBigMapMovesFactory().createBigMapUnitMoveInfo(m.moveID, m.name, m.playerID, m.nodeDestinationID, m.playerID,
             m.dest, m.origin, actionOnStart, BigMapMoveInfo.Action.Destroy, back, m.army, m.supportArmy, m.moveTID, m.level, null);
+        home.armyDead = m.armyDead;
+        home.supportArmyDead = m.supportArmyDead;
         mc.updateMoveAt(indx, home);
         item = mc.getMovableItems()[indx];
         moveInfo = (BigMapUnitMoveInfo)item.moveInfo;

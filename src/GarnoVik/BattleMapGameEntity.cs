@@ -85,6 +85,7 @@ namespace GarnoVik
 
         public static IList<BattleMapGameEntity> getAllEntities()
         {
+            allEntities.RemoveAll(e => e == null); // destroyed with their scene (a subclass's own OnDestroy hides the one below)
             return allEntities;
         }
 

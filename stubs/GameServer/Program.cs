@@ -13,6 +13,19 @@
 //   GET  /bigmaptmpl                      -> 200 the world map: {"sectorSize":..,"sectorsPerRow":..,"n":[nodes]}
 //   POST /cmd         uid, token, session -> 200 {} for every command; ChangeName, AddResource, BuyResources, MoveBuilding
 //                     {"cmd":"UpgradeBuilding","args":["12",..]}   and SetSpell also change the server's copy of the state
+//   POST /notify {"t":270001,"ct":<s>}    -> 200 {}; every authenticated socket gets 42["Notification",<the body>]: the server's
+//                                            notice (for tests and curl), 270001 shutting down at "ct" (server time, s), 270002 shut down
+//   GET  /enemy?i=<node id>  uid, token.. -> 200 the base of the world-map node attacked or scouted, as
+//                                            loadEnemyPlayerGameState reads it: that player's state, or (a camp, a player
+//                                            without an account) world.json's starting village with the node's id, name,
+//                                            level, crowns and cell; 404 no such node
+//   GET  /replay?i=<replay id>            -> 200 the long replay log kept for that id ({"meta",..,"dgs":..,"bi":..}); 404 none
+//   EndBattle [result] keeps the result's replay ("ry": {"sry" short log, "lry" long log}): the long log by its "i", the
+//     short log in the "ry" of the attacker (state 1, not seen) and of a defender with an account (state 0, alert); the
+//     attacker gets the loot "r.l" {"g","f","s"} and the mana left "ma", both the crowns "acr"/"dcr"; the attacker's army
+//     move loses the troops put on the field ("u"); the defender's node is no longer under attack ("ua" 0).
+//   world.json "replays": the long logs kept from the start ("dgs" left out: the starting village); the starting village's
+//     "ry" holds their short logs, whose defender "di"/"dn" becomes each new player (the battle ended 10 minutes before).
 //   wrong uid/token/session: 403; other paths: 404.
 // socket.io v4 over websocket at /socket.io/?EIO=4&transport=websocket (engine.io 4 text frames, default namespace):
 //   server: 0{"sid":..,"upgrades":[],"pingInterval":25000,"pingTimeout":20000,"maxPayload":1000000}; pings "2", the client answers "3"
@@ -25,7 +38,8 @@
 // Clans (world.json "clans", see clanCmd) answer these commands: RequestClanInfo [clan id] -> {"c":clan with members};
 //   SearchClan [text] -> {"c":[clans whose name or tag holds it]}; JoinClan [clan id, player id, name, crowns, honor,
 //   level]; LeaveClan [clan id, player id] (leaving, or a kick); ChangeClanRole [clan id, member id, role];
-//   IdToCell [player id] -> {"m":{"x","y"}} of its village (-1: none); RequestSupportDetails [player id] -> {"occupied","total"}.
+//   IdToCell [player id] -> {"m":{"x","y"}} of its village (-1: none); RequestSupportDetails [player id] -> {"occupied","total"}
+//   (world.json "supports" by player id, else 0 of 20).
 // World-map moves (the game's move JSON: "i" id, "t" kind, "pid" player, "oid"/"did" origin/destination node, "ox","oy","dx","dy"
 //   cells, "ct" arrival time, "u"/"su" troops ...), commands [args] -> answer, then the socket event every authenticated socket gets:
 //   CreateMove [move] -> {"i":new id}, 42["CreateMove",move with that id]. A village move (t 70017) onto or next to another node
@@ -36,7 +50,7 @@
 //   CancelMove [id] (the move goes), FinishNowMove [id] ("ct" becomes now) -> {}, 42["CancelMove"|"FinishNowMove",{"i":id}]
 //   FinishNowMoveBaseColdDownTime -> {}, "mbcdct" 0
 //   Teleport -> {"m":{"x","y"}}: the village goes to the first free cell from world.json "teleportCell" on (x + 2 each step),
-//     with the same two node events
+//     with the same two node events (a village move of the player not settled yet is settled first)
 //   client 42["AllMoves"] (and, unasked, right after "authenticated") -> 42["AllMoves",{"m":[moves]}]: those not arrived yet, and
 //     the armies and scouts waiting where they went (until recalled or canceled)
 // Chat: client 42["ChatJoin",{}] -> 42["ChatHistory",{"m":[messages]}] and 42["ClanChatHistory",{"m":[its clan's messages]}];
@@ -73,12 +87,19 @@ int lastUid = 0;
 var clans = world["clans"]?.AsArray() ?? new JsonArray();
 var chat = new List<JsonNode>();
 var clanChat = new Dictionary<string, List<JsonNode>>();
-var supports = new Dictionary<string, JsonObject>();
+var supports = (world["supports"]?.AsObject() ?? new JsonObject()).ToDictionary(kv => kv.Key, kv => kv.Value.DeepClone().AsObject());
 var moves = new List<JsonObject>();
 int lastMoveId = 1000000;
 const int MOVE_BASE = 70017;
 var inv = System.Globalization.CultureInfo.InvariantCulture;
 foreach (var c in clans) foreach (var m in c["m"].AsArray()) setPlayerClan((string)m["i"], c.AsObject());
+var replays = new Dictionary<string, JsonNode>();
+foreach (var r in world["replays"]?.AsObject() ?? new JsonObject())
+{
+    var log = r.Value.DeepClone();
+    log["dgs"] = world["village"].DeepClone();
+    replays[r.Key] = log;
+}
 
 var builder = WebApplication.CreateBuilder(args);
 builder.Logging.ClearProviders();
@@ -130,13 +151,22 @@ app.Run(async ctx =>
                 break;
             case "POST /cmd":
                 var cmd = JsonNode.Parse(body);
-                Console.WriteLine($"cmd {cmd["cmd"]} uid={uid} args={text(cmd["args"] ?? new JsonArray())}");
+                string printed = text(cmd["args"] ?? new JsonArray()); // a long one (EndBattle's replay) cut short
+                Console.WriteLine($"cmd {cmd["cmd"]} uid={uid} args={(printed.Length > 400 ? printed.Substring(0, 400) + $"... ({printed.Length} chars)" : printed)}");
                 if (p == null) { status = 403; answer = new JsonObject(); break; }
                 string[] cmdArgs = cmd["args"]?.AsArray().Select(a => (string)a).ToArray() ?? new string[0];
                 answer = clanCmd((string)cmd["cmd"], cmdArgs, ref status) ?? moveCmd(p, (string)cmd["cmd"], cmdArgs, pushes);
                 if (answer != null) break;
                 runCmd(p, (string)cmd["cmd"], cmdArgs);
                 answer = new JsonObject();
+                break;
+            case "POST /notify": pushes.Add(("Notification", JsonNode.Parse(body))); answer = new JsonObject(); break;
+            case "GET /enemy":
+            case "GET /replay":
+                JsonNode kept = p == null ? null : req.Path == "/enemy" ? enemyBase(req.Query["i"]) : replays.GetValueOrDefault((string)req.Query["i"] ?? "")?.DeepClone();
+                status = p == null ? 403 : kept == null ? 404 : 200;
+                answer = kept ?? new JsonObject();
+                if (kept != null) answer["meta"] = new JsonObject { ["vp"] = "4.00", ["s"] = now(), ["sd"] = "0" };
                 break;
             default: status = 404; answer = new JsonObject(); break;
         }
@@ -175,6 +205,15 @@ Player signUp(string name)
     int x = num(pi["m"]["x"]), y = num(pi["m"]["y"]);
     while (nodeAt(x, y) != null) x += 2;
     pi["m"] = new JsonObject { ["x"] = x.ToString(), ["y"] = y.ToString() };
+    foreach (var log in p.state["ry"].AsArray()) // the starting defences: this player's, ended 10 minutes ago
+    {
+        log["di"] = p.uid;
+        log["dn"] = (string)pi["pn"];
+        var ts = log["bi"]["ts"];
+        double t = now() - 600;
+        ts["st"] = (t - dbl(ts["ct"]) + dbl(ts["st"])).ToString(inv);
+        ts["ct"] = t.ToString(inv);
+    }
     nodes.Add(new JsonObject
     {
         ["_id"] = p.uid, ["t"] = "70000", ["l"] = "1", ["m"] = new JsonObject { ["x"] = x.ToString(), ["y"] = y.ToString() },
@@ -183,6 +222,21 @@ Player signUp(string name)
     });
     players[p.uid] = p;
     return p;
+}
+
+// The base of the node attacked or scouted (null: no such node), see GET /enemy.
+JsonNode enemyBase(string id)
+{
+    var node = nodes.FirstOrDefault(n => (string)n["_id"] == id);
+    if (node == null) return null;
+    if (players.TryGetValue(id, out var owner)) return owner.state.DeepClone();
+    var state = world["village"].DeepClone();
+    state["ry"] = new JsonArray();
+    var pi = state["pi"];
+    pi["pid"] = id;
+    foreach (var (k, from) in new[] { ("pn", "n"), ("l", "l"), ("cr", "cr") }) pi[k] = (string)node[from];
+    pi["m"] = node["m"].DeepClone();
+    return state;
 }
 
 JsonNode nodeAt(int x, int y) => nodes.FirstOrDefault(n => num(n["m"]["x"]) == x && num(n["m"]["y"]) == y);
@@ -218,6 +272,31 @@ void runCmd(Player p, string cmd, string[] a)
                 var moved = p.state["bm"]["b"].AsArray().FirstOrDefault(b => num(b["i"]) == num(m["i"]));
                 if (moved != null) { moved["x"] = num(m["x"]).ToString(); moved["y"] = num(m["y"]).ToString(); }
             }
+            break;
+        case "EndBattle":
+            var result = JsonNode.Parse(a[0]);
+            var lry = result["ry"]["lry"];
+            replays[(string)lry["i"]] = lry.DeepClone();
+            foreach (var (pid, seen) in new[] { ((string)result["ai"], "1"), ((string)result["di"], "0") })
+            {
+                if (!players.TryGetValue(pid ?? "", out var who)) continue;
+                var sry = result["ry"]["sry"].DeepClone();
+                sry["s"] = seen;
+                who.state["ry"].AsArray().Add(sry);
+                who.state["pi"]["cr"] = (string)result[pid == p.uid ? "acr" : "dcr"];
+            }
+            foreach (var k in new[] { "g", "f", "s" }) pi[k] = (num(pi[k]) + num(result["r"]["l"][k])).ToString();
+            var defender = nodes.FirstOrDefault(n => (string)n["_id"] == (string)result["di"]);
+            if (defender != null) defender["ua"] = "0"; // no longer under attack
+            var army = moves.FirstOrDefault(m => (string)m["pid"] == p.uid && num(m["t"]) == 70014);
+            if (army != null) // the troops put on the field ("u": "s" of each) do not come back; a used support army neither
+            {
+                foreach (var dead in result["u"].AsArray())
+                    foreach (var u in army["u"].AsArray().Where(u => num(u["t"]) == num(dead["t"]) && num(u["l"]) == num(dead["l"])))
+                        u["c"] = Math.Max(0, num(u["c"]) - num(dead["s"])).ToString();
+                if (result["su"].AsArray().Count > 0) army["su"] = new JsonArray();
+            }
+            pi["ma"] = num(result["ma"]).ToString();
             break;
         case "SetSpell": p.state["se"] = new JsonArray(a.Where(t => t != "0").Select(t => (JsonNode)t).ToArray()); break;
     }
@@ -273,6 +352,12 @@ JsonNode moveCmd(Player p, string cmd, string[] a, List<(string, JsonNode)> push
             return new JsonObject();
         case "Teleport":
         {
+            // A village move that has arrived but is not settled yet goes first.
+            foreach (var due in moves.Where(o => (string)o["pid"] == p.uid && num(o["t"]) == MOVE_BASE).ToList())
+            {
+                moveVillage(p.uid, num(due["dx"]), num(due["dy"]), pushes);
+                moves.Remove(due);
+            }
             int x = num(world["teleportCell"]["x"]), y = num(world["teleportCell"]["y"]);
             while (!freeCell(x, y, p.uid)) x += 2;
             moveVillage(p.uid, x, y, pushes);
@@ -351,17 +436,14 @@ JsonObject clanAnswer(JsonObject c, bool withMembers)
     return a;
 }
 
-// The player's clan (null: none) in its game state ("clan", as GameStateVP400 reads it) and on its world map node ("c").
+// The player's clan (null: none) in its game state ("clan", as GameStateVP400 reads it) and on its world map node ("clan").
 void setPlayerClan(string pid, JsonObject c)
 {
-    if (players.TryGetValue(pid, out var pl))
-    {
-        if (c == null) pl.state.Remove("clan");
-        else pl.state["clan"] = new JsonObject { ["ci"] = (string)c["ci"], ["cn"] = (string)c["cn"], ["ct"] = (string)c["ct"],
-            ["cbc"] = (string)c["cbc"], ["cic"] = (string)c["cic"], ["cicc"] = (string)c["cicc"], ["ch"] = (string)c["ch"] };
-    }
-    var node = nodes.FirstOrDefault(n => (string)n["_id"] == pid);
-    if (node != null) { node["c"]["i"] = c == null ? "" : (string)c["ci"]; node["c"]["n"] = c == null ? "" : (string)c["cn"]; }
+    var info = c == null ? null : new JsonObject { ["ci"] = (string)c["ci"], ["cn"] = (string)c["cn"], ["ct"] = (string)c["ct"],
+        ["cbc"] = (string)c["cbc"], ["cic"] = (string)c["cic"], ["cicc"] = (string)c["cicc"], ["ch"] = (string)c["ch"] };
+    if (players.TryGetValue(pid, out var pl)) { if (info == null) pl.state.Remove("clan"); else pl.state["clan"] = info.DeepClone(); }
+    var node = nodes.FirstOrDefault(n => (string)n["_id"] == pid)?.AsObject();
+    if (node != null) { if (info == null) node.Remove("clan"); else node["clan"] = info.DeepClone(); }
 }
 
 // The clan commands' answers (null: not a clan command). A clan holds at most 50 members (the game's CLAN_MAX_MEMBERS).

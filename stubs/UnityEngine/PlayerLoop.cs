@@ -79,6 +79,7 @@ namespace UnityEngine
         public static void Reset()
         {
             DestroyAll();
+            foreach (var go in s_objects) if (!go._asset) { go._destroyed = true; go._components.ForEach(c => c._destroyed = true); } // made by OnDestroy meanwhile
             s_objects.Clear(); s_behaviours.Clear(); s_coroutines.Clear(); s_invokes.Clear(); s_destroys.Clear();
             QuitRequested = false;
             Time.Reset(); Input.Reset(); Resources.Reset(); Camera.s_main = null; s_clock.Reset();
@@ -86,7 +87,7 @@ namespace UnityEngine
 
         static void DestroyAll()
         {
-            foreach (var go in s_objects.ToArray()) if (go._transform._parent == null) DestroyNow(go);
+            foreach (var go in s_objects.ToArray()) if (go._transform._parent == null && !go._asset) DestroyNow(go); // assets outlive scenes
             s_destroys.Clear();
         }
 

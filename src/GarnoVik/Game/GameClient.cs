@@ -231,7 +231,7 @@ namespace GarnoVik.Game
 
                     }
                     cmdQueueCount = cmdQueue.Count;
-                    cmdPerObjectQueue.Remove(objCheck);
+                    if (cmdQueueCount == 0) cmdPerObjectQueue.Remove(objCheck);
                 }
             }
         }

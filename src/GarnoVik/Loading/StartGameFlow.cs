@@ -35,6 +35,7 @@ namespace GarnoVik.Loading
         void Awake()
         {
             reLoading = false;
+            PoolSystem.clear(); // a new scene: the pools forget the objects of the scene before (a reload)
             tasks = new StartTask[] { checkInternetConnection, checkGameVersion, checkServerStatus, signUpOrLogin, loadGameState, loadBigMapTmpl, connectSocket };
         }
 

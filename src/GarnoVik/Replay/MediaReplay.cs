@@ -11,7 +11,8 @@ namespace GarnoVik.Replay
     /// battle start: it gives the frame the recorded step, spawns the attack items the player spawned
     /// in that frame (selecting each and spawning it at its cell, as the player did), and on state
     /// frames checks the battle state against the recorded one (BattleMap.AssertState). Each value that
-    /// differs is written to sb, and a frame with differences is logged as a warning.
+    /// differs is written to sb, and a frame with differences is logged as a warning. The battle ends
+    /// where the recording ended (whether by the clock, the end button or the army gone).
     /// </summary>
     public class MediaReplay
     {
@@ -31,12 +32,15 @@ namespace GarnoVik.Replay
             return replayLog;
         }
 
-        /// <summary>Plays the next recorded frame; after the last one dt is left as it is.</summary>
+        /// <summary>Plays the next recorded frame; after the last one the battle ends (dt is left as it is).</summary>
         public void update(ref float dt)
         {
             JSONArray frames = replayLog.getFrames();
             if (frame >= frames.Count)
+            {
+                Singleton<BattleMap>.Instance.getAttackManager().getBattleController().endTheBattle();
                 return;
+            }
 
             JSONNode recorded = frames[frame];
             dt = recorded["dt"].AsFloat;

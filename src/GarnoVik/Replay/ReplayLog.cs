@@ -25,6 +25,8 @@ namespace GarnoVik.Replay
             this.node = node;
         }
 
+        public string getID() { return node["i"].Value; }
+
         public State getState() { return (State)node["s"].AsInt; }
         public void setState(State state) { node["s"].AsInt = (int)state; }
 

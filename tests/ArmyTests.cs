@@ -15,12 +15,7 @@ public class ArmyTests : GameWorld
     const string Accept = Confirm + "OneButton/Button", Yes = Confirm + "TwoButtons/ButtonAccept";
     int mark;
 
-    public ArmyTests(ServerFixture s) : base(s)
-    {
-        // The game's GUI pools are static and made once (a device starts the game once): each test's new world makes them again.
-        foreach (var f in typeof(PoolSystem).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public))
-            if (f.FieldType == typeof(PrefabPool)) f.SetValue(null, null);
-    }
+    public ArmyTests(ServerFixture s) : base(s) { }
 
     // The village loaded, its defense alert closed; what the server prints from here on is this test's.
     void Village()

@@ -10,12 +10,7 @@ using Xunit;
 /// <summary>Achievements, quests, the tutorial, gem packs and the game service's achievements, from the host's input lines.</summary>
 public class ProgressTests : GameWorld
 {
-    public ProgressTests(ServerFixture server) : base(server)
-    {
-        // The GUI pools are static, made once a start: each test's world makes them again (as VillageTests does).
-        foreach (var f in typeof(PoolSystem).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public))
-            if (f.FieldType == typeof(PrefabPool)) f.SetValue(null, null);
-    }
+    public ProgressTests(ServerFixture server) : base(server) { }
 
     const string Ach = "GUIManager/AchievementDialog/Dialog/", Button = "GUIManager/HUD/Counters/LefttTopCounters/AchievementsButton";
     const string Quest = "GUIManager/ChapterInfoDialog/Dialog/", Confirm = "click BothGUIManager/ConfirmationDialog/Dialog/Content/OneButton/Button";

@@ -56,6 +56,9 @@ public abstract class GameWorld : TestWorld
     {
         this.server = server;
         PlayerLoop.RealTime = true;
+        // The game's GUI pools are static and made once (a device starts the game once): each test's new world makes them again.
+        foreach (var f in typeof(PoolSystem).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public))
+            if (f.FieldType == typeof(PrefabPool)) f.SetValue(null, null);
     }
 
     public override void Dispose()

@@ -12,12 +12,7 @@ using Xunit;
 /// <summary>Chat, clans and troop donations, played from the host's input lines against the server stand-in.</summary>
 public class SocialTests : GameWorld
 {
-    public SocialTests(ServerFixture server) : base(server)
-    {
-        // The game's GUI pools are static and made once (a device starts the game once): each test's new world makes them again.
-        foreach (var f in typeof(PoolSystem).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public))
-            if (f.FieldType == typeof(PrefabPool)) f.SetValue(null, null);
-    }
+    public SocialTests(ServerFixture server) : base(server) { }
 
     const string Full = "Chat/Content/ChatContentFull/Content/", Info = "ClanDialog/Dialog/Content/ClanInfoTab/", Menu = Info + "Bot/PlayerInfoMenu/";
     const string Donate = "DonateTroopDialog/Dialog/Content/", Accept = "click ConfirmationDialog/Dialog/Content/TwoButtons/ButtonAccept";

@@ -10,12 +10,7 @@ public class VillageTests : GameWorld
         Yes = "click BothGUIManager/ConfirmationDialog/Dialog/Content/TwoButtons/ButtonAccept", Dialog = "dump BothGUIManager/ConfirmationDialog";
     int mark;
 
-    public VillageTests(ServerFixture s) : base(s)
-    {
-        // The game's GUI pools are static and made once (a device starts the game once): each test's new world makes them again.
-        foreach (var f in typeof(PoolSystem).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public))
-            if (f.FieldType == typeof(PrefabPool)) f.SetValue(null, null);
-    }
+    public VillageTests(ServerFixture s) : base(s) { }
 
     // The village loaded and its defense alert closed; what the server prints from here on is this test's.
     void Village()

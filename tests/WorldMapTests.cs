@@ -7,12 +7,7 @@ using Xunit;
 /// <summary>The world map: its nodes, the army and scout moves, moving the base and the teleport, from the game's start.</summary>
 public class WorldMapTests : GameWorld
 {
-    public WorldMapTests(ServerFixture s) : base(s)
-    {
-        // The GUI pools are static, made once a start: each test's world makes them again (as VillageTests does).
-        foreach (var f in typeof(PoolSystem).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public))
-            if (f.FieldType == typeof(PrefabPool)) f.SetValue(null, null);
-    }
+    public WorldMapTests(ServerFixture s) : base(s) { }
 
     const string Accept = "click BothGUIManager/ConfirmationDialog/Dialog/Content/TwoButtons/ButtonAccept";
     static Player Me => DataPersistent.Instance.getMainPlayer();

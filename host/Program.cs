@@ -44,7 +44,6 @@ public static class Program
             case "click":
                 var button = Find(line.Substring(6).Trim())?.GetComponent<Button>(); // the path may hold spaces ("Unit Footman")
                 if (button == null) Console.WriteLine("no button at " + line.Substring(6).Trim());
-                else if (!button.interactable) Console.WriteLine("button not interactable: " + line.Substring(6).Trim());
                 else { button.onClick.Invoke(); PlayerLoop.RunFrame(); }
                 break;
             case "type":

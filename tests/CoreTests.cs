@@ -53,3 +53,31 @@ public class CoreTests : TestWorld
         Assert.False(TID.ANY_BUILDING_BUT_WALL.isTid(TID.TID_BUILDING_WALL));
     }
 }
+
+public class TelegramTests : TestWorld
+{
+    class Receiver : BaseGameEntity
+    {
+        public readonly List<MessageType> got = new List<MessageType>();
+        public void setID(int i) { id = i; }
+        public override bool handleMessage(Telegram msg) { got.Add(msg.msg); return true; }
+    }
+
+    [Fact]
+    public void DelayedTelegramsArriveInDelayOrderAndADeletedOneNever()
+    {
+        var receiver = new GameObject("Receiver").AddComponent<Receiver>();
+        receiver.setID(7);
+        EntityManager.Instance.registerEntity(receiver);
+        var dispatcher = Singleton<MessageDispatcher>.Instance;
+        dispatcher.DispatchMsg(0.5, 0, 7, MessageType.Msg_BuildingRemoved, null);
+        dispatcher.DispatchMsg(0.1, 0, 7, MessageType.Msg_UnitArrivedAtArmyCamp, null);
+        var deleted = dispatcher.DispatchMsg(0.3, 0, 7, MessageType.Msg_UnitRemoved, null);
+        dispatcher.DeleteMsg(deleted);
+        PlayerLoop.RunFrames(10);
+        Assert.Equal(new[] { MessageType.Msg_UnitArrivedAtArmyCamp }, receiver.got);
+        PlayerLoop.RunFrames(10);
+        Assert.Equal(new[] { MessageType.Msg_UnitArrivedAtArmyCamp, MessageType.Msg_BuildingRemoved }, receiver.got);
+        EntityManager.Instance.removeEntity(receiver);
+    }
+}

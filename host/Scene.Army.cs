@@ -30,7 +30,7 @@ public static partial class Scene
             d._prefabProductionElement._removeElement.name = "Remove";
         }, dialogs).GetComponent<GUIBarrackDialog>();
         Click(barrack.gameObject, "Dialog/Content/Queue/FinishButton", barrack.clickInFinishNow);
-        Click(barrack.gameObject, "Dialog/CloseButton", barrack.hide);
+        Click(barrack.gameObject, "Dialog/Exit", barrack.hide); // its close button, as the tutorial finds it
 
         var defense = Make("DefenseArmyDialog", typeof(GUIDefenseArmyDialog),
             c => c.GetComponent<GUIDefenseArmyDialog>()._type = GUIBuildingDialog.DIALOG_TYPE.DEFENSE_ARMY, dialogs).GetComponent<GUIDefenseArmyDialog>();

@@ -2,7 +2,7 @@
 // opens the dialog by name) and the achievements dialog, whose scroll holds a pool of rows with their claim buttons;
 // the quest log button and the quest dialog with its claim button; the game service's sign-in (GoogleSDKManager);
 // the tutorial ("Tutorial": its director with every step, the screen widgets under "GUI", the world ones under
-// "WorldGUI"), made when the saved step (TUTURIAL_STEPS) is past the first battle and not the end.
+// "WorldGUI"), made for a new player and when the saved step (TUTURIAL_STEPS) is not the end.
 using System;
 using UnityEngine;
 
@@ -45,10 +45,13 @@ public static partial class Scene
         // The platform's game service: the player signs in as the scene wakes.
         Make("GoogleSDKManager", typeof(GoogleSDKManager));
 
-        // The tutorial resumes at its saved step once the player's village has loaded (in Unity it comes with the game's
-        // scene, after the loading one), since its steps read the village as they start.
+        // A new player's tutorial is there from the start: its first battle begins as the game's state loads. A later
+        // step resumes once the player's village has loaded (in Unity it comes with the game's scene, after the loading
+        // one), since its steps read the village as they start.
         int step = int.Parse(SaveSys.getString(SaveSys.Persistent.TUTURIAL_STEPS.ToString(), ((int)TutorialDirector.TutorialStates.battle).ToString()));
-        if (step > (int)TutorialDirector.TutorialStates.battle && step < (int)TutorialDirector.TutorialStates.Finish)
+        if (step <= (int)TutorialDirector.TutorialStates.battle)
+            BuildTutorial();
+        else if (step < (int)TutorialDirector.TutorialStates.Finish)
             SceneManager.Instance.OnBattleMapSceneWasLoaded += BuildTutorial;
     }
 

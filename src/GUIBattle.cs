@@ -9,7 +9,7 @@ using UnityEngine.UI;
 /// before the selected one; a click selects it for the next tap on the field, TouchOnBattleField) and the mana left.
 /// The end button ends the attack; at the end the result shows ("Result": stars, destruction, loot, crowns won) with
 /// the return button, which goes back to the world map (a replay: to the village). A scout shows only the return
-/// button. The view opens on the middle of the field.
+/// button. The view opens on the middle of the field, as the village's does.
 /// </summary>
 public class GUIBattle : GUISceneActivation
 {
@@ -20,13 +20,15 @@ public class GUIBattle : GUISceneActivation
     {
         base.sceneLoaded();
         _battle = gameObject.activeSelf ? Singleton<BattleMap>.Instance.getAttackManager() : null;
-        if (_battle == null)
+        if (_battle == null && !Singleton<SceneManager>.Instance.isVillage())
             return;
-        // The battle opens on the middle of the field, zoomed out, as the village does.
+        // A battle opens on the middle of the field, zoomed out, as the village does (also back from the world map).
         GridSpace grid = Constants.BATTLE_MAP_GRID_SPACE;
         TouchCameraInertiaTest view = Camera.main.GetComponent<TouchCameraInertiaTest>();
         view.moveCameraToPosition(grid.origin + (grid.xStep * grid.numCols + grid.yStep * grid.numRows) * 0.5f);
         view.setFinalOrtographicSize(8f, true);
+        if (_battle == null)
+            return;
         makeItemButtons();
         if (_battle.getBattleController() != null)
             _battle.getBattleController().OnEndBattle += onEndBattle;

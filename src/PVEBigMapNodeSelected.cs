@@ -138,7 +138,7 @@ public class PVEBigMapNodeSelected
     }
 
     /// <summary>The attack or scout scene of the node, with its base asked from the server (GetEnemyGameState).</summary>
-    private static bool enterBattleMap(BigMapNodeInfo info, EScene mode)
+    public static bool enterBattleMap(BigMapNodeInfo info, EScene mode)
     {
         if (Singleton<SceneManager>.Instance.isLoadingScene())
             return false;

@@ -2,9 +2,13 @@ using UnityEngine;
 using GarnoVik;
 
 /// <summary>
-/// The first step of the tutorial, the first battle: the caged old man talks (texts of
+/// The first step of the tutorial, the first battle. The player's village is not loaded for it
+/// (GameStateVP400): once the game has started (the world map and the socket are there), the
+/// tutorial's army (_unitCount of _unitTID) marches from the village to the nearest tutorial camp
+/// (TID_BIG_MAP_NODE_PVE_TUTORIAL) and, as it arrives, the attack there opens, with _spellTID equipped
+/// and the mana for one cast. In the attack the caged old man talks (texts of
 /// "Battle old guy 1" and "Battle old guy 2", one per click), the arrow and the hand show how to cast
-/// the lightning spell until a spell is cast, he talks again ("Battle old guy 3"), the arrow and the
+/// the spell until a spell is cast, he talks again ("Battle old guy 3"), the arrow and the
 /// hand show how to spawn barbarians until a unit is spawned, and the battle runs to its end; then
 /// the director is told (onFinishBattle). It runs only when the saved step is the battle.
 /// </summary>
@@ -41,7 +45,14 @@ public class TutorialBattle : MonoBehaviour
 	public Events _lastEvent;
 	public Events _currentEvent;
 
+	[Header("The first battle's army and spell")]
+	public TID _unitTID = TID.TID_FOOTMAN;
+	public int _unitCount = 10;
+	public TID _spellTID = TID.TID_SPELL_FREEZE;
+
 	bool _clickable = true;
+	bool _gameStarted;
+	BigMapNodeInfo _camp;
 	BattleController _battleController;
 
 	public void init()
@@ -58,21 +69,68 @@ public class TutorialBattle : MonoBehaviour
 
 		enabled = true;
 		_event1 = _event2 = _event3 = _event4 = _event5 = _event6 = true;
+		// The HUD that later steps teach stays hidden, and is shown again when the tutorial ends.
+		_tutDir.hideGUIElements((int)TutorialDirector.TutorialStates.battle);
+		Singleton<GarnoVik.Loading.StartGameFlow>.Instance.OnTaskCountChanged += onStartTaskDone;
+	}
 
-		BattleMapGameEntity.SpellSpawnEvent += onSpellSpawn;
-		BattleMapGameEntity.UnitPostSpawnEvent += onUnitSpawn;
-		BattleManager attack = Singleton<BattleMap>.Instance.getAttackManager();
-		if(attack != null)
+	private void onStartTaskDone(short tasksTodoCount, short tasksDoneCount)
+	{
+		if(tasksDoneCount < tasksTodoCount)
+			return;
+		Singleton<GarnoVik.Loading.StartGameFlow>.Instance.OnTaskCountChanged -= onStartTaskDone;
+		_gameStarted = true;
+	}
+
+	/// <summary>Sends the army to the camp, then opens the attack there once it waits at it.</summary>
+	private void goToBattle()
+	{
+		if(!_gameStarted || Singleton<SceneManager>.Instance.isLoadingScene())
+			return;
+		Player p = Singleton<DataPersistent>.Instance.getMainPlayer();
+		if(_camp == null)
 		{
-			_battleController = attack.getBattleController();
-			_battleController.OnEndBattle += onEndBattle;
+			Point home = p.getPlayerInfo().getMapCell();
+			foreach(BigMapGraphNode node in Singleton<BigMap>.Instance.getGraph().getNodes())
+			{
+				BigMapNodeInfo info = node.getBigMapNodeInfo();
+				if(info.model.TID == TID.TID_BIG_MAP_NODE_PVE_TUTORIAL && (_camp == null ||
+				   BigMapNodeExtensions.distance(home, info.cell, 1f) < BigMapNodeExtensions.distance(home, _camp.cell, 1f)))
+					_camp = info;
+			}
+			if(_camp == null)
+				return;
+			UnitProfiles army = new UnitProfiles();
+			army.addUnits(_unitTID, p.getReserachInfo().getLevel(_unitTID), _unitCount);
+			p.getAttackSys().sendUnitsToDest(_camp.ID, _camp.cell, army, null, BigMapMoveInfo.Action.WaitThenReturn);
+			return;
 		}
+		BigMapUnitMoveInfo move = p.getAttackSys().getMoveInfo();
+		if(move == null || move.moveState != BigMapMoveInfo.MoveState.WaitAtDest)
+			return;
+		p.getSpellEquipped().equipSpell(_spellTID, 0, false);
+		int level = p.getReserachInfo().getLevel(_spellTID);
+		p.getResourceM().setCurrentValue(EResource.MANA, BaseModel<SpellModel>.getByTID(_spellTID, level).ManaCost);
+		Singleton<BigMap>.Instance.setLastVisitedNodeInfo(_camp);
+		PVEBigMapNodeSelected.enterBattleMap(_camp, EScene.Attack);
 	}
 
 	void Update()
 	{
 		if(!enabled)
 			return;
+		if(!Singleton<SceneManager>.Instance.isAttack() || Singleton<SceneManager>.Instance.isLoadingScene())
+		{
+			goToBattle();
+			return;
+		}
+		if(_battleController == null)
+		{
+			_battleController = Singleton<BattleMap>.Instance.getAttackManager().getBattleController();
+			_battleController.OnEndBattle += onEndBattle;
+			BattleMapGameEntity.SpellSpawnEvent += onSpellSpawn;
+			BattleMapGameEntity.UnitPostSpawnEvent += onUnitSpawn;
+		}
 
 		if(_event1)
 			_currentEvent = Events.EVENT1;
@@ -103,7 +161,9 @@ public class TutorialBattle : MonoBehaviour
 			case Events.EVENT1:
 			case Events.EVENT2:
 			case Events.EVENT4:
-				finishTalk();
+				// The second talk goes on in the box of the first (hiding fades out after a delay).
+				if(_currentEvent != Events.EVENT2)
+					finishTalk();
 				break;
 			case Events.EVENT3:
 			case Events.EVENT5:

@@ -651,9 +651,9 @@ public class TutorialVillageTrainArmy : MonoBehaviour {
 	public void nextText() {
 		
 		if( _event10 ) {
-			_tutDir.setText("Village old guy 1 collect caravan");
+			_tutDir.setText("Village old guy 1 collect caravan", 0f, false);
 		} else if( _event12 || _event13 ) {
-			_tutDir.setText("Village old guy 2 train army");
+			_tutDir.setText("Village old guy 2 train army", 0f, false);
 		}
 	}
 

@@ -177,6 +177,9 @@ public class BattleTests : GameWorld
     public void TheVillageShowsTheDefensesSinceTheLastVisitUntilOk()
     {
         StartVillage();
+        Assert.Equal("nothing at GUIManager/AlertBattleLog", Host("dump GUIManager/AlertBattleLog").Trim());   // not attacked yet
+        PlayerLoop.Reset();
+        StartVillage();                                                  // Bob attacked while the player was away
         string alert = Host("dump GUIManager/AlertBattleLog");
         Assert.Contains("Attacker: Bob", alert);
         Assert.Contains("Destruction: 62%", alert);
@@ -196,6 +199,8 @@ public class BattleTests : GameWorld
     public void EachDefenseOfHalfTheBaseTakesALifeAndMoreThanTheTownHallHadIsTheKickOut()
     {
         StartVillage();
+        PlayerLoop.Reset();
+        StartVillage();                                                  // the second start: Bob's attack
         var alert = GameObject.Find("GUIManager").transform.Find("AlertBattleLog").GetComponent<GUIAlertBattleLog>();
         var townHall = BattleMap.Instance.getAllBuidingsByType<TownHall>(TID.TID_BUILDING_TOWN_HALL)[0];
         bool KickedOut(int lives)

@@ -205,6 +205,48 @@ public class ProgressTests : GameWorld
     }
 
     [Fact]
+    public void ANewPlayersTutorialFightsAtItsCampThenGoesHomeToTrainTheArmy()
+    {
+        PlayerPrefs.DeleteKey("TUTURIAL_STEPS");                       // a new player
+        Scene.Build();
+        Assert.True(RunUntil(() => SceneManager.Instance.isAttack() && !SceneManager.Instance.isLoadingScene(), 900));
+        Assert.True(GameInfo.Instance.playingTutorial);
+        Assert.Contains("\\\"did\\\":\\\"tutorial" + Me + "\\\"", server.Lines());   // the army marched to its camp
+        Assert.Contains("req GET /enemy uid=" + Me, server.Lines());
+        Assert.True(RunUntil(() => Host("dump Tutorial/GUI").Contains("Text: Help! They have locked me in this cage.")));
+        Host("frames 15", "click Tutorial/GUI/Background", "frames 20");    // a talk moves on a text a tap
+        Assert.Contains("Text: Cast a freeze spell on their towers first!", Host("dump Tutorial/GUI"));
+        Host("click Tutorial/GUI/Background", "frames 20");
+        Assert.Contains("_handTapping", Host("dump Tutorial/WorldGUI"));   // the spell's hint
+        Host("click GUIManager/Battle/Items/1", "tap 394 581", "frames 30");
+        Assert.Contains("Text: Now hold on the battlefield to send in your troops.", Host("dump Tutorial/GUI"));
+        Host("click Tutorial/GUI/Background", "frames 20");
+        Assert.Contains("_handMoving", Host("dump Tutorial/WorldGUI"));    // the troops' hint
+        Host("click GUIManager/Battle/Items/0", "tap 394 581", "frames 30", "click GUIManager/Battle/EndButton", "frames 30");
+        Assert.True(RunUntil(() => server.Lines().Contains(Sent("RecallMove"))));
+        Assert.DoesNotContain(Sent("SpawnUnit"), server.Lines());
+        Assert.DoesNotContain(Sent("EndBattle"), server.Lines());
+        Host("click GUIManager/Battle/ReturnButton");
+        Assert.True(RunUntil(() => Host("dump Tutorial/GUI").Contains("Text: Let's go home and get the village ready.")));
+        Host("click GUIManager/HomeButton");
+        Assert.True(RunUntil(VillageLoaded));
+        Assert.Equal("-4", SaveSys.getString("TUTURIAL_STEPS", ""));
+        Assert.True(RunUntil(() => Host("dump Tutorial/GUI").Contains("Text: Now train an army at the barrack.")));
+        const string D = "GUIManager/BuildingDialogs/BarrackDialog/Dialog/";
+        Host("frames 8", Tap("Barrack"), "click GUIManager/BuildingsButtons/Buttons/BarrackTroopsButton", "frames 20");
+        Assert.Contains("FloatingText: Train your army: " + (Main.getResourceM().getCurrentValue(EResource.POBLATION) + 1) + "/20",
+            Host("click " + D + "Content/Units/Unit Footman", "frames 20", "dump Tutorial/GUI"));
+        while (Main.getResourceM().getCurrentValue(EResource.POBLATION) + Queued() < 20) Host("click " + D + "Content/Units/Unit Footman", "frames 5");
+        Host("click " + D + "Content/Queue/FinishButton", "frames 20");
+        Assert.Contains("arrow", Host("dump Tutorial/GUI/Images"));      // on the dialog's exit
+        Host("click " + D + "Exit");
+        Assert.True(RunUntil(() => Host("dump Tutorial/GUI").Contains("Text: Well done! Now choose a name for your village.")));
+        Assert.Equal("-1", SaveSys.getString("TUTURIAL_STEPS", ""));    // the village has its tower: on to the name
+    }
+
+    static int Queued() => UnitProductionManager.Instance.getProduction(BattleMap.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK)[0].getID()) is Productions.UnitProduction p ? p.getUnitPrototypes()[0].count : 0;
+
+    [Fact]
     public void AGemPackBoughtUnpaidFailsAndAPaidOneAddsItsGems()
     {
         Start();

@@ -11,6 +11,7 @@ public abstract class TestWorld : IDisposable
     {
         PlayerLoop.Reset();
         PlayerPrefs.Directory = Path.Combine(Path.GetTempPath(), "garnovik-tests-" + Guid.NewGuid().ToString("N"));
+        PlayerPrefs.SetString("TUTURIAL_STEPS", "5"); // a player past the tutorial, unless a test says otherwise
     }
 
     public virtual void Dispose() => PlayerLoop.Reset();

@@ -309,6 +309,7 @@ public class VillageTests : GameWorld
     public void TheMapAndHomeButtonsGoToTheWorldMapAndBackBehindTheClouds()
     {
         Village();
+        Vector3 view = Camera.main.transform.position;
         // The clouds close over the village before the world map shows.
         Host("click GUIManager/MapButton", "frames 2");
         Assert.True(SceneManager.Instance.isLoadingScene() && SceneManager.Instance.isVillage());
@@ -319,6 +320,7 @@ public class VillageTests : GameWorld
         Assert.DoesNotContain("ShopButton", map);
         Host("click GUIManager/GoToVillageButton", "frames 10", "click GUIManager/HomeButton");
         Assert.True(RunUntil(VillageLoaded));
+        Assert.Equal(view, Camera.main.transform.position);               // the view is on the village again
         Assert.Contains("MapButton", Host("frames 30", "dump GUIManager"));
         // The village was kept under the world map: it is not asked for again.
         Assert.DoesNotContain("GET /state", server.Lines().Substring(mark));

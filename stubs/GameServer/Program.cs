@@ -3,7 +3,8 @@
 // Address: GAME_SERVER "host:port" (default 127.0.0.1:18001); it listens on 127.0.0.1 and that port.
 // HTTP, JSON bodies. The game sends the headers uid and token (after sign-up) and session (after login).
 //   POST /signup                          -> 200 {"uid":"1","token":"..."}: a new player with world.json's starting village,
-//                                            placed on the world map (optional body {"name":".."})
+//                                            placed on the world map (optional body {"name":".."}), and the camp of its
+//                                            tutorial battle ("tutorial<uid>", 70030) on the first free cell of x, y + 2, y + 4, ...
 //   POST /login       uid, token          -> 200 {"session":"..","s":<server time, s>}; 404 unknown uid/token
 //   GET  /version                         -> 200 {"v":"1.0.0"}
 //   GET  /status                          -> 200 {"status":"online","s":<server time, s>}
@@ -25,7 +26,8 @@
 //     attacker gets the loot "r.l" {"g","f","s"} and the mana left "ma", both the crowns "acr"/"dcr"; the attacker's army
 //     move loses the troops put on the field ("u"); the defender's node is no longer under attack ("ua" 0).
 //   world.json "replays": the long logs kept from the start ("dgs" left out: the starting village); the starting village's
-//     "ry" holds their short logs, whose defender "di"/"dn" becomes each new player (the battle ended 10 minutes before).
+//     "ry" holds their short logs: a new player has none, and they become its own (defender "di"/"dn", the battle ended 10
+//     minutes before) at its second login, as attacks while it was away.
 //   wrong uid/token/session: 403; other paths: 404.
 // socket.io v4 over websocket at /socket.io/?EIO=4&transport=websocket (engine.io 4 text frames, default namespace):
 //   server: 0{"sid":..,"upgrades":[],"pingInterval":25000,"pingTimeout":20000,"maxPayload":1000000}; pings "2", the client answers "3"
@@ -136,6 +138,7 @@ app.Run(async ctx =>
                 if (uid != null && players.TryGetValue(uid, out p) && p.token == token)
                 {
                     p.session = Guid.NewGuid().ToString("N");
+                    if (++p.logins == 2) defended(p);
                     answer = new JsonObject { ["session"] = p.session, ["s"] = now() };
                 }
                 else { status = 404; answer = new JsonObject(); }
@@ -205,23 +208,38 @@ Player signUp(string name)
     int x = num(pi["m"]["x"]), y = num(pi["m"]["y"]);
     while (nodeAt(x, y) != null) x += 2;
     pi["m"] = new JsonObject { ["x"] = x.ToString(), ["y"] = y.ToString() };
-    foreach (var log in p.state["ry"].AsArray()) // the starting defences: this player's, ended 10 minutes ago
+    p.state["ry"] = new JsonArray(); // a new player has not been attacked yet (see defended)
+    nodes.Add(newNode(p.uid, "70000", x, y, (string)pi["pn"], (string)pi["cr"], (string)pi["h"]));
+    // The tutorial's camp (70030) for the player's first battle, on the first free cell from two cells off the village.
+    int cy = y + 2;
+    while (nodeAt(x, cy) != null) cy += 2;
+    nodes.Add(newNode("tutorial" + p.uid, "70030", x, cy, "", "0", "0"));
+    players[p.uid] = p;
+    return p;
+}
+
+JsonObject newNode(string id, string t, int x, int y, string name, string crowns, string honor) => new JsonObject
+{
+    ["_id"] = id, ["t"] = t, ["l"] = "1", ["m"] = new JsonObject { ["x"] = x.ToString(), ["y"] = y.ToString() },
+    ["n"] = name, ["o"] = "0", ["sct"] = "0", ["fct"] = "0", ["dct"] = "0", ["cr"] = crowns, ["h"] = honor,
+    ["ua"] = "0", ["c"] = new JsonObject { ["i"] = "", ["n"] = "", ["fct"] = "0" }
+};
+
+// The starting defences (world.json's starting village "ry") come while the player is away after its first session: they
+// are its own at its second login, ended 10 minutes before.
+void defended(Player p)
+{
+    foreach (var starting in world["village"]["ry"].AsArray())
     {
+        var log = starting.DeepClone();
         log["di"] = p.uid;
-        log["dn"] = (string)pi["pn"];
+        log["dn"] = (string)p.state["pi"]["pn"];
         var ts = log["bi"]["ts"];
         double t = now() - 600;
         ts["st"] = (t - dbl(ts["ct"]) + dbl(ts["st"])).ToString(inv);
         ts["ct"] = t.ToString(inv);
+        p.state["ry"].AsArray().Add(log);
     }
-    nodes.Add(new JsonObject
-    {
-        ["_id"] = p.uid, ["t"] = "70000", ["l"] = "1", ["m"] = new JsonObject { ["x"] = x.ToString(), ["y"] = y.ToString() },
-        ["n"] = (string)pi["pn"], ["o"] = "0", ["sct"] = "0", ["fct"] = "0", ["dct"] = "0", ["cr"] = (string)pi["cr"], ["h"] = (string)pi["h"],
-        ["ua"] = "0", ["c"] = new JsonObject { ["i"] = "", ["n"] = "", ["fct"] = "0" }
-    });
-    players[p.uid] = p;
-    return p;
 }
 
 // The base of the node attacked or scouted (null: no such node), see GET /enemy.
@@ -623,7 +641,7 @@ static class Json
     public static int num(JsonNode n) => n == null ? 0 : n.GetValueKind() == System.Text.Json.JsonValueKind.String ? (int)double.Parse((string)n, System.Globalization.CultureInfo.InvariantCulture) : (int)(double)n;
 }
 
-class Player { public string uid, token, session; public JsonObject state; }
+class Player { public string uid, token, session; public JsonObject state; public int logins; }
 
 class Peer
 {

@@ -52,7 +52,6 @@ public class TutorialBattle : MonoBehaviour
 
 	bool _clickable = true;
 	bool _gameStarted;
-	BigMapNodeInfo _camp;
 	BattleController _battleController;
 
 	public void init()
@@ -82,37 +81,42 @@ public class TutorialBattle : MonoBehaviour
 		_gameStarted = true;
 	}
 
-	/// <summary>Sends the army to the camp, then opens the attack there once it waits at it.</summary>
+	/// <summary>
+	/// Sends the army to the camp, then opens the attack there once it waits at it. After a new start the army
+	/// may be on its way already (the server's moves): there, or back home to be sent again.
+	/// </summary>
 	private void goToBattle()
 	{
 		if(!_gameStarted || Singleton<SceneManager>.Instance.isLoadingScene())
 			return;
 		Player p = Singleton<DataPersistent>.Instance.getMainPlayer();
-		if(_camp == null)
+		BigMapUnitMoveInfo move = p.getAttackSys().getMoveInfo();
+		if(move == null)
 		{
 			Point home = p.getPlayerInfo().getMapCell();
+			BigMapNodeInfo camp = null;
 			foreach(BigMapGraphNode node in Singleton<BigMap>.Instance.getGraph().getNodes())
 			{
 				BigMapNodeInfo info = node.getBigMapNodeInfo();
-				if(info.model.TID == TID.TID_BIG_MAP_NODE_PVE_TUTORIAL && (_camp == null ||
-				   BigMapNodeExtensions.distance(home, info.cell, 1f) < BigMapNodeExtensions.distance(home, _camp.cell, 1f)))
-					_camp = info;
+				if(info.model.TID == TID.TID_BIG_MAP_NODE_PVE_TUTORIAL && (camp == null ||
+				   BigMapNodeExtensions.distance(home, info.cell, 1f) < BigMapNodeExtensions.distance(home, camp.cell, 1f)))
+					camp = info;
 			}
-			if(_camp == null)
+			if(camp == null)
 				return;
 			UnitProfiles army = new UnitProfiles();
 			army.addUnits(_unitTID, p.getReserachInfo().getLevel(_unitTID), _unitCount);
-			p.getAttackSys().sendUnitsToDest(_camp.ID, _camp.cell, army, null, BigMapMoveInfo.Action.WaitThenReturn);
+			p.getAttackSys().sendUnitsToDest(camp.ID, camp.cell, army, null, BigMapMoveInfo.Action.WaitThenReturn);
 			return;
 		}
-		BigMapUnitMoveInfo move = p.getAttackSys().getMoveInfo();
-		if(move == null || move.moveState != BigMapMoveInfo.MoveState.WaitAtDest)
+		BigMapNodeInfo at = Singleton<BigMap>.Instance.getGraph().getNodeInfo(move.nodeDestinationID);
+		if(at == null || move.moveState != BigMapMoveInfo.MoveState.WaitAtDest)
 			return;
 		p.getSpellEquipped().equipSpell(_spellTID, 0, false);
 		int level = p.getReserachInfo().getLevel(_spellTID);
 		p.getResourceM().setCurrentValue(EResource.MANA, BaseModel<SpellModel>.getByTID(_spellTID, level).ManaCost);
-		Singleton<BigMap>.Instance.setLastVisitedNodeInfo(_camp);
-		PVEBigMapNodeSelected.enterBattleMap(_camp, EScene.Attack);
+		Singleton<BigMap>.Instance.setLastVisitedNodeInfo(at);
+		PVEBigMapNodeSelected.enterBattleMap(at, EScene.Attack);
 	}
 
 	void Update()

@@ -13,6 +13,14 @@ public class BattleTests : GameWorld
     public BattleTests(ServerFixture s) : base(s) { from = s.Lines().Length; }
 
     /// <summary>What the server has printed in this test, the main player's uid as "ME".</summary>
+    // A second start, once the server knows the village has shown (UpdateAreaQuests): Bob's attack comes with it.
+    void Restart()
+    {
+        Assert.True(RunUntil(() => Lines().Contains("cmd UpdateAreaQuests uid=ME")));
+        PlayerLoop.Reset();
+        StartVillage();
+    }
+
     string Lines() => System.Text.RegularExpressions.Regex.Replace(server.Lines().Substring(from), "uid=" + DataPersistent.Instance.getMainPlayer().getPlayerInfo().getPlayerID() + @"\b", "uid=ME");
 
     static BattleManager Battle => BattleMap.Instance.getAttackManager();
@@ -178,8 +186,7 @@ public class BattleTests : GameWorld
     {
         StartVillage();
         Assert.Equal("nothing at GUIManager/AlertBattleLog", Host("dump GUIManager/AlertBattleLog").Trim());   // not attacked yet
-        PlayerLoop.Reset();
-        StartVillage();                                                  // Bob attacked while the player was away
+        Restart();                                                       // Bob attacked while the player was away
         string alert = Host("dump GUIManager/AlertBattleLog");
         Assert.Contains("Attacker: Bob", alert);
         Assert.Contains("Destruction: 62%", alert);
@@ -199,8 +206,7 @@ public class BattleTests : GameWorld
     public void EachDefenseOfHalfTheBaseTakesALifeAndMoreThanTheTownHallHadIsTheKickOut()
     {
         StartVillage();
-        PlayerLoop.Reset();
-        StartVillage();                                                  // the second start: Bob's attack
+        Restart();                                                       // the second start: Bob's attack
         var alert = GameObject.Find("GUIManager").transform.Find("AlertBattleLog").GetComponent<GUIAlertBattleLog>();
         var townHall = BattleMap.Instance.getAllBuidingsByType<TownHall>(TID.TID_BUILDING_TOWN_HALL)[0];
         bool KickedOut(int lives)

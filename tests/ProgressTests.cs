@@ -209,7 +209,7 @@ public class ProgressTests : GameWorld
     {
         PlayerPrefs.DeleteKey("TUTURIAL_STEPS");                       // a new player
         Scene.Build();
-        Assert.True(RunUntil(() => SceneManager.Instance.isAttack() && !SceneManager.Instance.isLoadingScene(), 900));
+        Assert.True(RunUntil(InBattle, 900));
         Assert.True(GameInfo.Instance.playingTutorial);
         Assert.Contains("\\\"did\\\":\\\"tutorial" + Me + "\\\"", server.Lines());   // the army marched to its camp
         Assert.Contains("req GET /enemy uid=" + Me, server.Lines());
@@ -243,6 +243,22 @@ public class ProgressTests : GameWorld
         Assert.True(RunUntil(() => Host("dump Tutorial/GUI").Contains("Text: Well done! Now choose a name for your village.")));
         Assert.Equal("-1", SaveSys.getString("TUTURIAL_STEPS", ""));    // the village has its tower: on to the name
     }
+
+    [Fact]
+    public void ANewStartDuringTheFirstBattleFightsItAgain()
+    {
+        PlayerPrefs.DeleteKey("TUTURIAL_STEPS");
+        Scene.Build();
+        Assert.True(RunUntil(InBattle, 900));
+        Host("quit");                                                   // the battle ends, the army goes home
+        PlayerLoop.Reset();
+        Scene.Build();
+        Assert.True(RunUntil(InBattle, 1500));                          // once home, it marches to the camp again
+        Assert.Equal(2, Count(Sent("CreateMove")));
+        Assert.True(RunUntil(() => Host("dump Tutorial/GUI").Contains("Text: Help! They have locked me in this cage.")));
+    }
+
+    static bool InBattle() => SceneManager.Instance.isAttack() && !SceneManager.Instance.isLoadingScene();
 
     static int Queued() => UnitProductionManager.Instance.getProduction(BattleMap.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK)[0].getID()) is Productions.UnitProduction p ? p.getUnitPrototypes()[0].count : 0;
 

@@ -27,7 +27,7 @@
 //     move loses the troops put on the field ("u"); the defender's node is no longer under attack ("ua" 0).
 //   world.json "replays": the long logs kept from the start ("dgs" left out: the starting village); the starting village's
 //     "ry" holds their short logs: a new player has none, and they become its own (defender "di"/"dn", the battle ended 10
-//     minutes before) at its second login, as attacks while it was away.
+//     minutes before) at its first login after its village has loaded in full (UpdateAreaQuests), as attacks while it was away.
 //   wrong uid/token/session: 403; other paths: 404.
 // socket.io v4 over websocket at /socket.io/?EIO=4&transport=websocket (engine.io 4 text frames, default namespace):
 //   server: 0{"sid":..,"upgrades":[],"pingInterval":25000,"pingTimeout":20000,"maxPayload":1000000}; pings "2", the client answers "3"
@@ -138,7 +138,7 @@ app.Run(async ctx =>
                 if (uid != null && players.TryGetValue(uid, out p) && p.token == token)
                 {
                     p.session = Guid.NewGuid().ToString("N");
-                    if (++p.logins == 2) defended(p);
+                    if (p.villageShown && !p.defended) defended(p);
                     answer = new JsonObject { ["session"] = p.session, ["s"] = now() };
                 }
                 else { status = 404; answer = new JsonObject(); }
@@ -225,10 +225,12 @@ JsonObject newNode(string id, string t, int x, int y, string name, string crowns
     ["ua"] = "0", ["c"] = new JsonObject { ["i"] = "", ["n"] = "", ["fct"] = "0" }
 };
 
-// The starting defences (world.json's starting village "ry") come while the player is away after its first session: they
-// are its own at its second login, ended 10 minutes before.
+// The starting defences (world.json's starting village "ry") come while the player is away, once it has a village to
+// defend (its village has loaded in full: not while its tutorial's first battle runs): they are its own at the next
+// login, ended 10 minutes before.
 void defended(Player p)
 {
+    p.defended = true;
     foreach (var starting in world["village"]["ry"].AsArray())
     {
         var log = starting.DeepClone();
@@ -271,6 +273,7 @@ void runCmd(Player p, string cmd, string[] a)
     var pi = p.state["pi"];
     switch (cmd)
     {
+        case "UpdateAreaQuests": p.villageShown = true; break; // sent once the player's village has loaded in full
         case "ChangeName":
             pi["pn"] = a[0];
             var own = nodes.FirstOrDefault(n => (string)n["_id"] == p.uid);
@@ -641,7 +644,7 @@ static class Json
     public static int num(JsonNode n) => n == null ? 0 : n.GetValueKind() == System.Text.Json.JsonValueKind.String ? (int)double.Parse((string)n, System.Globalization.CultureInfo.InvariantCulture) : (int)(double)n;
 }
 
-class Player { public string uid, token, session; public JsonObject state; public int logins; }
+class Player { public string uid, token, session; public JsonObject state; public bool villageShown, defended; }
 
 class Peer
 {

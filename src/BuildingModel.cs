@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -74,18 +73,16 @@ public class BuildingModel : BaseModel<BuildingModel>, ICommonModel, ICommonEffe
 
     public string getName() { return Name; }
     public TID getTID() { return TID; }
-    public TID getTIDType() { return TID.TID_NONE; }
     public string getNameTID() { return NameTID; }
     public string getDescription() { return TextModel.findByNameAndReplaceLbs(InfoTID); }
     public int getLevel() { return Level; }
     public int getTHLevel() { return TownHallLevel; }
-    public int getResearchLevelReq() { return 0; }
     public ICommonModel getNextLevel() { return getBMNextLevel(TID); }
     public ICommonModel getLastLevel() { return getBMLastLevel(TID); }
     public ICommonModel getCMLevel(int level) { return getByTID(TID, level); }
 
-    public EResource getResourceCost() { return resource(BuildResource); }
-    public EResource getResourceCost2() { return resource(BuildResource2); }
+    public EResource getResourceCost() { return ParseUtils.parseResource(BuildResource); }
+    public EResource getResourceCost2() { return ParseUtils.parseResource(BuildResource2); }
     public string getResourceCostStr() { return BuildResource; }
     public string getBuildResource() { return BuildResource; }
     public string getBuildResource2() { return BuildResource2; }
@@ -99,26 +96,19 @@ public class BuildingModel : BaseModel<BuildingModel>, ICommonModel, ICommonEffe
     public int getTotalUpgradeInSec(int level) { return getByTID(TID, level).BuildTimeSec; }
     public int getConstructionXP() { return ConstructionXP; }
 
-    public EResource getResourceProduced() { return resource(ProducesResource); }
+    public EResource getResourceProduced() { return ParseUtils.parseResource(ProducesResource); }
     public int getResourcePerHour() { return ResourcePerHour; }
     public int getHitPoints() { return Hitpoints; }
     public int getHousingSpace() { return HousingSpace; }
     public int getMaxRange() { return AttackRange; }
     public float getDamage() { return Damage; }
     public float getAttackSpeed() { return AttackSpeed; }
-    public float getDuration() { return 0; }
 
     public string getExportNameBase() { return ExportNameBase; }
     public string getExportName() { return ExportName; }
     public string getExportNameDestroyed() { return ExportNameDestroyed; }
     public Point getTotalSize() { return new Point(Width, Height); }
     public Sprite getUISprite() { return SpriteCache<GarnoVikSpriteCache>.Instance.getBuildingSprite(ExportName); }
-    public Sprite getUIBigSprite() { return getUISprite(); }
 
     public string getHitEffect() { return HitEffect; }
-
-    static EResource resource(string name)
-    {
-        return string.IsNullOrEmpty(name) ? EResource.SIZE : (EResource)Enum.Parse(typeof(EResource), name, true);
-    }
 }

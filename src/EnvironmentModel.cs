@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -42,42 +41,25 @@ public class EnvironmentModel : BaseModel<EnvironmentModel>, ICommonModel
 
     public string getName() { return Name; }
     public TID getTID() { return TID; }
-    public TID getTIDType() { return TID.TID_NONE; }
     public string getNameTID() { return NameTID; }
     public string getDescription() { return TextModel.findByNameAndReplaceLbs(InfoTID); }
     public int getLevel() { return Level; }
     public int getTHLevel() { return TownHallLevel; }
-    public int getResearchLevelReq() { return 0; }
     public ICommonModel getNextLevel() { return getBMNextLevel(TID); }
     public ICommonModel getLastLevel() { return getBMLastLevel(TID); }
     public ICommonModel getCMLevel(int level) { return getByTID(TID, level); }
 
-    public EResource getResourceCost() { return string.IsNullOrEmpty(RemoveResource) ? EResource.SIZE : (EResource)Enum.Parse(typeof(EResource), RemoveResource, true); }
-    public EResource getResourceCost2() { return EResource.SIZE; }
+    public EResource getResourceCost() { return ParseUtils.parseResource(RemoveResource); }
     public string getResourceCostStr() { return RemoveResource; }
     public string getBuildResource() { return RemoveResource; }
-    public string getBuildResource2() { return string.Empty; }
     public int getCost() { return RemoveCost; }
-    public int getCost2() { return 0; }
     public int getUpgradeCost() { return 0; }
-    public int getUpgradeCost2() { return 0; }
     public int getTotalUpgradeInSec() { return RemoveTimeSec; }
     public int getTotalUpgradeInSec(int level) { return RemoveTimeSec; }
     public int getConstructionXP() { return RemoveXP; }
 
-    public EResource getResourceProduced() { return EResource.SIZE; }
-    public int getResourcePerHour() { return 0; }
-    public int getHitPoints() { return 0; }
-    public int getHousingSpace() { return 0; }
-    public int getMaxRange() { return 0; }
-    public float getDamage() { return 0; }
-    public float getAttackSpeed() { return 0; }
-    public float getDuration() { return 0; }
-
     public string getExportNameBase() { return ExportNameBase; }
     public string getExportName() { return ExportName; }
-    public string getExportNameDestroyed() { return ExportName; }
     public Point getTotalSize() { return new Point(EnvWidth, EnvHeight); }
     public Sprite getUISprite() { return SpriteCache<GarnoVikSpriteCache>.Instance.getBuildingSprite(ExportName); }
-    public Sprite getUIBigSprite() { return getUISprite(); }
 }

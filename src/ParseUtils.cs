@@ -7,4 +7,10 @@ public static class ParseUtils
     {
         return (T)Enum.Parse(typeof(T), prefix + name);
     }
+
+    /// <summary>The resource named (in any case); EResource.SIZE (none) for an empty name.</summary>
+    public static EResource parseResource(string name)
+    {
+        return string.IsNullOrEmpty(name) ? EResource.SIZE : (EResource)Enum.Parse(typeof(EResource), name, true);
+    }
 }

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -37,8 +36,8 @@ public class ResearchesMiscModel : BaseModel<ResearchesMiscModel>, ICommonModel
     public ICommonModel getLastLevel() { return getBMLastLevel(TID); }
     public ICommonModel getCMLevel(int level) { return getByTID(TID, level); }
 
-    public EResource getResourceCost() { return resource(UpgradeResource); }
-    public EResource getResourceCost2() { return resource(UpgradeResource2); }
+    public EResource getResourceCost() { return ParseUtils.parseResource(UpgradeResource); }
+    public EResource getResourceCost2() { return ParseUtils.parseResource(UpgradeResource2); }
     public string getResourceCostStr() { return UpgradeResource; }
     public string getBuildResource() { return UpgradeResource; }
     public string getBuildResource2() { return UpgradeResource2; }
@@ -51,24 +50,8 @@ public class ResearchesMiscModel : BaseModel<ResearchesMiscModel>, ICommonModel
     public int getTotalUpgradeInSec(int level) { return getByTID(TID, level).UpgradeTimeH * 3600; }
     public int getConstructionXP() { ResearchesMiscModel next = getBMNextLevel(TID); return next == null ? 0 : next.UpgradeExp; }
 
-    public EResource getResourceProduced() { return EResource.SIZE; }
-    public int getResourcePerHour() { return 0; }
-    public int getHitPoints() { return 0; }
-    public int getHousingSpace() { return 0; }
-    public int getMaxRange() { return 0; }
-    public float getDamage() { return 0; }
-    public float getAttackSpeed() { return 0; }
-    public float getDuration() { return 0; }
-
     public string getExportNameBase() { return IconExportName; }
     public string getExportName() { return IconExportName; }
-    public string getExportNameDestroyed() { return IconExportName; }
-    public Point getTotalSize() { return new Point(1, 1); }
     public Sprite getUISprite() { return SpriteCache<GarnoVikSpriteCache>.Instance.getGUISprite(IconExportName); }
     public Sprite getUIBigSprite() { return SpriteCache<GarnoVikSpriteCache>.Instance.spriteByName(BigPicture); }
-
-    static EResource resource(string name)
-    {
-        return string.IsNullOrEmpty(name) ? EResource.SIZE : (EResource)Enum.Parse(typeof(EResource), name, true);
-    }
 }

@@ -38,46 +38,34 @@ public class TrapModel : BaseModel<TrapModel>, ICommonModel, ICommonEffectModel,
 
     public string getName() { return Name; }
     public TID getTID() { return TID; }
-    public TID getTIDType() { return TID.TID_NONE; }
     public string getNameTID() { return NameTID; }
     public string getDescription() { return TextModel.findByNameAndReplaceLbs(InfoTID); }
     public int getLevel() { return Level; }
     public int getTHLevel() { return TownHallLevel; }
-    public int getResearchLevelReq() { return 0; }
     public ICommonModel getNextLevel() { return getBMNextLevel(TID); }
     public ICommonModel getLastLevel() { return getBMLastLevel(TID); }
     public ICommonModel getCMLevel(int level) { return getByTID(TID, level); }
 
     public EResource getResourceCost() { return (EResource)Enum.Parse(typeof(EResource), BuildResource, true); }
-    public EResource getResourceCost2() { return EResource.SIZE; }
     public string getResourceCostStr() { return BuildResource; }
     public string getBuildResource() { return BuildResource; }
-    public string getBuildResource2() { return string.Empty; }
     public int getCost() { return BuildCost; }
-    public int getCost2() { return 0; }
     /// <summary>The cost of the next level, 0 at the last level.</summary>
     public int getUpgradeCost() { TrapModel next = getBMNextLevel(TID); return next == null ? 0 : next.BuildCost; }
-    public int getUpgradeCost2() { return 0; }
     /// <summary>The time to build this level.</summary>
     public int getTotalUpgradeInSec() { return BuildTimeSec; }
     public int getTotalUpgradeInSec(int level) { return getByTID(TID, level).BuildTimeSec; }
     public int getConstructionXP() { return ConstructionXP; }
 
-    public EResource getResourceProduced() { return EResource.SIZE; }
-    public int getResourcePerHour() { return 0; }
-    public int getHitPoints() { return 0; }
     public int getHousingSpace() { return HousingSpace; }
     public int getMaxRange() { return TriggerRadius; }
     public float getDamage() { return Damage; }
-    public float getAttackSpeed() { return 0; }
     public float getDuration() { return Duration; }
 
     public string getExportNameBase() { return ExportNameBase; }
     public string getExportName() { return ExportName; }
-    public string getExportNameDestroyed() { return ExportName; }
     public Point getTotalSize() { return new Point(Width, Height); }
     public Sprite getUISprite() { return SpriteCache<GarnoVikSpriteCache>.Instance.getBuildingSprite(ExportName); }
-    public Sprite getUIBigSprite() { return getUISprite(); }
 
     public string getHitEffect() { return DamageEffect; }
 

@@ -1,5 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
+using GooglePlayGames.BasicApi;
+using GooglePlayGames;
 
 public class AchievementManager
 {

@@ -282,26 +282,48 @@ public class ProgressTests : GameWorld
     }
 
     [Fact]
-    public void LevelsTwoToSixReachTheGameServicesAchievements()
+    public void LevelsTwoToSixReportTheGameServicesAchievementsOnce()
     {
         Start();
         Assert.True(GoogleSDKManager.Instance.isSignInSuccessful());
         Assert.NotNull(GoogleSDKManager.Instance.getAchievementMan());
-        string log = Host(ReachLevel2());                               // level 2: one achievement reached (Android-only, so not sent)
-        Assert.Equal((1, 1), (Lines(log, "player_reach_level {level=2}"), Lines(log, "[Log] asdfasd")));
-        var old = Console.Out;
-        var more = new System.IO.StringWriter();
-        Console.SetOut(more);
-        try
-        {
-            for (int level = 2; level < 6; level++)                    // the experience to the next level, each time
-                Main.getResourceM().modifyCurrentValue(EResource.EXPERIENCE, PowerLevelExperienceModel.FindByName(level.ToString()).MaxExp - Main.getPlayerInfo().getPlayerXP());
-        }
-        finally { Console.SetOut(old); }
-        Assert.Equal(6, Main.getPlayerInfo().getPlayerLevel());
-        Assert.Equal(4, Lines(more.ToString(), "player_reach_level"));
-        Assert.Equal(2 + 3 + 4 + 5, Lines(more.ToString(), "[Log] asdfasd"));   // level n reaches the n - 1 achievements up to it
+        string log = Host(ReachLevel2());                               // level 2: its achievement reported, unlocked
+        Assert.Equal((1, 1), (Lines(log, "player_reach_level {level=2}"), Lines(log, "PlayGames ReportProgress ACHIEVEMENT_ID_NEW_COMMANDER 100 unlocked")));
+        string more = Out(RaiseToLevel6);
+        Assert.Equal(4, Lines(more, "player_reach_level"));
+        foreach (var id in new[] { "COMPETENT", "AWESOME", "BULWARK", "MASTER" })  // each level its own; those unlocked are not sent again
+            Assert.Equal(1, Lines(more, "PlayGames ReportProgress ACHIEVEMENT_ID_" + id + " 100 unlocked"));
+        Assert.Equal(4, Lines(more, "PlayGames ReportProgress"));
         Assert.Equal("6", SaveSys.getString("CURRENT_LEVEL", ""));
+
+        string second = Out(() =>                                       // a second start (the server keeps no level): level 6 again
+        {
+            PlayerLoop.Reset();
+            StartVillage();
+            Assert.True(Time.time < 10);
+            RaiseToLevel6();
+            PlayerLoop.RealTime = false;
+            RunUntil(() => Time.time > 11, 400);                        // the check of every level, 10 s after the sign-in, finds them unlocked
+        });
+        Assert.DoesNotContain("report progress", second, StringComparison.OrdinalIgnoreCase);
+    }
+
+    // The experience to the next level, each time, up to level 6.
+    static void RaiseToLevel6()
+    {
+        for (int level = Main.getPlayerInfo().getPlayerLevel(); level < 6; level++)
+            Main.getResourceM().modifyCurrentValue(EResource.EXPERIENCE, PowerLevelExperienceModel.FindByName(level.ToString()).MaxExp - Main.getPlayerInfo().getPlayerXP());
+        Assert.Equal(6, Main.getPlayerInfo().getPlayerLevel());
+    }
+
+    static string Out(Action run)
+    {
+        var old = Console.Out;
+        var sw = new System.IO.StringWriter();
+        Console.SetOut(sw);
+        try { run(); }
+        finally { Console.SetOut(old); }
+        return sw.ToString();
     }
 
     static int Lines(string log, string what) => log.Split('\n').Count(l => l.Contains(what));

@@ -1,4 +1,4 @@
-// The army's part of the scene: the research lab's, the barrack's and the defense army's dialogs among the building
+// The army's part of the scene: the research lab's, the barrack's, the defense army's and the spell house's dialogs among the building
 // dialogs, the support camp's dialog, the inventory (with the chest's slot machine) and the active items with the buttons
 // that open them, each with its buttons' onClick; and the production manager's end of a queue reaching the GUIManager.
 using System.Collections.Generic;
@@ -42,11 +42,24 @@ public static partial class Scene
         }
         Click(defense.gameObject, "Dialog/CloseButton", defense.hide);
 
+        var spell = Make("SpellDialog", typeof(GUISpellDialog),
+            c => c.GetComponent<GUISpellDialog>()._type = GUIBuildingDialog.DIALOG_TYPE.SPELL, dialogs).GetComponent<GUISpellDialog>();
+        Click(spell.gameObject, "Dialog/Content/Mana/RechargeButton", spell.clickInRecharge);
+        Click(spell.gameObject, "Dialog/Content/Mana/Production/RemoveButton", spell.clickInRemove);
+        Click(spell.gameObject, "Dialog/Content/Mana/Production/FinishNowButton", spell.clickInFinishNow);
+        for (int i = 0; i < SpellEquipped.MAX_SPELLS_EQUIPPED; i++)
+        {
+            int slot = i;
+            Click(spell.gameObject, "Dialog/Content/Battle/Slot" + i, () => spell.clickInSlot(slot));
+            Click(spell.gameObject, "Dialog/Content/Battle/Slot" + i + "/Remove", () => spell.clickInRemoveSpell(slot));
+        }
+        Click(spell.gameObject, "Dialog/CloseButton", spell.hide);
+
         // The dialogs the manager holds: what its Awake does with the ones the scene puts under it.
         var manager = dialogs.GetComponent<GUIBuildingDialogManager>();
         typeof(GUIBuildingDialogManager).GetField("_dialogs", BindingFlags.Instance | BindingFlags.NonPublic)
             .SetValue(manager, new List<GUIBuildingDialog>(manager.GetComponentsInChildren<GUIBuildingDialog>(true)));
-        foreach (var d in new GUIElement[] { research, barrack, defense }) g.addGUIElement(d);
+        foreach (var d in new GUIElement[] { research, barrack, defense, spell }) g.addGUIElement(d);
 
         // The support camp's troops (a GUIDialog: it joins the GUIManager as it wakes), with the remove bar's buttons.
         var support = Make("SupportCampDataDialog", typeof(GUISupportCampDataDialog), null, gui.transform).GetComponent<GUISupportCampDataDialog>();

@@ -37,12 +37,12 @@ public class ArmyTests : GameWorld
 
     static string Dump(string path) => Host("dump " + path).Replace("\r", "");
     static string Alerts() => Dump("BothGUIManager/AlertMessages");
-    static Building B(string name) => BattleMap.Instance.getAllBuidings().Cast<Building>().First(b => b.buildingModel.Name == name);
+    internal static Building B(string name) => BattleMap.Instance.getAllBuidings().Cast<Building>().First(b => b.buildingModel.Name == name);
     static Player Me => DataPersistent.Instance.getMainPlayer();
     static ResourceManager Res => Me.getResourceM();
 
     // "tap X Y" on an entity: the screen point of its centre.
-    static string Tap(BattleMapGameEntity e)
+    internal static string Tap(BattleMapGameEntity e)
     {
         Vector3 p = Camera.main.WorldToScreenPoint(e.getCenter());
         return "tap " + (int)p.x + " " + (int)p.y;
@@ -56,11 +56,11 @@ public class ArmyTests : GameWorld
     }
 
     // Upgrades the building through its upgrade button and finishes the work now for gems.
-    static void LevelUp(Building b) => Host(Tap(b), "frames 3", "click " + Buttons + "UpgradeButton", Upgrade, "frames 3", Tap(b), "frames 3",
+    internal static void LevelUp(Building b) => Host(Tap(b), "frames 3", "click " + Buttons + "UpgradeButton", Upgrade, "frames 3", Tap(b), "frames 3",
         "click " + Buttons + "FinishNowButton", Accept, "frames 5");
 
     // A building bought in the shop (from its category's list), placed where the shop puts it and finished now for gems.
-    static Building Build(string category, string name)
+    internal static Building Build(string category, string name)
     {
         Host("click GUIManager/ShopButton", "click GUIManager/GUIShop/" + category + "Category", "click GUIManager/GUIShop/ShopDialog/Scroll/List/" + name,
             "frames 3", "click GUIManager/sharedConstructionButtons/Accept", "frames 3");
@@ -174,51 +174,32 @@ public class ArmyTests : GameWorld
     }
 
     [Fact]
-    public void SpellHouseBrewsManaForGoldIntoTheStorage()
+    public void TheSpellHouseDialogBrewsManaForGoldOnTimeOrAtOnceForGems()
     {
         Village();
+        const string Mana = Dialogs + "SpellDialog/Dialog/Content/Mana/";
         Build("Resource", "Mana Storage");
-        Assert.Equal(20, Res.getMaxValue(EResource.MANA));
-
-        // The spell house's dialog is not in the game's code: the house's calls, as the dialog would make them.
         var house = (SpellHouse)B("Spell House");
-        Assert.True(house.hasEnoughtResource());
-        house.onProduceButtonHandler();
+        Host(Tap(house), "frames 3", "click " + Buttons + "SpellsButton", "click " + Mana + "RechargeButton", "frames 2");
         Assert.Equal(700 - 20 * 10, Res.getCurrentValue(EResource.GOLD));
-        house.removeManaToProduction();
+        Assert.Contains("Amount: 20", Dump(Mana + "Production"));
+        Host("click " + Mana + "Production/RemoveButton");
         Assert.Equal(510, Res.getCurrentValue(EResource.GOLD));
-        Assert.Equal(1, house.getRemainingMana());
         Wait(6);
         Assert.Equal(1, Res.getCurrentValue(EResource.MANA));
-        house.finishProduction(Res.gemsForTime(17 * 6));
+        Host("click " + Mana + "Production/FinishNowButton", Accept, "frames 3");
         Assert.Equal(19, Res.getCurrentValue(EResource.MANA));
-        Assert.False(UnitProductionManager.Instance.isProductionOn(house.getID()));
-        PlayerLoop.RunFrames(5);
-        Assert.True(Sent("TrainMana", "10") && Sent("CancelManaProduction", "10", "1") && Sent("FinishNowTrainMana", "10"));
-        Res.setCurrentValue(EResource.GOLD, 9);
-        Assert.False(house.hasEnoughtResource()); // the last mana costs 10 gold
-    }
+        Assert.Contains("NoProduction: No mana recharging", Dump(Mana + "NoProduction"));
 
-    [Fact]
-    public void SpellsUnlockWithTheTownLevelAndAreEquippedSwappedAndUnequipped()
-    {
-        Village();
-        var spells = ((SpellHouse)B("Spell House")).getSpellSys();
-        spells.checkNewSpells();
-        Assert.Equal(new[] { TID.TID_SPELL_HEAL }, spells.getAllSpellsInfo().Select(s => s.getTID()));
-        Res.modifyCurrentValue(EResource.EXPERIENCE, 80); // player level 3, which the town hall's level 2 needs
-        LevelUp(B("Town Hall"));
-        Assert.Contains(TID.TID_SPELL_EMPOWER, spells.getAllSpellsInfo().Select(s => s.getTID()));
-
-        // The spell dialog is not in the game's code: the player's equipped spells, as it would set them.
-        var equipped = Me.getSpellEquipped();
-        equipped.equipSpell(TID.TID_SPELL_HEAL, 0);
-        equipped.equipSpell(TID.TID_SPELL_EMPOWER, 2);
-        equipped.swapSpellPos(0, 1);
-        equipped.unEquipSpell(2);
-        Assert.Equal(new[] { TID.TID_NONE, TID.TID_SPELL_HEAL, TID.TID_NONE, TID.TID_NONE }, equipped.getSpells());
-        PlayerLoop.RunFrames(5);
-        Assert.True(Sent("SetSpell", "30001", "0", "30007", "0") && Sent("SetSpell", "0", "30001", "30007", "0") && Sent("SetSpell", "0", "30001", "0", "0"));
+        // The last mana costs 10 gold: with 4 held, the rest is bought with gems first.
+        Res.setCurrentValue(EResource.GOLD, 4);
+        Host("click " + Mana + "RechargeButton", "frames 2", Accept, "frames 3");
+        Assert.Equal(0, Res.getCurrentValue(EResource.GOLD));
+        Assert.True(UnitProductionManager.Instance.isProductionOn(house.getID()));
+        Host("click " + Mana + "RechargeButton", "frames 2");
+        Assert.Contains("Mana is full or already recharging", Alerts());
+        Assert.True(Sent("TrainMana", "10") && Sent("CancelManaProduction", "10", "1") && Sent("FinishNowTrainMana", "10")
+            && Sent("BuyResources", ResourceManager.EResourceToTID(EResource.GOLD).ToStringAsInt(), "6"));
     }
 
     [Fact]

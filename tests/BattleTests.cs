@@ -117,13 +117,22 @@ public class BattleTests : GameWorld
     }
 
     [Fact]
-    public void ASpellIsCastByTapWithItsManaAndAnAntiMagicTowerRefusesItsCells()
+    public void SpellsEquippedInTheSpellHouseAreCastByTapWithTheirManaAndAnAntiMagicTowerRefusesItsCells()
     {
+        const string Spells = "GUIManager/BuildingDialogs/SpellDialog/Dialog/Content/";
         Enter("pve1", "Attack", "EnterBattle", player =>
         {
-            player.getSpellEquipped().equipSpell(TID.TID_SPELL_EMPOWER, 0);
-            player.getResourceM().setMaxValue(EResource.MANA, 100);
-            player.getResourceM().setCurrentValue(EResource.MANA, 20);
+            player.getResourceM().modifyCurrentValue(EResource.EXPERIENCE, 80); // player level 3: the town hall's level 2, which unlocks rage
+            player.getResourceM().setCurrentValue(EResource.GOLD, 2500);
+            ArmyTests.LevelUp(ArmyTests.B("Town Hall"));
+            ArmyTests.Build("Resource", "Mana Storage");
+            Host("frames 8", ArmyTests.Tap(ArmyTests.B("Spell House")), "frames 3", "click GUIManager/BuildingsButtons/Buttons/SpellsButton",
+                "click " + Spells + "Mana/RechargeButton", "click " + Spells + "Mana/Production/FinishNowButton",
+                "click BothGUIManager/ConfirmationDialog/Dialog/Content/OneButton/Button", "frames 3");
+            Host("click " + Spells + "Book/List/Heal", "click " + Spells + "Book/List/Rage", "click " + Spells + "Battle/Slot0",
+                "click " + Spells + "Battle/Slot1", "click " + Spells + "Battle/Slot1/Remove", "click GUIManager/BuildingDialogs/SpellDialog/Dialog/CloseButton");
+            foreach (string slots in new[] { "30001\",\"30007\",\"0", "30007\",\"30001\",\"0", "30007\",\"0\",\"0" })
+                Assert.True(RunUntil(() => Lines().Contains("cmd SetSpell uid=ME args=[\"" + slots + "\",\"0\"]")));
         });
         var items = Battle.getAttackItems();
         Assert.Equal(TID.TID_SPELL_EMPOWER, items.getItems()[2].getTID());

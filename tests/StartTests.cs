@@ -112,8 +112,10 @@ public class StartTests : GameWorld
         StartSession();
         string uid = Client.getClientSingleton().getID();
         Assert.True(Skip(() => Host("dump ModalPanel").Contains("Title: Are you still there?"), 400));
-        Assert.True(Wait(() => System.Text.RegularExpressions.Regex.IsMatch(server.Lines(),     // the heartbeat: its node online until "o"
-            "io NodeUpdate uid=" + uid + " \\{\"i\":\"" + uid + "\".*\"n\":\\{\"o\":")));
+        long[] Online() => System.Text.RegularExpressions.Regex.Matches(server.Lines(),     // the heartbeat: its node online until "o"
+            "io NodeUpdate uid=" + uid + " \\{\"i\":\"" + uid + "\".*\"n\":\\{\"o\":\"(\\d+)\"").Select(m => long.Parse(m.Groups[1].Value)).ToArray();
+        Assert.True(Wait(() => Online().Length == 3));                  // every 110 s
+        Assert.All(Online().Zip(Online().Skip(1), (a, b) => b - a), d => Assert.InRange(d, 110, 111));
         Assert.True(Skip(() => Host("dump ModalPanel").Contains("Title: Disconnected"), 40));
         Assert.True(Wait(() => server.Lines().Contains("io disconnect uid=" + uid)));
 
@@ -133,7 +135,7 @@ public class StartTests : GameWorld
         var clock = SingletonEntity<GlobalTimePlanner>.Instance;
         double before = clock.nowSec();
         Pause(30);
-        Assert.Equal(30 + 30, clock.nowSec() - before, 1);             // the frame's time, and the paused time added to it
+        Assert.Equal(30, clock.nowSec() - before, 1);                  // the paused time, once
         Assert.False(Wait(() => server.Lines().Contains("io disconnect uid=" + uid), 1000));
 
         Pause(61);
@@ -232,7 +234,7 @@ public class StartTests : GameWorld
         return cond();
     }
 
-    // The application paused for that long: no frame runs in a paused app, so the time passes in one frame.
+    // The application paused for that long: a paused app runs no frame, only the real time passes.
     static void Pause(int seconds)
     {
         PlayerLoop.Pause(true);

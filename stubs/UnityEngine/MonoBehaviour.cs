@@ -83,10 +83,9 @@ namespace UnityEngine
         internal void Sync()
         {
             if (_destroyed || _go == null) return;
-            bool active = _go.activeInHierarchy;
-            if (active) Awaken();
+            if (_go.activeInHierarchy) Awaken();
             if (_destroyed) return;
-            bool live = active && enabled && _awake;
+            bool live = _go.activeInHierarchy && enabled && _awake; // an Awake that deactivates its object: no OnEnable
             if (live == _live) return;
             _live = live;
             Send(live ? "OnEnable" : "OnDisable");

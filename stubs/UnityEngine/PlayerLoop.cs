@@ -16,22 +16,25 @@ namespace UnityEngine
 
         /// <summary>True once Application.Quit (or Quit) has run.</summary>
         public static bool QuitRequested { get; private set; }
+        static bool s_paused;
 
         /// <summary>When set (the host), a frame waits until its time has come on the wall clock, as a device's frames do,
         /// so what runs outside the loop (the network) keeps pace with the game's time.</summary>
         public static bool RealTime;
         static readonly System.Diagnostics.Stopwatch s_clock = new System.Diagnostics.Stopwatch();
 
-        /// <summary>One frame: time step, this frame's input, Start, Update, coroutines, invokes, LateUpdate, then due destroys.</summary>
+        /// <summary>One frame: time step, this frame's input, Start, Update, coroutines, invokes, LateUpdate, then due destroys.
+        /// A paused application runs none: only the real time passes.</summary>
         public static void RunFrame()
         {
+            if (s_paused) { Time.Advance(true); return; }
             if (RealTime)
             {
                 if (!s_clock.IsRunning) s_clock.Start();
                 double wait = (Time.time + Time.step) * 1000 - s_clock.Elapsed.TotalMilliseconds;
                 if (wait > 0) System.Threading.Thread.Sleep((int)wait);
             }
-            Time.Advance();
+            Time.Advance(false);
             Input.NextFrame();
             foreach (var b in s_behaviours.ToArray())
                 if (!b._started && b.isActiveAndEnabled && b._awake) b.RunStart();
@@ -73,7 +76,7 @@ namespace UnityEngine
         }
 
         /// <summary>OnApplicationPause(paused) on every live script.</summary>
-        public static void Pause(bool paused) { foreach (var b in s_behaviours.ToArray()) if (b.isActiveAndEnabled && b._awake) b.Send("OnApplicationPause", paused); }
+        public static void Pause(bool paused) { s_paused = paused; foreach (var b in s_behaviours.ToArray()) if (b.isActiveAndEnabled && b._awake) b.Send("OnApplicationPause", paused); }
 
         /// <summary>A clean world for the next test: every object destroyed, time, input and loaded placeholders reset.</summary>
         public static void Reset()
@@ -81,7 +84,7 @@ namespace UnityEngine
             DestroyAll();
             foreach (var go in s_objects) if (!go._asset) { go._destroyed = true; go._components.ForEach(c => c._destroyed = true); } // made by OnDestroy meanwhile
             s_objects.Clear(); s_behaviours.Clear(); s_coroutines.Clear(); s_invokes.Clear(); s_destroys.Clear();
-            QuitRequested = false;
+            QuitRequested = s_paused = false;
             Time.Reset(); Input.Reset(); Resources.Reset(); Camera.s_main = null; s_clock.Reset();
         }
 

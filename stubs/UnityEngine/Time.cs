@@ -8,11 +8,12 @@ namespace UnityEngine
         static float s_levelLoad;
         public static float deltaTime => step;
         public static float time { get; private set; }
-        public static float realtimeSinceStartup => time;
+        /// <summary>Game time and the time a pause took (which game time leaves out, as in Unity).</summary>
+        public static float realtimeSinceStartup { get; private set; }
         public static float timeSinceLevelLoad => time - s_levelLoad;
         public static int frameCount { get; private set; }
-        internal static void Advance() { frameCount++; time += step; }
-        internal static void Reset() { time = 0; frameCount = 0; s_levelLoad = 0; }
+        internal static void Advance(bool paused) { realtimeSinceStartup += step; if (paused) return; frameCount++; time += step; }
+        internal static void Reset() { time = realtimeSinceStartup = 0; frameCount = 0; s_levelLoad = 0; }
     }
 
     public static class Screen

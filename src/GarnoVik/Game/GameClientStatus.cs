@@ -89,8 +89,8 @@ namespace GarnoVik.Game
                     var remainingTimeSec = SingletonEntity<GlobalTimePlanner>.Instance.remainingTimeSec(setOnlineCt);
                     if(remainingTimeSec < 0)
                     {                        
-                        setOnlineCt = (int)SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + ONLINE_TIME_REFRESH_INTERVAL;
-                        double setOnlineUntilCt = (int)SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + ONLINE_TIME_REFRESH;
+                        setOnlineCt = (int)SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + (double)ONLINE_TIME_REFRESH_INTERVAL;
+                        double setOnlineUntilCt = (int)SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + (double)ONLINE_TIME_REFRESH;
                         var mapCell = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getMapCell();
                         var nodeJson = JSONNode.Parse("{}").AsObject;
                         nodeJson["i"] = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID();

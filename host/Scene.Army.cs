@@ -42,6 +42,12 @@ public static partial class Scene
         }
         Click(defense.gameObject, "Dialog/CloseButton", defense.hide);
 
+        // The army camps' room (the info dialog's ARMY_CAMP type: "Troops: current/max"), the army camp's button opens it.
+        var camp = Make("ArmyCampDialog", typeof(GUIInfoDialog),
+            c => c.GetComponent<GUIInfoDialog>()._type = GUIBuildingDialog.DIALOG_TYPE.ARMY_CAMP, dialogs).GetComponent<GUIInfoDialog>();
+        Click(camp.gameObject, "Dialog/CloseButton", camp.hide);
+        g.addGUIElement(camp);
+
         // The dialogs the manager holds: what its Awake does with the ones the scene puts under it.
         var manager = dialogs.GetComponent<GUIBuildingDialogManager>();
         typeof(GUIBuildingDialogManager).GetField("_dialogs", BindingFlags.Instance | BindingFlags.NonPublic)

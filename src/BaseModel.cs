@@ -90,10 +90,10 @@ public class BaseModel<T> where T : BaseModel<T>, new()
         return getByTID(tid, 1);
     }
 
-    /// <summary>The row one level above this one, or null at the last level.</summary>
+    /// <summary>The row one level above this one, or this row at the last level.</summary>
     public T getBMNextLevel()
     {
-        return getBMNextLevel(tidOf((T)this));
+        return getBMNextLevel(tidOf((T)this)) ?? (T)this;
     }
 
     public T getBMNextLevel(TID tid)

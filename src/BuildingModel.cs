@@ -77,7 +77,7 @@ public class BuildingModel : BaseModel<BuildingModel>, ICommonModel, ICommonEffe
     public string getDescription() { return TextModel.findByNameAndReplaceLbs(InfoTID); }
     public int getLevel() { return Level; }
     public int getTHLevel() { return TownHallLevel; }
-    public ICommonModel getNextLevel() { return getBMNextLevel(TID); }
+    public ICommonModel getNextLevel() { return getBMNextLevel(TID) ?? this; }
     public ICommonModel getLastLevel() { return getBMLastLevel(TID); }
     public ICommonModel getCMLevel(int level) { return getByTID(TID, level); }
 

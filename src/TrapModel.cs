@@ -42,7 +42,7 @@ public class TrapModel : BaseModel<TrapModel>, ICommonModel, ICommonEffectModel,
     public string getDescription() { return TextModel.findByNameAndReplaceLbs(InfoTID); }
     public int getLevel() { return Level; }
     public int getTHLevel() { return TownHallLevel; }
-    public ICommonModel getNextLevel() { return getBMNextLevel(TID); }
+    public ICommonModel getNextLevel() { return getBMNextLevel(TID) ?? this; }
     public ICommonModel getLastLevel() { return getBMLastLevel(TID); }
     public ICommonModel getCMLevel(int level) { return getByTID(TID, level); }
 

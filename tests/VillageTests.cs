@@ -290,19 +290,21 @@ public class VillageTests : GameWorld
     public void TheInfoDialogShowsTheBarsOfWhatTheBuildingDoes()
     {
         Village();
-        string Info(string name)
+        string Info(string name, string button = "InfoButton", string dialog = "InfoDialog")
         {
-            Button(B(name), "InfoButton");
-            string shown = Host("dump GUIManager/BuildingDialogs/InfoDialog");
-            Host("click GUIManager/BuildingDialogs/InfoDialog/Dialog/CloseButton");
+            Button(B(name), button);
+            string shown = Host("dump GUIManager/BuildingDialogs/" + dialog);
+            Host("click GUIManager/BuildingDialogs/" + dialog + "/Dialog/CloseButton");
             return shown;
         }
         string storage = Info("Gold Storage");
         foreach (string shown in new[] { "Gold Storage ( Level 1 )", "Hitpoints:  400/400", "Storage:  1000/1500", "Description: Keeps your gold safe." })
             Assert.Contains(shown, storage);
         Assert.Contains("Damage:", Info("Archer Tower"));
-        Assert.Contains("Troops:", Info("Defense Army"));
+        Assert.Contains("Troops:  4/8", Info("Defense Army"));                        // its 4 footmen, 8 at its last level
         Assert.Contains("Production:", Info("Gold Mine"));
+        Assert.Contains("Hitpoints:  250/250", Info("Builder Hut"));                  // its last level
+        Assert.Contains("Troops:  10/20", Info("Army Camp", "ArmyCampButton", "ArmyCampDialog"));   // the camps' room
     }
 
     [Fact]

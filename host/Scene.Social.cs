@@ -84,6 +84,9 @@ public static partial class Scene
             Click(c, "Dialog/Content/Bot/DonationData/SendButton", dialog.clickInSend);
         });
 
+        // The GUI element named RankDialog (GUIManager.Dialogs), which the clan tab's View in map hides; no class of its own.
+        Make("RankDialog", typeof(GUIDialog));
+
         Make("PromotionDialog", typeof(GUIPromotionDialog), c =>
             Click(c, "Dialog/Content/OkButton", c.GetComponent<GUIPromotionDialog>().clickInOk), GameObject.Find("BothGUIManager").transform);
 

@@ -155,6 +155,8 @@ public class SocialTests : GameWorld
         Wait("IdToCell uid=" + Me + " args=[\"wolf2\"]");
         RunUntil(() => false, 30);
         Assert.DoesNotContain("DonationData", Host("dump " + Donate + "Bot"));
+        Do("click DonateTroopDialog/Dialog/CloseButton", "click " + Member("npc1"), "click " + Menu + "ViewInMap");   // Bob's village on the map
+        Assert.True(RunUntil(() => SceneManager.Instance.isBigMapScene() && !SceneManager.Instance.isLoadingScene()));
     }
 
     // Host lines at a person's pace: the chat and the menus slide and fade for a few frames after each.

@@ -118,8 +118,8 @@ public class VillageTests : GameWorld
         Host("click GUIManager/UpgradeDataDialog/Dialog/CloseButton");
         TownHall2();
         Assert.Equal(2, BuildingManager.Instance.getMainBaseLevel());
-        // Town hall 2 allows the defense army, which level 1 did not.
-        Assert.Equal("UnlockBuilding", Sent("UnlockBuilding", "\"10021\"]"));
+        // Town hall 1 already allows the defense army (the starting village has one): level 2 unlocks no new kind.
+        Assert.Equal("not sent", Sent("UnlockBuilding"));
     }
 
     [Fact]

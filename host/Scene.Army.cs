@@ -1,4 +1,4 @@
-// The army's part of the scene: the research lab's, the barrack's, the defense army's and the spell house's dialogs among the building
+// The army's part of the scene: the research lab's, the barrack's, the defense army's, the spell house's and the army camp's dialogs among the building
 // dialogs, the support camp's dialog, the inventory (with the chest's slot machine) and the active items with the buttons
 // that open them, each with its buttons' onClick; and the production manager's end of a queue reaching the GUIManager.
 using System.Collections.Generic;
@@ -55,11 +55,16 @@ public static partial class Scene
         }
         Click(spell.gameObject, "Dialog/CloseButton", spell.hide);
 
+        // The army camps' room (the info dialog's ARMY_CAMP type: "Troops: current/max"), the army camp's button opens it.
+        var camp = Make("ArmyCampDialog", typeof(GUIInfoDialog),
+            c => c.GetComponent<GUIInfoDialog>()._type = GUIBuildingDialog.DIALOG_TYPE.ARMY_CAMP, dialogs).GetComponent<GUIInfoDialog>();
+        Click(camp.gameObject, "Dialog/CloseButton", camp.hide);
+
         // The dialogs the manager holds: what its Awake does with the ones the scene puts under it.
         var manager = dialogs.GetComponent<GUIBuildingDialogManager>();
         typeof(GUIBuildingDialogManager).GetField("_dialogs", BindingFlags.Instance | BindingFlags.NonPublic)
             .SetValue(manager, new List<GUIBuildingDialog>(manager.GetComponentsInChildren<GUIBuildingDialog>(true)));
-        foreach (var d in new GUIElement[] { research, barrack, defense, spell }) g.addGUIElement(d);
+        foreach (var d in new GUIElement[] { research, barrack, defense, spell, camp }) g.addGUIElement(d);
 
         // The support camp's troops (a GUIDialog: it joins the GUIManager as it wakes), with the remove bar's buttons.
         var support = Make("SupportCampDataDialog", typeof(GUISupportCampDataDialog), null, gui.transform).GetComponent<GUISupportCampDataDialog>();

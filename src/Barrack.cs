@@ -126,18 +126,46 @@ public class Barrack : Building
         return sec;
     }
 
+    /// <summary>The gems for the units that finishNow trains.</summary>
     public int getGemsToFinishNow()
     {
-        return Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().gemsForTime((float)getRemainingSec());
+        double sec;
+        unitsWithRoom(out sec);
+        return Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().gemsForTime((float)sec);
     }
 
-    /// <summary>Trains every queued unit at once (the gems are the caller's to take).</summary>
+    /// <summary>
+    /// How many queued units, from the head on, the army camps have room for now, and the seconds
+    /// they take to train.
+    /// </summary>
+    private int unitsWithRoom(out double sec)
+    {
+        sec = 0;
+        Productions.UnitProduction prod = getProduction();
+        if (prod == null)
+            return 0;
+        ResourceManager rm = Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM();
+        int room = rm.getMaxValue(EResource.POBLATION) - rm.getCurrentValue(EResource.POBLATION), n = 0;
+        foreach (Productions.UnitProduction.QueuedUnit u in prod.getQueue())
+        {
+            UnitModel model = BaseModel<UnitModel>.getByTID(u.tid, u.level);
+            if ((room -= model.HousingSpace) < 0)
+                break;
+            sec += n++ == 0 ? prod.remainingSec : model.TrainingTime;
+        }
+        return n;
+    }
+
+    /// <summary>
+    /// Trains at once the queued units that the army camps have room for (the gems are the caller's
+    /// to take); the rest stay queued.
+    /// </summary>
     public void finishNow()
     {
-        UnitProductionManager upm = Singleton<UnitProductionManager>.Instance;
-        while (upm.isProductionOn(getID()))
+        double sec;
+        for (int n = unitsWithRoom(out sec); n > 0; n--)
         {
-            upm.finishOneUnitOfTheProductionInProgress(getID());
+            Singleton<UnitProductionManager>.Instance.finishOneUnitOfTheProductionInProgress(getID());
         }
         Client.sendCmd(CMD.FinishNowTrainUnit, this, getID().ToString());
     }

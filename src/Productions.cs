@@ -115,6 +115,9 @@ public class Productions
             return u;
         }
 
+        /// <summary>The queued units, the one in progress first.</summary>
+        public IList<QueuedUnit> getQueue() { return queue; }
+
         public QueuedUnit getUnitInProgress()
         {
             return queue.Count == 0 ? null : queue[0];

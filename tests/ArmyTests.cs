@@ -160,13 +160,16 @@ public class ArmyTests : GameWorld
         for (int i = 0; i < 20; i++) Assert.True(barrack.trainUnit(TID.TID_FOOTMAN));
         Assert.Equal(TID.TID_TEXT_BARRACK_CAPACITY_FULL, barrack.whyCannotTrain(footman));
         Assert.Equal(20 * 20, barrack.getRemainingSec(), 0);
-        Assert.Equal(Res.gemsForTime(400), barrack.getGemsToFinishNow());
         Assert.Equal(1000 - 20 * 25, Res.getCurrentValue(EResource.FOOD));
 
-        // The camps hold 20 and 10 are there: ten join, the rest wait in the barrack for room.
+        // The camps hold 20 and 10 are there: ten join, finished now for the gems of ten (or on time), the rest wait in the
+        // barrack for room.
+        Assert.Equal(Res.gemsForTime(200), barrack.getGemsToFinishNow());
+        barrack.finishNow();
         Wait(400);
         Assert.Equal(20, Res.getCurrentValue(EResource.POBLATION));
         Assert.Equal(10, barrack.getProduction().getUnitsLeft());
+        Assert.Equal(0, barrack.getGemsToFinishNow());
         Assert.True(barrack.cancelUnit(TID.TID_FOOTMAN));
         Assert.Equal(9, barrack.getProduction().getUnitsLeft());
         Res.setCurrentValue(EResource.FOOD, 0);

@@ -132,7 +132,7 @@ public class BattleMapEntityController : MonoBehaviour
     #region upgrade
 
     /// <summary>
-    /// Starts building (creating) or upgrading: takes the cost (not for a building from an item),
+    /// Starts building (creating) or upgrading: takes the cost (not for a defense building from an item),
     /// a builder and, when sendCommand, tells the server; then the timer runs. A zero build time
     /// finishes at once.
     /// </summary>
@@ -449,9 +449,10 @@ public class BattleMapEntityController : MonoBehaviour
         return Singleton<SceneManager>.Instance.isVillage();
     }
 
+    /// <summary>Only a defense building from an item skips the cost (BuildingManager.addCurrentEntity's rule).</summary>
     private bool isFromItem()
     {
-        Building building = _entity as Building;
+        DefenseBuilding building = _entity as DefenseBuilding;
         return building != null && building.isFromItem();
     }
 

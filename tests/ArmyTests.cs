@@ -110,6 +110,13 @@ public class ArmyTests : GameWorld
 
         lab.startResearch(UnitModel.getByTID(TID.TID_ARCHER, 1));
         Assert.Equal(400, Res.getCurrentValue(EResource.FOOD));
+        // The lab's upgrade costs its 5000 food while it researches too, and a cancel gives half of it back.
+        Res.setMaxValue(EResource.FOOD, 5400);
+        Res.setCurrentValue(EResource.FOOD, 5400);
+        lab.getController().beginUpgrade(false, false);
+        Assert.Equal(400, Res.getCurrentValue(EResource.FOOD));
+        lab.getController().cancelUpgrade();
+        Assert.Equal(2900, Res.getCurrentValue(EResource.FOOD));
         lab.getController().beginUpgrade(false, false);
         Assert.True(lab.isResearchingPaused());
         Wait(3600);

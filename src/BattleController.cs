@@ -6,7 +6,7 @@ using GarnoVik;
 /// battle ends when its time is over, when the whole base is destroyed, or when the attacker has no
 /// unit or squad left to spawn and none on the map (or through endTheBattle). Each frame the share
 /// destroyed and the stars (IStarsBehaviour) are worked out again into the BattleInfo; stolen loot
-/// goes into it from the buildings' events, stolen mana into the attack items.
+/// goes into it from the buildings' events until the battle ends, stolen mana into the attack items.
 /// Events: OnStartBattle; OnEndBattle, then OnPostEndBattle; OnCurStarsChanged(stars, stars won now).
 /// </summary>
 public class BattleController
@@ -142,6 +142,8 @@ public class BattleController
 
     private void onResourceStolen(BuildingResource building, int stolen)
     {
+        if (ended)
+            return;
         switch (building.resourceModel.TID)
         {
             case TID.TID_GOLD:

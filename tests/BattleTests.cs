@@ -90,6 +90,9 @@ public class BattleTests : GameWorld
         string screen = Host("dump GUIManager/Battle/Result");
         Assert.Contains("Destruction: Total destruction " + Mathf.RoundToInt(info.getCurPercentageDestroyed() * 100) + "%", screen);
         Assert.Contains("Gold: " + info.getCurResourceReward(EResource.GOLD), screen);
+        int gold = info.getCurResourceReward(EResource.GOLD);   // a storage hit after the end adds nothing
+        GarnoVik.BattleMapGameEntity.onResourceStolen(BattleMap.Instance.getAllBuidings().OfType<BuildingResource>().First(b => b.resourceModel.TID == TID.TID_GOLD), 7);
+        Assert.Equal(gold, info.getCurResourceReward(EResource.GOLD));
         Assert.True(RunUntil(() => Lines().Contains("cmd EndBattle")));
         string end = Lines().Split('\n').First(l => l.StartsWith("cmd EndBattle"));
         Assert.Contains("\\\"s\\\":\\\"" + info.getCurStars() + "\\\"", end);

@@ -11,7 +11,8 @@ using Xunit;
 /// Issue 8: units, defenses, projectiles, traps and status effects in an attack on the base the server sends, ticked by
 /// BattleMap.Update. Units are put down as BattleMap.tryToSpawnUnit does (preSpawnUnitForBattle, spawnUnitInBattle,
 /// which starts the battle). The base: town hall (68,72), gold mine (44,72), gold storage (44,96), archer tower
-/// (44,48, reach 40), cannon (116,48, reach 36), the defense army (92,72) with 4 footmen, walls (60..76,28), a bomb (56,62).
+/// (44,48, reach 40), cannon (116,48, reach 36), the defense army (92,72) with 4 footmen, walls (60..76,28), a bomb (56,62),
+/// a chicken trap (144,132) and a freeze trap (148,12).
 /// </summary>
 public class BattleAITests : GameWorld
 {
@@ -162,12 +163,15 @@ public class BattleAITests : GameWorld
     public void ATankSetsOffTheBombWhichBlastsAfterItsDelay()
     {
         EnterAttack();
-        var bomb = BattleMap.Instance.getAllTraps().Single();
+        var bomb = BattleMap.Instance.getAllTraps().Single(t => t.trapModel.TID == TID.TID_TRAP_MINE);
         Assert.Equal(BattleMapGameEntity.Status.alive, bomb.state);
         var tank = Spawn(TID.TID_TANK, 58, 70);
         Wait(() => bomb.state == BattleMapGameEntity.Status.trapTriggered, 30);
         Assert.DoesNotContain(20, Hits(12, tank)[0]); // HitDelay 0.5 s: 15 frames (the archer tower hits for 11)
         Assert.Contains(20, Hits(6, tank)[0]);
+        var chilled = Spawn(TID.TID_TANK, 150, 20);                      // the freeze trap: 10 and slower for 5 s
+        Assert.Contains(10, Hits(30, chilled)[0]);
+        Assert.Equal(chilled.unitModel.Speed / 2, chilled.speed, 3);
     }
 
     [Fact]
@@ -303,7 +307,7 @@ public class BattleAITests : GameWorld
     public void TheBombIgnoresDefendersAndGoesOffOnceForAllTheAttackersAround()
     {
         EnterAttack();
-        var bomb = BattleMap.Instance.getAllTraps().Single();
+        var bomb = BattleMap.Instance.getAllTraps().Single(t => t.trapModel.TID == TID.TID_TRAP_MINE);
         var defender = SpawnDefender(TID.TID_FOOTMAN, 58, 68);
         Run(30);
         Assert.Equal(BattleMapGameEntity.Status.alive, bomb.state);
@@ -360,16 +364,15 @@ public class BattleAITests : GameWorld
     public void ATransformedUnitTurnsIntoAnotherForTheTrapsTimeAndBack()
     {
         var map = EnterAttack();
-        var footman = Spawn(TID.TID_FOOTMAN, 20, 140);
-        Run(5);
+        var footman = Spawn(TID.TID_FOOTMAN, 150, 140);
         Send(footman, MessageType.Msg_TakeHitPoints, 9, -1);
-        Send(footman, MessageType.Msg_TransformTo, new TrapModel { Unit = "Archer", UnitLevel = 1, Duration = 1 }); // the chicken trap's
-        Assert.True(footman.isDisabled());
-        var archer = map.getAttackerTeam().getUnits().Last();
-        Assert.Equal(TID.TID_ARCHER, archer.unitModel.TID);
-        Assert.Equal(footman.getCell(), archer.getCell());
-        Assert.Equal(16, archer.getHealth()); // 36 of 45 is 16 of 20
-        Wait(() => archer.isDisabled(), 40);
+        Point at = footman.getCell();
+        Wait(() => { if (!footman.isDisabled()) at = footman.getCell(); return footman.isDisabled(); }, 30); // the chicken trap: a chicken for 5 s
+        var chicken = map.getAttackerTeam().getUnits().Last();
+        Assert.Equal(TID.TID_CHICKEN, chicken.unitModel.TID);
+        Assert.Equal(at, chicken.getCell());
+        Assert.Equal(16, chicken.getHealth()); // 36 of 45 is 16 of 20
+        Wait(() => chicken.isDisabled(), 160);
         var back = map.getAttackerTeam().getUnits().Last();
         Assert.Equal(TID.TID_FOOTMAN, back.unitModel.TID);
         Assert.Equal(36, back.getHealth());

@@ -111,8 +111,8 @@ public class BattleTests : GameWorld
         Enter("pve1", "Scout", "EnterScout");
         Assert.IsType<BattleScoutMode>(Battle.getBattleMode());
         Assert.Null(Battle.getAttackItems());
-        Assert.Single(BattleMap.Instance.getAllTraps());
-        Assert.Equal(0f, BattleMap.Instance.getAllTraps()[0].transform.Search("Sprite").GetComponent<SpriteRenderer>().color.a);
+        Assert.Equal(3, BattleMap.Instance.getAllTraps().Count);
+        Assert.All(BattleMap.Instance.getAllTraps(), t => Assert.Equal(0f, t.transform.Search("Sprite").GetComponent<SpriteRenderer>().color.a));
         Host(Tap(30, 100), "frames 30");
         Assert.Equal(0, BattleMap.Instance.getAttackerTeam().getNumUnits());
         Assert.DoesNotContain("cmd StartBattle", Lines());

@@ -83,7 +83,7 @@ public class VillageTests : GameWorld
         Assert.True(bomb is Trap && bomb.getController().isPreCreating());
         Host("click GUIManager/sharedConstructionButtons/Cancel", "frames 3");
         Assert.True(bomb == null || !bomb.gameObject.activeInHierarchy);
-        Assert.Single(BattleMap.Instance.getAllTraps());
+        Assert.Equal(3, BattleMap.Instance.getAllTraps().Count);
     }
 
     [Fact]

@@ -150,8 +150,8 @@ public class MoveController
     }
 
     /// <summary>
-    /// The item at indx takes the pushed move info (its ID, road, times, troops sent); the
-    /// battle's losses it counted stay. An ended item ignores it.
+    /// The item at indx takes the pushed move info (its ID, road, times, troops with their losses:
+    /// a move home carries what is left of the army). An ended item ignores it.
     /// </summary>
     public void updateMoveAt(int indx, BigMapMoveInfo info)
     {
@@ -181,7 +181,10 @@ public class MoveController
         if (um != null && uinfo != null)
         {
             if (uinfo.army != null)
+            {
                 um.army = uinfo.army;
+                um.armyDead = uinfo.armyDead;
+            }
             if (uinfo.supportArmy != null)
                 um.supportArmy = uinfo.supportArmy;
         }

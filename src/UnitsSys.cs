@@ -85,9 +85,10 @@ public class UnitsSys
 
     /// <summary>
     /// Turns the system's move home: from where it is, the way back takes as long as the way there
-    /// took so far (all of it from the destination), with the losses of its battle. It starts with
-    /// actionOnStart and ends at the base; reason goes to the server with it. False (item untouched)
-    /// when there is no move out.
+    /// took so far (all of it from the destination), with the troops sent less those put down in its
+    /// battle (armyDead): the move home, and the server's copy of it, carry the losses from here on.
+    /// It starts with actionOnStart and ends at the base; reason goes to the server with it. False
+    /// (item untouched) when there is no move out.
     /// </summary>
     public bool sendUnitMoveToMyBase(ref MovableItem item, BigMapMoveInfo.Action actionOnStart, BigMapMoveInfo.Action reason)
     {
@@ -100,9 +101,18 @@ public class UnitsSys
             return false;
         MoveController.setElapsed(m);
         double back = SingletonEntity<GlobalTimePlanner>.Instance.nowSec() + m.elapsedMove;
+        UnitProfiles army = m.army;
+        if (m.army != null && m.armyDead != null)
+        {
+            army = new UnitProfiles();
+            foreach (UnitProfiles.UnitP p in m.army.getUnitPrototypes())
+            {
+                UnitProfiles.UnitP dead = m.armyDead.getUnitPrototype(p.tid, p.level);
+                army.addUnits(p.tid, p.level, p.count - (dead == null ? 0 : dead.count));
+            }
+        }
         BigMapUnitMoveInfo home = mc.getBigMapMovesFactory().createBigMapUnitMoveInfo(m.moveID, m.name, m.playerID, m.nodeDestinationID, m.playerID,
-            m.dest, m.origin, actionOnStart, BigMapMoveInfo.Action.Destroy, back, m.army, m.supportArmy, m.moveTID, m.level, null);
-        home.armyDead = m.armyDead;
+            m.dest, m.origin, actionOnStart, BigMapMoveInfo.Action.Destroy, back, army, m.supportArmy, m.moveTID, m.level, null);
         home.supportArmyDead = m.supportArmyDead;
         mc.updateMoveAt(indx, home);
         item = mc.getMovableItems()[indx];

@@ -99,10 +99,22 @@ public class BattleTests : GameWorld
         Assert.Contains("\\\"u\\\":[{\\\"t\\\":\\\"90000\\\",\\\"l\\\":\\\"1\\\",\\\"s\\\":\\\"2\\\"}]", end);
         var home = DataPersistent.Instance.getMainPlayer().getAttackSys().getMoveInfo();
         Assert.Equal(DataPersistent.Instance.getMainPlayer().getPlayerInfo().getPlayerID(), home.nodeDestinationID);
-        Assert.Equal(2, home.armyDead.getUnitPrototype(TID.TID_FOOTMAN, 1).count);
+        Assert.Equal(3, home.army.getUnitPrototype(TID.TID_FOOTMAN, 1).count);   // 5 sent, 2 put down
 
         Host("click GUIManager/Battle/ReturnButton");
         Assert.True(RunUntil(() => SceneManager.Instance.isBigMapScene() && !SceneManager.Instance.isLoadingScene()));
+        // Home while the army is away (the state loads again), then its arrival on the map: 3 footmen, at the next start too.
+        Host("click GUIManager/HomeButton");
+        Assert.True(RunUntil(VillageLoaded));
+        Host("click GUIManager/MapButton");
+        Assert.True(RunUntil(() => SceneManager.Instance.isBigMapScene() && !SceneManager.Instance.isLoadingScene()));
+        var army = DataPersistent.Instance.getMainPlayer().getAttackSys();
+        BigMap.Instance.getMoveController().finishNowMove(army.getMoveInfo().moveID);
+        Assert.True(RunUntil(() => army.isAtMyBase()));
+        Assert.Equal(3, army.getUnitProfiles().getUnitPrototype(TID.TID_FOOTMAN, 1).count);
+        PlayerLoop.Reset();
+        StartVillage();
+        Assert.Equal(3, DataPersistent.Instance.getMainPlayer().getAttackSys().getUnitProfiles().getUnitPrototype(TID.TID_FOOTMAN, 1).count);
     }
 
     [Fact]

@@ -23,8 +23,9 @@
 //   GET  /replay?i=<replay id>            -> 200 the long replay log kept for that id ({"meta",..,"dgs":..,"bi":..}); 404 none
 //   EndBattle [result] keeps the result's replay ("ry": {"sry" short log, "lry" long log}): the long log by its "i", the
 //     short log in the "ry" of the attacker (state 1, not seen) and of a defender with an account (state 0, alert); the
-//     attacker gets the loot "r.l" {"g","f","s"} and the mana left "ma", both the crowns "acr"/"dcr"; the attacker's army
-//     move loses the troops put on the field ("u"); the defender's node is no longer under attack ("ua" 0).
+//     attacker gets the loot "r.l" {"g","f","s"} and the mana left "ma", both the crowns "acr"/"dcr"; the attacker's troops
+//     "au" lose those put on the field ("u"; its army move home already carries the rest); the defender's node is no
+//     longer under attack ("ua" 0).
 //   world.json "replays": the long logs kept from the start ("dgs" left out: the starting village); the starting village's
 //     "ry" holds their short logs: a new player has none, and they become its own (defender "di"/"dn", the battle ended 10
 //     minutes before) at its first login after its village has loaded in full (UpdateAreaQuests), as attacks while it was away.
@@ -309,14 +310,13 @@ void runCmd(Player p, string cmd, string[] a)
             foreach (var k in new[] { "g", "f", "s" }) pi[k] = (num(pi[k]) + num(result["r"]["l"][k])).ToString();
             var defender = nodes.FirstOrDefault(n => (string)n["_id"] == (string)result["di"]);
             if (defender != null) defender["ua"] = "0"; // no longer under attack
+            // The troops put on the field ("u": "s" of each) are no longer the player's ("au"; the army move home, as its
+            // RecallMove gave it, carries the rest); a used support army does not come back.
+            foreach (var dead in result["u"].AsArray())
+                foreach (var u in p.state["au"].AsArray().Where(u => num(u["t"]) == num(dead["t"])))
+                    u["c"] = Math.Max(0, num(u["c"]) - num(dead["s"])).ToString();
             var army = moves.FirstOrDefault(m => (string)m["pid"] == p.uid && num(m["t"]) == 70014);
-            if (army != null) // the troops put on the field ("u": "s" of each) do not come back; a used support army neither
-            {
-                foreach (var dead in result["u"].AsArray())
-                    foreach (var u in army["u"].AsArray().Where(u => num(u["t"]) == num(dead["t"]) && num(u["l"]) == num(dead["l"])))
-                        u["c"] = Math.Max(0, num(u["c"]) - num(dead["s"])).ToString();
-                if (result["su"].AsArray().Count > 0) army["su"] = new JsonArray();
-            }
+            if (army != null && result["su"].AsArray().Count > 0) army["su"] = new JsonArray();
             pi["ma"] = num(result["ma"]).ToString();
             break;
         case "SetSpell": p.state["se"] = new JsonArray(a.Where(t => t != "0").Select(t => (JsonNode)t).ToArray()); break;

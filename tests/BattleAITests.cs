@@ -12,7 +12,7 @@ using Xunit;
 /// BattleMap.Update. Units are put down as BattleMap.tryToSpawnUnit does (preSpawnUnitForBattle, spawnUnitInBattle,
 /// which starts the battle). The base: town hall (68,72), gold mine (44,72), gold storage (44,96), archer tower
 /// (44,48, reach 40), cannon (116,48, reach 36), the defense army (92,72) with 4 footmen, walls (60..76,28), a bomb (56,62),
-/// a chicken trap (144,132) and a freeze trap (148,12).
+/// a chicken trap (128,124) and a freeze trap (148,92).
 /// </summary>
 public class BattleAITests : GameWorld
 {
@@ -169,7 +169,7 @@ public class BattleAITests : GameWorld
         Wait(() => bomb.state == BattleMapGameEntity.Status.trapTriggered, 30);
         Assert.DoesNotContain(20, Hits(12, tank)[0]); // HitDelay 0.5 s: 15 frames (the archer tower hits for 11)
         Assert.Contains(20, Hits(6, tank)[0]);
-        var chilled = Spawn(TID.TID_TANK, 150, 20);                      // the freeze trap: 10 and slower for 5 s
+        var chilled = Spawn(TID.TID_TANK, 150, 100);                      // the freeze trap: 10 and slower for 5 s
         Assert.Contains(10, Hits(30, chilled)[0]);
         Assert.Equal(chilled.unitModel.Speed / 2, chilled.speed, 3);
     }
@@ -364,7 +364,7 @@ public class BattleAITests : GameWorld
     public void ATransformedUnitTurnsIntoAnotherForTheTrapsTimeAndBack()
     {
         var map = EnterAttack();
-        var footman = Spawn(TID.TID_FOOTMAN, 150, 140);
+        var footman = Spawn(TID.TID_FOOTMAN, 134, 132);
         Send(footman, MessageType.Msg_TakeHitPoints, 9, -1);
         Point at = footman.getCell();
         Wait(() => { if (!footman.isDisabled()) at = footman.getCell(); return footman.isDisabled(); }, 30); // the chicken trap: a chicken for 5 s

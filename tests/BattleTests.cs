@@ -90,16 +90,31 @@ public class BattleTests : GameWorld
         string screen = Host("dump GUIManager/Battle/Result");
         Assert.Contains("Destruction: Total destruction " + Mathf.RoundToInt(info.getCurPercentageDestroyed() * 100) + "%", screen);
         Assert.Contains("Gold: " + info.getCurResourceReward(EResource.GOLD), screen);
+        int gold = info.getCurResourceReward(EResource.GOLD);   // a storage hit after the end adds nothing
+        GarnoVik.BattleMapGameEntity.onResourceStolen(BattleMap.Instance.getAllBuidings().OfType<BuildingResource>().First(b => b.resourceModel.TID == TID.TID_GOLD), 7);
+        Assert.Equal(gold, info.getCurResourceReward(EResource.GOLD));
         Assert.True(RunUntil(() => Lines().Contains("cmd EndBattle")));
         string end = Lines().Split('\n').First(l => l.StartsWith("cmd EndBattle"));
         Assert.Contains("\\\"s\\\":\\\"" + info.getCurStars() + "\\\"", end);
         Assert.Contains("\\\"u\\\":[{\\\"t\\\":\\\"90000\\\",\\\"l\\\":\\\"1\\\",\\\"s\\\":\\\"2\\\"}]", end);
         var home = DataPersistent.Instance.getMainPlayer().getAttackSys().getMoveInfo();
         Assert.Equal(DataPersistent.Instance.getMainPlayer().getPlayerInfo().getPlayerID(), home.nodeDestinationID);
-        Assert.Equal(2, home.armyDead.getUnitPrototype(TID.TID_FOOTMAN, 1).count);
+        Assert.Equal(3, home.army.getUnitPrototype(TID.TID_FOOTMAN, 1).count);   // 5 sent, 2 put down
 
         Host("click GUIManager/Battle/ReturnButton");
         Assert.True(RunUntil(() => SceneManager.Instance.isBigMapScene() && !SceneManager.Instance.isLoadingScene()));
+        // Home while the army is away (the state loads again), then its arrival on the map: 3 footmen, at the next start too.
+        Host("click GUIManager/HomeButton");
+        Assert.True(RunUntil(VillageLoaded));
+        Host("click GUIManager/MapButton");
+        Assert.True(RunUntil(() => SceneManager.Instance.isBigMapScene() && !SceneManager.Instance.isLoadingScene()));
+        var army = DataPersistent.Instance.getMainPlayer().getAttackSys();
+        BigMap.Instance.getMoveController().finishNowMove(army.getMoveInfo().moveID);
+        Assert.True(RunUntil(() => army.isAtMyBase()));
+        Assert.Equal(3, army.getUnitProfiles().getUnitPrototype(TID.TID_FOOTMAN, 1).count);
+        PlayerLoop.Reset();
+        StartVillage();
+        Assert.Equal(3, DataPersistent.Instance.getMainPlayer().getAttackSys().getUnitProfiles().getUnitPrototype(TID.TID_FOOTMAN, 1).count);
     }
 
     [Fact]
@@ -108,8 +123,8 @@ public class BattleTests : GameWorld
         Enter("pve1", "Scout", "EnterScout");
         Assert.IsType<BattleScoutMode>(Battle.getBattleMode());
         Assert.Null(Battle.getAttackItems());
-        Assert.Single(BattleMap.Instance.getAllTraps());
-        Assert.Equal(0f, BattleMap.Instance.getAllTraps()[0].transform.Search("Sprite").GetComponent<SpriteRenderer>().color.a);
+        Assert.Equal(3, BattleMap.Instance.getAllTraps().Count);
+        Assert.All(BattleMap.Instance.getAllTraps(), t => Assert.Equal(0f, t.transform.Search("Sprite").GetComponent<SpriteRenderer>().color.a));
         Host(Tap(30, 100), "frames 30");
         Assert.Equal(0, BattleMap.Instance.getAttackerTeam().getNumUnits());
         Assert.DoesNotContain("cmd StartBattle", Lines());

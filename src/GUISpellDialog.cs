@@ -107,7 +107,7 @@ public class GUISpellDialog : GUIBuildingDialog
         bool recharging = Singleton<UnitProductionManager>.Instance.isProductionOn(_spellHouse.getID());
         _production.SetActive(recharging);
         _noProduction.SetActive(!recharging);
-        _rechargeCost.text = (Mathf.Max(0, _spellHouse.getRemainingMana()) * _spellHouse.buildingModel.ManaTrainingCost).ToString();
+        _rechargeCost.text = getRechargeCost().ToString();
         updateTime();
 
         Player player = Singleton<DataPersistent>.Instance.getMainPlayer();
@@ -188,7 +188,7 @@ public class GUISpellDialog : GUIBuildingDialog
 
     private int getRechargeCost()
     {
-        return _spellHouse.getRemainingMana() * _spellHouse.buildingModel.ManaTrainingCost;
+        return Mathf.Max(0, _spellHouse.getRemainingMana()) * _spellHouse.buildingModel.ManaTrainingCost;
     }
 
     private void buyGoldAndRecharge()

@@ -100,7 +100,7 @@ public static partial class Scene
                 Click(pooled.gameObject, "InfoButton", element.clickInInfo);
                 Click(pooled.gameObject, "RemoveButton", element.clickInRemoveItem);
             }
-        Make("InventoryButton", typeof(GUIButtonHeroInventory), c => c.GetComponent<Button>().onClick.AddListener(c.GetComponent<GUIButtonHeroInventory>().onClick), gui.transform);
+        Make("InventoryButton", typeof(GUIButtonHeroInventory), c => c.GetComponent<Button>().onClick.AddListener(c.GetComponent<GUIButtonHeroInventory>().onClick), gui.transform.Find("HUD/Buttons"));
         Make("ActiveItemsButton", typeof(Button), c => c.GetComponent<Button>().onClick.AddListener(g.showActiveItemDialog), gui.transform);
 
         // The production manager's end of a queue refreshes the selected building's buttons (the manager outlives a

@@ -27,7 +27,7 @@ public static partial class Scene
 
         var log = Make("BattleLogDialog", typeof(GUIBattleLogDialog), null, gui.transform);
         Click(log, "Dialog/CloseButton", log.GetComponent<GUIBattleLogDialog>().hide);
-        var logButton = Make("BattleLogButton", typeof(GUISceneActivationBattleLog), c => c.GetComponent<GUISceneActivationBattleLog>()._activeScenes = new List<EScene> { EScene.Village }, gui.transform);
+        var logButton = Make("BattleLogButton", typeof(GUISceneActivationBattleLog), c => c.GetComponent<GUISceneActivationBattleLog>()._activeScenes = new List<EScene> { EScene.Village }, gui.transform.Find("HUD/Buttons"));
         logButton.GetComponent<Button>().onClick.AddListener(gui.GetComponent<GUIManager>().showAttackHistory);
 
         var alert = Make("AlertBattleLog", typeof(GUIAlertBattleLog), null, gui.transform);

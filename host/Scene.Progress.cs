@@ -28,12 +28,9 @@ public static partial class Scene
             // The dialog closes with its fade-out (isHiding meanwhile).
             Click(c, "Dialog/CloseButton", () => dialog.hide(0.3f));
         }, gui.transform);
-        // The HUD is hidden until a map scene loads: the button wakes with the scene, as in Unity, to hear the player load.
         var hud = gui.transform.Find("HUD").gameObject;
-        hud.SetActive(true);
         Make("AchievementsButton", typeof(GUIAchievementButton), null, hud.transform.Find("Counters/LefttTopCounters"));
         Click(hud, "Counters/LefttTopCounters/AchievementsButton", () => g.openDialog("AchievementDialog"));
-        hud.SetActive(false);
         // The quest log button opens the quest dialog, where a finished quest is claimed.
         Click(hud, "Buttons/QuestLogButton", g.showQuestDialog);
         Make("ChapterInfoDialog", typeof(GUIChapterInfoDialog), c =>

@@ -1,6 +1,6 @@
-// The social part of the scene: the chat ("Chat", found by name by the tutorial), the clan dialog, the troop donation
-// dialog, the league promotion pop-up and the HUD button that opens the clan dialog. The scroll lists hold a fixed pool
-// of rows (the content's children), as the scene's prefabs do.
+// The social part of the scene: the chat ("Chat" in the HUD, found by name by the tutorial), the clan dialog, the
+// troop donation dialog, the league promotion pop-up and the HUD button that opens the clan dialog. The scroll lists
+// hold a fixed pool of rows (the content's children), as the scene's prefabs do.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -37,7 +37,7 @@ public static partial class Scene
                 bubble.transform.Find("Position" + i + "/Text").gameObject.AddComponent<TMPro.TextMeshProUGUI>();
                 Click(bubble.gameObject, "Position" + i, () => bubble.clickInPos(pos));
             }
-        });
+        }, GameObject.Find("GUIManager/HUD").transform);
 
         Make("ClanDialog", typeof(GUIClanDialog), c =>
         {
@@ -91,7 +91,8 @@ public static partial class Scene
             Click(c, "Dialog/Content/OkButton", c.GetComponent<GUIPromotionDialog>().clickInOk), GameObject.Find("BothGUIManager").transform);
 
         // The HUD's clan button (its onClick opens the dialog by name, as the scene's persistent listener does).
-        Make("ClanButton", typeof(Button), c => OnClick(c, () => Object.FindObjectOfType<GUIManager>().openDialog("ClanDialog")));
+        Make("ClanButton", typeof(Button), c => OnClick(c, () => Object.FindObjectOfType<GUIManager>().openDialog("ClanDialog")),
+            GameObject.Find("GUIManager/HUD/Counters/RightTopCounters").transform);
     }
 
     static void OnClick(GameObject go, UnityEngine.Events.UnityAction action) => go.GetComponent<Button>().onClick.AddListener(action);

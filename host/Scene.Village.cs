@@ -33,8 +33,6 @@ public static partial class Scene
             Make("ShopDialog", typeof(GUIShopDialog), d => d.GetComponent<GUIShopDialog>()._shieldPrices = new[] { 100, 150, 250 }, c.transform);
             Click(c, "CloseButton", c.GetComponent<GUIShop>().hide);
         }, gui.transform);
-        var shopButton = Make("ShopButton", typeof(GUIShopButton), c => c.GetComponent<GUIShopButton>()._activeScenes = new List<EScene> { EScene.Village }, gui.transform);
-        shopButton.GetComponent<Button>().onClick.AddListener(() => g.showShop());
 
         Make("BuildingsButtons", typeof(GUIBuildingButtonsManager), c =>
         {
@@ -70,26 +68,38 @@ public static partial class Scene
             Click(d.gameObject, "Dialog/CloseButton", d.hide);
         }
 
-        // The HUD shows once a map scene has loaded (the counters read the main player).
-        var hud = Make("HUD", typeof(GUISceneActivation), c =>
+        // The HUD, its counters and buttons where the game finds them by path (TutorialDirector.hideGUIElements:
+        // HUD/Counters/RightTopCounters/GoldCounter, HUD/Buttons/ShopButton, ...). Its power level reads the main player as
+        // it starts: it joins the HUD once a map scene has loaded.
+        Make("HUD", typeof(GUISceneActivation), c =>
         {
             c.GetComponent<GUISceneActivation>()._activeScenes = new List<EScene> { EScene.Village, EScene.BigMap };
+            var right = c.transform.Find("Counters/RightTopCounters");
             foreach (var (name, res) in new[] { ("GoldCounter", EResource.GOLD), ("FoodCounter", EResource.FOOD), ("GemsCounter", EResource.GEMS), ("BuilderCounter", EResource.BUILDER) })
-                Make(name, typeof(ResourceCounter), d => d.GetComponent<ResourceCounter>()._resource = res, c.transform);
-            Make("StonesCounter", typeof(GUISceneActivationStonesCounter), d => Make("Counter", typeof(ResourceCounter),
-                e => e.GetComponent<ResourceCounter>()._resource = EResource.STONES, d.transform), c.transform);
-            Make("ManaCounter", typeof(ManaResourceCounter), d => d.GetComponent<ManaResourceCounter>()._resource = EResource.MANA, c.transform);
+                Make(name, typeof(ResourceCounter), d => d.GetComponent<ResourceCounter>()._resource = res, right);
+            Make("StoneCounter", typeof(GUISceneActivationStonesCounter), d => Make("Counter", typeof(ResourceCounter),
+                e => e.GetComponent<ResourceCounter>()._resource = EResource.STONES, d.transform), right);
+            Make("ManaCounter", typeof(ManaResourceCounter), d => d.GetComponent<ManaResourceCounter>()._resource = EResource.MANA, c.transform.Find("Counters/LefttTopCounters"));
             Make("ExpCounter", typeof(PlayerExpCounter), d => d.GetComponent<PlayerExpCounter>()._resource = EResource.EXPERIENCE, c.transform);
-            Make("PowerLevel", typeof(PowerLevelCounter), null, c.transform);
-            Make("Shield", typeof(GUIShieldCounter), d => d.transform.Find("Text").GetComponent<TMPro.TextMeshProUGUI>(), c.transform); // its text child
+            Make("ShieldCounter", typeof(GUIShieldCounter), d => d.transform.Find("Text").GetComponent<TMPro.TextMeshProUGUI>(), c.transform.Find("Counters")); // its text child
+            var buttons = c.transform.Find("Buttons").gameObject;
+            var shopButton = Make("ShopButton", typeof(GUIShopButton), d => d.GetComponent<GUIShopButton>()._activeScenes = new List<EScene> { EScene.Village }, buttons.transform);
+            shopButton.GetComponent<Button>().onClick.AddListener(() => g.showShop());
+            // Navigation: the map button in the village, the home button on the world map.
+            Nav(buttons, "MapButton", EScene.Village, g.clickInMapButton);
+            Nav(buttons, "HomeButton", EScene.BigMap, g.clickInHomekbutton);
         }, gui.transform);
-        hud.SetActive(false);
+        SceneManager.Instance.OnBattleMapSceneWasLoaded += PowerLevel;
 
-        // Navigation: the map button in the village; home, village and quest buttons on the world map.
-        Nav(gui, "MapButton", EScene.Village, g.clickInMapButton);
-        Nav(gui, "HomeButton", EScene.BigMap, g.clickInHomekbutton);
+        // The village and quest buttons on the world map.
         Nav(gui, "GoToVillageButton", EScene.BigMap, g.clickInGoToVillage);
         Nav(gui, "QuestButton", EScene.BigMap, g.clickInQuestButton);
+    }
+
+    static void PowerLevel()
+    {
+        SceneManager.Instance.OnBattleMapSceneWasLoaded -= PowerLevel;
+        Make("PowerLevel", typeof(PowerLevelCounter), null, GameObject.Find("GUIManager").transform.Find("HUD"));
     }
 
     // Shared HUD slots of the GUIManager: as many as builders can work at once (one for the selection's name and level).

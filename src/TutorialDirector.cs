@@ -822,11 +822,20 @@ public class TutorialDirector : Singleton<TutorialDirector>
 		HomeButton.SetActive(false);
 		_objectsToEnableGUI.Add(HomeButton);
 		_villageTrainArmy.setGUIObjects(_objectsToEnableGUI);
+		// The scene loads since the battle step hid the HUD show again what shows itself by scene (the shop and map
+		// buttons, the mana counter, ...): the list is hidden again once the village has loaded.
+		Singleton<SceneManager>.instance.OnBattleMapSceneWasLoaded += hideGUIObjectsAgain;
 
         TutorialEventModel TTstart = TutorialEventModel.FindByName("Village old guy 1 collect caravan");
         // The next step starts after the delay set on the named event, not at once.
         SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), TTstart.StartDelay, new InvokeTimeFinish(new Battle(_villageTrainArmy.startTrainArmy)), TTstart.StartDelay);
 		CustomEventsSystem.sendEvent_tutorial_step03_goVillage();
+	}
+	
+	private void hideGUIObjectsAgain() {
+		Singleton<SceneManager>.instance.OnBattleMapSceneWasLoaded -= hideGUIObjectsAgain;
+		for (int i = 0; i < _objectsToEnableGUI.Count; i++)
+			_objectsToEnableGUI[i].SetActive(false);
 	}
 	
 	public void onFinishTrainArmy()

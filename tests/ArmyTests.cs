@@ -62,7 +62,7 @@ public class ArmyTests : GameWorld
     // A building bought in the shop (from its category's list), placed where the shop puts it and finished now for gems.
     internal static Building Build(string category, string name)
     {
-        Host("click GUIManager/ShopButton", "click GUIManager/GUIShop/" + category + "Category", "click GUIManager/GUIShop/ShopDialog/Scroll/List/" + name,
+        Host("click GUIManager/HUD/Buttons/ShopButton", "click GUIManager/GUIShop/" + category + "Category", "click GUIManager/GUIShop/ShopDialog/Scroll/List/" + name,
             "frames 3", "click GUIManager/sharedConstructionButtons/Accept", "frames 3");
         Host(Tap(B(name)), "frames 3", "click " + Buttons + "FinishNowButton", Accept, "frames 5");
         Assert.False(B(name).getController().isCreating());
@@ -318,7 +318,7 @@ public class ArmyTests : GameWorld
     {
         Village();
         const string Items = "GUIManager/ItemDialog/Dialog/", Slot0 = Items + "Content/Inventory/Scroll/List/Slot0";
-        Host("click GUIManager/InventoryButton", "frames 3");
+        Host("click GUIManager/HUD/Buttons/InventoryButton", "frames 3");
         Assert.Contains("Name: Units Chest", Dump(Slot0));
         Host("click " + Slot0, "click " + Items + "Content/Selected/UseButton", "frames 3");
         Assert.Contains("SlotMachine", Dump("GUIManager/ItemDialog"));

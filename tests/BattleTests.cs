@@ -39,7 +39,7 @@ public class BattleTests : GameWorld
     {
         StartVillage();
         setUp?.Invoke(DataPersistent.Instance.getMainPlayer());
-        Host("click GUIManager/MapButton");
+        Host("click GUIManager/HUD/Buttons/MapButton");
         Assert.True(RunUntil(() => BigMap.Instance.getGraph().getNodeInfo(node) != null && !SceneManager.Instance.isLoadingScene()));
         Point cell = BigMap.Instance.getGraph().getNodeInfo(node).cell;
         Host(TapOn(cell, Constants.BIG_MAP_GRID_SPACE), "click BigMap/NodeOptions/" + send);
@@ -104,9 +104,9 @@ public class BattleTests : GameWorld
         Host("click GUIManager/Battle/ReturnButton");
         Assert.True(RunUntil(() => SceneManager.Instance.isBigMapScene() && !SceneManager.Instance.isLoadingScene()));
         // Home while the army is away (the state loads again), then its arrival on the map: 3 footmen, at the next start too.
-        Host("click GUIManager/HomeButton");
+        Host("click GUIManager/HUD/Buttons/HomeButton");
         Assert.True(RunUntil(VillageLoaded));
-        Host("click GUIManager/MapButton");
+        Host("click GUIManager/HUD/Buttons/MapButton");
         Assert.True(RunUntil(() => SceneManager.Instance.isBigMapScene() && !SceneManager.Instance.isLoadingScene()));
         var army = DataPersistent.Instance.getMainPlayer().getAttackSys();
         BigMap.Instance.getMoveController().finishNowMove(army.getMoveInfo().moveID);
@@ -189,9 +189,9 @@ public class BattleTests : GameWorld
         Assert.True(RunUntil(() => Lines().Contains("cmd EndBattle")));
         var attacked = Battle.getBattleController().getBattleInfo();
         var result = (attacked.getCurPercentageDestroyed(), attacked.getCurStars(), attacked.getCurResourceReward(EResource.GOLD));
-        Host("click GUIManager/Battle/ReturnButton", "frames 30", "click GUIManager/HomeButton");
+        Host("click GUIManager/Battle/ReturnButton", "frames 30", "click GUIManager/HUD/Buttons/HomeButton");
         Assert.True(RunUntil(VillageLoaded));
-        Host("click GUIManager/AlertBattleLog/Dialog/Content/OkButton", "click GUIManager/BattleLogButton");
+        Host("click GUIManager/AlertBattleLog/Dialog/Content/OkButton", "click GUIManager/HUD/Buttons/BattleLogButton");
         Assert.Contains("Attacker: Player", Host("dump GUIManager/BattleLogDialog"));
 
         string output = Host("click GUIManager/BattleLogDialog/Dialog/Content/ListContainer/Scroll/List/battleLogElementPrefab(Clone)");

@@ -15,6 +15,9 @@ public class ProgressTests : GameWorld
     const string Ach = "GUIManager/AchievementDialog/Dialog/", Button = "GUIManager/HUD/Counters/LefttTopCounters/AchievementsButton";
     const string Quest = "GUIManager/ChapterInfoDialog/Dialog/", Confirm = "click BothGUIManager/ConfirmationDialog/Dialog/Content/OneButton/Button";
     const string Name = "Tutorial/GUI/TutorialSetNameDialog/Dialog/Content/";
+    // HUD objects that every village step of the tutorial hides (TutorialDirector.hideGUIElements), shown again at its end.
+    static readonly string[] Hidden = { "ShopButton", "MapButton", "InventoryButton", "ShieldCounter", "Chat" };
+    static string[] Shown() => Host("dump GUIManager").Split('\n').Select(line => line.Trim()).ToArray();
 
     static string Me => Client.getClientSingleton().getID();
     static Player Main => DataPersistent.Instance.getMainPlayer();
@@ -197,6 +200,7 @@ public class ProgressTests : GameWorld
         Assert.True(RunUntil(() => GameObject.Find("Tutorial") == null, 120));
         Assert.False(GameInfo.Instance.playingTutorial);
         Assert.Equal("5", SaveSys.getString("TUTURIAL_STEPS", ""));
+        Assert.Subset(Shown().ToHashSet(), Hidden.ToHashSet());
 
         PlayerLoop.Reset();
         Start();
@@ -228,10 +232,11 @@ public class ProgressTests : GameWorld
         Assert.DoesNotContain(Sent("EndBattle"), server.Lines());
         Host("click GUIManager/Battle/ReturnButton");
         Assert.True(RunUntil(() => Host("dump Tutorial/GUI").Contains("Text: Let's go home and get the village ready.")));
-        Host("click GUIManager/HomeButton");
+        Host("click GUIManager/HUD/Buttons/HomeButton");
         Assert.True(RunUntil(VillageLoaded));
         Assert.Equal("-4", SaveSys.getString("TUTURIAL_STEPS", ""));
         Assert.True(RunUntil(() => Host("dump Tutorial/GUI").Contains("Text: Now train an army at the barrack.")));
+        Assert.Empty(Shown().Intersect(Hidden.Append("ManaCounter").Append("ClanButton")));
         const string D = "GUIManager/BuildingDialogs/BarrackDialog/Dialog/";
         Host("frames 8", Tap("Barrack"), "click GUIManager/BuildingsButtons/Buttons/BarrackTroopsButton", "frames 20");
         Assert.Contains("FloatingText: Train your army: " + (Main.getResourceM().getCurrentValue(EResource.POBLATION) + 1) + "/20",
@@ -267,7 +272,7 @@ public class ProgressTests : GameWorld
     {
         Start();
         string failed = null;
-        Host("click GUIManager/ShopButton", "click GUIManager/GUIShop/TreasureCategory");
+        Host("click GUIManager/HUD/Buttons/ShopButton", "click GUIManager/GUIShop/TreasureCategory");
         vg_IAPManagers.Instance.onFailPurchase.AddListener((why, product) => failed = product.productID + ": " + why);
         int gems = Gems;
         Host("click GUIManager/GUIShop/ShopDialog/Scroll/List/gems_pack_1", "frames 5");

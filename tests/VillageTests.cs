@@ -60,7 +60,7 @@ public class VillageTests : GameWorld
     public void TheShopPlacesABuildingOnAFreeSpotOnlyAndAPreviewCanBeGivenUp()
     {
         Village();
-        Host("click GUIManager/ShopButton", "click GUIManager/GUIShop/DefenseCategory");
+        Host("click GUIManager/HUD/Buttons/ShopButton", "click GUIManager/GUIShop/DefenseCategory");
         Assert.Contains("Amount: 1/2", Host("dump GUIManager/GUIShop/ShopDialog/Scroll/List/Cannon"));
         Host("click GUIManager/GUIShop/ShopDialog/Scroll/List/Cannon", "frames 3");
         var cannon = GUIManager.Instance.getCurrentEntity();
@@ -76,7 +76,7 @@ public class VillageTests : GameWorld
         Assert.Contains("Time: ", Host("dump GUIManager/UpgradeBar4"));
 
         // No third cannon at town hall 1; a bomb's preview, given up, goes.
-        Host("click GUIManager/ShopButton", "click GUIManager/GUIShop/DefenseCategory", "click GUIManager/GUIShop/ShopDialog/Scroll/List/Cannon");
+        Host("click GUIManager/HUD/Buttons/ShopButton", "click GUIManager/GUIShop/DefenseCategory", "click GUIManager/GUIShop/ShopDialog/Scroll/List/Cannon");
         Assert.Contains("Upgrade your Town Hall to level 2 first", Host("dump BothGUIManager"));
         Host("click GUIManager/GUIShop/ShopDialog/Scroll/List/Bomb", "frames 3");
         var bomb = GUIManager.Instance.getCurrentEntity();
@@ -149,7 +149,7 @@ public class VillageTests : GameWorld
         Village();
         Upgrade(B("Gold Storage"));
         Upgrade(B("Food Storage"));
-        Host("click GUIManager/ShopButton", "click GUIManager/GUIShop/DefenseCategory", "click GUIManager/GUIShop/ShopDialog/Scroll/List/Cannon", "frames 3",
+        Host("click GUIManager/HUD/Buttons/ShopButton", "click GUIManager/GUIShop/DefenseCategory", "click GUIManager/GUIShop/ShopDialog/Scroll/List/Cannon", "frames 3",
             "click GUIManager/sharedConstructionButtons/Accept", "frames 3");
         var cannon = GUIManager.Instance.getCurrentEntity();
         Assert.Contains("All builders are busy. Finish the current job now for 4 gems?", Host(Dialog));
@@ -227,7 +227,7 @@ public class VillageTests : GameWorld
     {
         Village();
         Host(Tap(B("Gold Mine")), "frames 20");
-        Assert.Contains("CurrentText: 1150", Host("dump GUIManager/HUD/GoldCounter"));
+        Assert.Contains("CurrentText: 1150", Host("dump GUIManager/HUD/Counters/RightTopCounters/GoldCounter"));
         Assert.Equal("CollectResources", Sent("CollectResources", "\"2\"]"));
         // Room for 100 food: 100 goes to the storage, 350 stays in the collector; then the storage is full.
         var collector = (BuildingResource)B("Food Collector");
@@ -313,14 +313,14 @@ public class VillageTests : GameWorld
         Village();
         Vector3 view = Camera.main.transform.position;
         // The clouds close over the village before the world map shows.
-        Host("click GUIManager/MapButton", "frames 2");
+        Host("click GUIManager/HUD/Buttons/MapButton", "frames 2");
         Assert.True(SceneManager.Instance.isLoadingScene() && SceneManager.Instance.isVillage());
         Assert.True(RunUntil(() => SceneManager.Instance.isBigMapScene() && !SceneManager.Instance.isLoadingScene()));
         string map = Host("frames 30", "dump GUIManager");
         Assert.Contains("HomeButton", map);
         Assert.Contains("QuestButton", map);
         Assert.DoesNotContain("ShopButton", map);
-        Host("click GUIManager/GoToVillageButton", "frames 10", "click GUIManager/HomeButton");
+        Host("click GUIManager/GoToVillageButton", "frames 10", "click GUIManager/HUD/Buttons/HomeButton");
         Assert.True(RunUntil(VillageLoaded));
         Assert.Equal(view, Camera.main.transform.position);               // the view is on the village again
         Assert.Contains("MapButton", Host("frames 30", "dump GUIManager"));
@@ -333,9 +333,9 @@ public class VillageTests : GameWorld
     {
         Village();
         string hud = Host("dump GUIManager/HUD").Replace("\r", "");
-        foreach (string shown in new[] { "GoldCounter\n    Slider\n    CurrentText: 1000\n    MaxText: 2500", "BuilderCounter\n    Slider\n    CurrentText: 2", "Shield\n    Text: No shield" })
+        foreach (string shown in new[] { "GoldCounter\n        Slider\n        CurrentText: 1000\n        MaxText: 2500", "BuilderCounter\n        Slider\n        CurrentText: 2", "ShieldCounter\n      Text: No shield" })
             Assert.Contains(shown, hud);
-        Assert.DoesNotContain("StonesCounter", hud);
+        Assert.DoesNotContain("StoneCounter", hud);
         // Two storages upgraded and finished now: 30 XP, player level 2.
         foreach (string name in new[] { "Gold Storage", "Food Storage" })
         {

@@ -19,7 +19,7 @@ public class WorldMapTests : GameWorld
     {
         StartVillage();
         Assert.True(RunUntil(() => server.Lines().Contains("authenticate uid=") && Me.getAttackSys().getUnitProfiles().getHousingSpace() > 0));
-        Host("click GUIManager/MapButton");
+        Host("click GUIManager/HUD/Buttons/MapButton");
         Assert.True(RunUntil(() => SceneManager.Instance.isBigMapScene() && Graph.getNodeInfo("pve3") != null));
     }
 

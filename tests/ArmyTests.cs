@@ -188,13 +188,12 @@ public class ArmyTests : GameWorld
     {
         Village();
         const string Mana = Dialogs + "SpellDialog/Dialog/Content/Mana/";
-        Build("Resource", "Mana Storage");
-        var house = (SpellHouse)B("Spell House");
+        var house = (SpellHouse)B("Spell House");                      // the starting village's mana storage holds 20
         Host(Tap(house), "frames 3", "click " + Buttons + "SpellsButton", "click " + Mana + "RechargeButton", "frames 2");
-        Assert.Equal(700 - 20 * 10, Res.getCurrentValue(EResource.GOLD));
+        Assert.Equal(1000 - 20 * 10, Res.getCurrentValue(EResource.GOLD));
         Assert.Contains("Amount: 20", Dump(Mana + "Production"));
         Host("click " + Mana + "Production/RemoveButton");
-        Assert.Equal(510, Res.getCurrentValue(EResource.GOLD));
+        Assert.Equal(810, Res.getCurrentValue(EResource.GOLD));
         Wait(6);
         Assert.Equal(1, Res.getCurrentValue(EResource.MANA));
         Host("click " + Mana + "Production/FinishNowButton", Accept, "frames 3");

@@ -64,7 +64,7 @@ public class BattleTests : GameWorld
     {
         Enter("pve1", "Attack", "EnterBattle");
         Assert.IsType<BattleAttackMode>(Battle.getBattleMode());
-        Assert.Equal(18, BattleMap.Instance.getAllBuidings().Count);
+        Assert.Equal(19, BattleMap.Instance.getAllBuidings().Count);
         string screen = Host("dump GUIManager/Battle");
         Assert.Contains("0: > Footman x5", screen);
         Assert.Contains("Send your army: 30s", screen);
@@ -140,7 +140,6 @@ public class BattleTests : GameWorld
             player.getResourceM().modifyCurrentValue(EResource.EXPERIENCE, 80); // player level 3: the town hall's level 2, which unlocks rage
             player.getResourceM().setCurrentValue(EResource.GOLD, 2500);
             ArmyTests.LevelUp(ArmyTests.B("Town Hall"));
-            ArmyTests.Build("Resource", "Mana Storage");
             Host("frames 8", ArmyTests.Tap(ArmyTests.B("Spell House")), "frames 3", "click GUIManager/BuildingsButtons/Buttons/SpellsButton",
                 "click " + Spells + "Mana/RechargeButton", "click " + Spells + "Mana/Production/FinishNowButton",
                 "click BothGUIManager/ConfirmationDialog/Dialog/Content/OneButton/Button", "frames 3");

@@ -177,10 +177,18 @@ public class ProgressTests : GameWorld
     }
 
     [Fact]
-    public void TheTutorialResumesAtItsSavedStepSetsTheNameAndOnceFinishedDoesNotStartAgain()
+    public void TheTutorialResumesAtItsSavedStepRechargesManaSetsTheNameAndOnceFinishedDoesNotStartAgain()
     {
-        SaveSys.setString("TUTURIAL_STEPS", ((int)TutorialDirector.TutorialStates.buildTower).ToString());
-        Start();                                                       // the village has its archer tower: on to the name
+        SaveSys.setString("TUTURIAL_STEPS", ((int)TutorialDirector.TutorialStates.rechargeMana).ToString());
+        Start();
+        Assert.True(RunUntil(() => Host("dump Tutorial/GUI").Contains("Text: Your spells need mana. Recharge it at the mana counter.")));
+        Assert.Empty(Shown().Intersect(Hidden));
+        // The starting village's mana storage holds the mana brewed at the spell house; the shop is hidden.
+        const string Spells = "GUIManager/BuildingDialogs/SpellDialog/Dialog/";
+        Host("frames 8", Tap("Spell House"), "click GUIManager/BuildingsButtons/Buttons/SpellsButton", "click " + Spells + "Content/Mana/RechargeButton",
+            "frames 2", "click " + Spells + "CloseButton");
+        Assert.True(RunUntil(() => server.Lines().Contains(Sent("TrainMana"))));
+        // The village has its archer tower: on to the name.
         Assert.True(RunUntil(() => Host("dump Tutorial/GUI").Contains("Text: Well done! Now choose a name for your village.")));
         Assert.True(GameInfo.Instance.playingTutorial);
         Assert.Equal("-1", SaveSys.getString("TUTURIAL_STEPS", ""));

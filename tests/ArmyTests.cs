@@ -62,7 +62,7 @@ public class ArmyTests : GameWorld
     // A building bought in the shop (from its category's list), placed where the shop puts it and finished now for gems.
     internal static Building Build(string category, string name)
     {
-        Host("click GUIManager/ShopButton", "click GUIManager/GUIShop/" + category + "Category", "click GUIManager/GUIShop/ShopDialog/Scroll/List/" + name,
+        Host("click GUIManager/HUD/Buttons/ShopButton", "click GUIManager/GUIShop/" + category + "Category", "click GUIManager/GUIShop/ShopDialog/Scroll/List/" + name,
             "frames 3", "click GUIManager/sharedConstructionButtons/Accept", "frames 3");
         Host(Tap(B(name)), "frames 3", "click " + Buttons + "FinishNowButton", Accept, "frames 5");
         Assert.False(B(name).getController().isCreating());
@@ -188,13 +188,12 @@ public class ArmyTests : GameWorld
     {
         Village();
         const string Mana = Dialogs + "SpellDialog/Dialog/Content/Mana/";
-        Build("Resource", "Mana Storage");
-        var house = (SpellHouse)B("Spell House");
+        var house = (SpellHouse)B("Spell House");                      // the starting village's mana storage holds 20
         Host(Tap(house), "frames 3", "click " + Buttons + "SpellsButton", "click " + Mana + "RechargeButton", "frames 2");
-        Assert.Equal(700 - 20 * 10, Res.getCurrentValue(EResource.GOLD));
+        Assert.Equal(1000 - 20 * 10, Res.getCurrentValue(EResource.GOLD));
         Assert.Contains("Amount: 20", Dump(Mana + "Production"));
         Host("click " + Mana + "Production/RemoveButton");
-        Assert.Equal(510, Res.getCurrentValue(EResource.GOLD));
+        Assert.Equal(810, Res.getCurrentValue(EResource.GOLD));
         Wait(6);
         Assert.Equal(1, Res.getCurrentValue(EResource.MANA));
         Host("click " + Mana + "Production/FinishNowButton", Accept, "frames 3");
@@ -318,7 +317,7 @@ public class ArmyTests : GameWorld
     {
         Village();
         const string Items = "GUIManager/ItemDialog/Dialog/", Slot0 = Items + "Content/Inventory/Scroll/List/Slot0";
-        Host("click GUIManager/InventoryButton", "frames 3");
+        Host("click GUIManager/HUD/Buttons/InventoryButton", "frames 3");
         Assert.Contains("Name: Units Chest", Dump(Slot0));
         Host("click " + Slot0, "click " + Items + "Content/Selected/UseButton", "frames 3");
         Assert.Contains("SlotMachine", Dump("GUIManager/ItemDialog"));

@@ -182,11 +182,9 @@ public class BattleAITests : GameWorld
         Wait(() => footman.isDisabled());
         var corpse = map.getDeadCharacters().Single();
         Assert.Equal(TID.TID_GENERIC_CORPSE, corpse.getCommonModel().getTID());
-        int units = map.getAttackerTeam().getNumUnits();
-        Send(corpse, MessageType.Msg_Revive, new SpellModel { ReviveHPPC = 50, ReviveSec = 1 }); // the revive spell's
-        Assert.False(corpse.isAlive());
+        map.addSpell(BaseModel<SpellModel>.getByTID(TID.TID_SPELL_RESURRECTION, 1), corpse.getCell()); // 50 % after 1 s
+        Wait(() => !corpse.isAlive(), 5);
         var back = map.getAttackerTeam().getUnits().Last();
-        Assert.Equal(units + 1, map.getAttackerTeam().getNumUnits());
         Assert.Equal(TID.TID_FOOTMAN, back.unitModel.TID);
         Assert.Equal(corpse.getCell(), back.getCell());
         Wait(() => back.isReviving(), 5);

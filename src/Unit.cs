@@ -917,7 +917,7 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
 
                 // Spawn again same unit
                 int id = AdminID.getNextValidID();
-                Unit myNewShifterFormUnit = battleMap.preSpawnUnitForBattle(newUnitModelRef, id);
+                Unit myNewShifterFormUnit = battleMap.preSpawnUnitForBattle(newUnitModelRef, id, getTeam());
 
                 myNewShifterFormUnit.spawn(cell);
                 myNewShifterFormUnit.getSensorMem().setActive(sensoryMem.isActive());
@@ -1138,7 +1138,7 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
 
                 // Spawn again same unit
                 int id = AdminID.getNextValidID();
-                Unit oldUnit = battleMap.preSpawnUnitForBattle(oldUnitModelRef, id);
+                Unit oldUnit = battleMap.preSpawnUnitForBattle(oldUnitModelRef, id, getTeam());
                 oldUnit.spawn(cell);
                 oldUnit.getSensorMem().setActive(sensoryMem.isActive());
                 oldUnit.getTargetSys().setActive(targSys.isActive());

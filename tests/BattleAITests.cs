@@ -374,6 +374,12 @@ public class BattleAITests : GameWorld
         var back = map.getAttackerTeam().getUnits().Last();
         Assert.Equal(TID.TID_FOOTMAN, back.unitModel.TID);
         Assert.Equal(36, back.getHealth());
+
+        var squad = At<DefenseArmy>(TID.TID_BUILDING_DEFENSE_ARMY).getSquad().ToList(); // the transform spell: chickens for 10 s
+        map.addSpell(BaseModel<SpellModel>.getByTID(TID.TID_SPELL_UNIT_TRANSFORM, 1), squad[0].getCell());
+        Wait(() => squad.All(u => u.isDisabled()), 60);
+        Assert.Equal(4, map.getDefenderTeam().getUnits().Count(u => u.unitModel.TID == TID.TID_CHICKEN));
+        Wait(() => map.getDefenderTeam().getUnits().Count(u => u.unitModel.TID == TID.TID_FOOTMAN) == 4, 310);
     }
 
     [Fact]

@@ -96,8 +96,8 @@ public class UnitSpawnerSpell : Spell
         Int32 movingEntityId = AdminID.getNextValidID();
         Unit movingEntity = battleMap.preSpawnUnitForBattle(unitModel, movingEntityId);
 
-        movingEntity.spawn(centerCell);
         movingEntity.setCreatedFromSpell( true );
+        movingEntity.spawn(centerCell);
 
 
         /* remove the unit when time is over */

@@ -265,6 +265,7 @@ public class BattleTests : GameWorld
         Host("frames 60");
         Assert.True(map.getBuildingIgnoredAmount() > 0);                   // undetectable buildings
         Assert.Contains(map.getAttackerTeam().getUnits(), u => u.isCreatedFromSpell() && u.unitModel.Name == "Footman");
+        Assert.Single(Lines().Split('\n'), l => l.Contains("cmd SpawnUnit"));  // the tapped footman's: summoned ones are not sent
         Host("click GUIManager/Battle/EndButton");
     }
 

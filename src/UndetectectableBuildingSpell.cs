@@ -139,6 +139,11 @@ public class UndetectectableBuildingSpell : Spell
     {
         yield return new WaitForSeconds(waitTime);
 
+        enableBuildingsDetection();
+    }
+
+    private void enableBuildingsDetection()
+    {
         if (_undetecBuildings != null)
         {
             for (Int32 i = 0; i < _undetecBuildings.Count; ++i)
@@ -155,7 +160,8 @@ public class UndetectectableBuildingSpell : Spell
 
     public override void destroy()
     {
-        StartCoroutine(enableBuildingsDetection(0));
+        // At once: the spell's object is destroyed in this frame, before a coroutine of it would run.
+        enableBuildingsDetection();
 
         // The grid is restored from the first building, matching the one whose cells were saved.
         if (_undetecBuildings != null)

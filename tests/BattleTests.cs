@@ -252,6 +252,8 @@ public class BattleTests : GameWorld
     {
         Enter("pve2", "Attack", "EnterBattle");
         var map = BattleMap.Instance;
+        int townHallLevels = BaseModel<BuildingModel>.getLevelCount(TID.TID_BUILDING_TOWN_HALL); // each spell of the book comes at one of them
+        Assert.All(SpellModel.getAllExcelRows(), s => Assert.InRange(s.SpellHouseLevel, 1, townHallLevels));
         Host(Tap(30, 100), "frames 5");
         foreach (var (tid, x, y, kind) in new[] { (TID.TID_SPELL_EMPOWER, 30, 100, typeof(RageSpell)), (TID.TID_SPELL_FREEZE, 70, 70, typeof(SleepSpell)),
             (TID.TID_SPELL_SLEEP, 70, 70, typeof(SleepSpell)), (TID.TID_SPELL_RESURRECTION, 30, 100, typeof(ReviveSpell)),

@@ -267,7 +267,7 @@ public class BattleTests : GameWorld
         Host("frames 60");
         Assert.True(map.getBuildingIgnoredAmount() > 0);                   // undetectable buildings
         Assert.Contains(map.getAttackerTeam().getUnits(), u => u.isCreatedFromSpell() && u.unitModel.Name == "Footman");
-        Assert.Single(Lines().Split('\n'), l => l.Contains("cmd SpawnUnit"));  // the tapped footman's: summoned ones are not sent
+        Assert.Single(Lines().Split('\n'), l => l.Contains("cmd SpawnUnit uid=ME")); // the tapped footman's: summoned ones are not sent
         var invisibility = map.getSpells().OfType<UndetectectableBuildingSpell>().Single();
         MessageDispatcher.Instance.DispatchMsg(0.1, 0, invisibility.getID(), MessageType.Msg_DestroyEntity, 0, true); // it ends in a frame
         Host("frames 5");

@@ -182,11 +182,9 @@ public class BattleAITests : GameWorld
         Wait(() => footman.isDisabled());
         var corpse = map.getDeadCharacters().Single();
         Assert.Equal(TID.TID_GENERIC_CORPSE, corpse.getCommonModel().getTID());
-        int units = map.getAttackerTeam().getNumUnits();
-        Send(corpse, MessageType.Msg_Revive, new SpellModel { ReviveHPPC = 50, ReviveSec = 1 }); // the revive spell's
-        Assert.False(corpse.isAlive());
+        map.addSpell(BaseModel<SpellModel>.getByTID(TID.TID_SPELL_RESURRECTION, 1), corpse.getCell()); // 50 % after 1 s
+        Wait(() => !corpse.isAlive(), 5);
         var back = map.getAttackerTeam().getUnits().Last();
-        Assert.Equal(units + 1, map.getAttackerTeam().getNumUnits());
         Assert.Equal(TID.TID_FOOTMAN, back.unitModel.TID);
         Assert.Equal(corpse.getCell(), back.getCell());
         Wait(() => back.isReviving(), 5);
@@ -376,6 +374,12 @@ public class BattleAITests : GameWorld
         var back = map.getAttackerTeam().getUnits().Last();
         Assert.Equal(TID.TID_FOOTMAN, back.unitModel.TID);
         Assert.Equal(36, back.getHealth());
+
+        var squad = At<DefenseArmy>(TID.TID_BUILDING_DEFENSE_ARMY).getSquad().ToList(); // the transform spell: chickens for 10 s
+        map.addSpell(BaseModel<SpellModel>.getByTID(TID.TID_SPELL_UNIT_TRANSFORM, 1), squad[0].getCell());
+        Wait(() => squad.All(u => u.isDisabled()), 60);
+        Assert.Equal(4, map.getDefenderTeam().getUnits().Count(u => u.unitModel.TID == TID.TID_CHICKEN));
+        Wait(() => map.getDefenderTeam().getUnits().Count(u => u.unitModel.TID == TID.TID_FOOTMAN) == 4, 310);
     }
 
     [Fact]

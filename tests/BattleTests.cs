@@ -251,6 +251,8 @@ public class BattleTests : GameWorld
     {
         Enter("pve2", "Attack", "EnterBattle");
         var map = BattleMap.Instance;
+        int townHallLevels = BaseModel<BuildingModel>.getLevelCount(TID.TID_BUILDING_TOWN_HALL); // each spell of the book comes at one of them
+        Assert.All(SpellModel.getAllExcelRows(), s => Assert.InRange(s.SpellHouseLevel, 1, townHallLevels));
         Host(Tap(30, 100), "frames 5");
         foreach (var (tid, x, y, kind) in new[] { (TID.TID_SPELL_EMPOWER, 30, 100, typeof(RageSpell)), (TID.TID_SPELL_FREEZE, 70, 70, typeof(SleepSpell)),
             (TID.TID_SPELL_SLEEP, 70, 70, typeof(SleepSpell)), (TID.TID_SPELL_RESURRECTION, 30, 100, typeof(ReviveSpell)),
@@ -264,6 +266,11 @@ public class BattleTests : GameWorld
         Host("frames 60");
         Assert.True(map.getBuildingIgnoredAmount() > 0);                   // undetectable buildings
         Assert.Contains(map.getAttackerTeam().getUnits(), u => u.isCreatedFromSpell() && u.unitModel.Name == "Footman");
+        Assert.Single(Lines().Split('\n'), l => l.Contains("cmd SpawnUnit uid=ME")); // the tapped footman's: summoned ones are not sent
+        var invisibility = map.getSpells().OfType<UndetectectableBuildingSpell>().Single();
+        MessageDispatcher.Instance.DispatchMsg(0.1, 0, invisibility.getID(), MessageType.Msg_DestroyEntity, 0, true); // it ends in a frame
+        Host("frames 5");
+        Assert.All(invisibility.getBuildingIgnored(), b => Assert.True(b.isDetectable()));  // its buildings are found again
         Host("click GUIManager/Battle/EndButton");
     }
 

@@ -1,6 +1,8 @@
 /// <summary>
 /// A unit's brain: the goal at the top of its goals. arbitrate (run often) picks what the unit does
 /// and replaces the current goal only when that changes:
+/// - under a spell (Unit.getSpellSys): Move To Area walks the unit to its centre (GoalMoveToCell) until the spell
+///   counts it arrived; Attack Building makes the spell's building its target;
 /// - with a target: attack it when in reach (GoalAttackTarget), else get close to it (GoalMoveCloseToTarget);
 /// - an attacker without target: search for the nearest building to attack; when none could be reached,
 ///   wait a while and search again;
@@ -55,6 +57,26 @@ public class GoalThink : GoalComposite
         {
             targSys.clearTarget();
             target = null;
+        }
+        // A spell holding the unit leads it while it lasts (MoveToAreaSpell lets it go at its inner circle); under
+        // Attack Building, a unit or a wall on the way is fought first.
+        Spell spell = owner.getSpellSys() != null ? owner.getSpellSys().getCurSpell() : null;
+        if (spell != null && spell.isValidSpellForEntity(owner))
+        {
+            if (spell.spellModel.TID == TID.TID_SPELL_MOVE_TO_AREA)
+            {
+                targSys.clearTarget();
+                if (!isFront(GoalType.goal_move_to_cell))
+                {
+                    replaceBy(new GoalMoveToCell(owner, spell.cell));
+                }
+                return;
+            }
+            if (target == null || targSys.isTargetingABuilding() && !((Building)target).isWall)
+            {
+                target = spell.getTarget();
+                targSys.setTarget(target, true);
+            }
         }
         Goal front = frontSubgoal();
         if (target != null)

@@ -347,6 +347,23 @@ public class BattleAITests : GameWorld
     }
 
     [Fact]
+    public void MoveToAreaTakesTheTroopsItReachesToItsCentreThenOnAndOnABuildingSendsThemAtIt()
+    {
+        var map = EnterAttack();
+        var barrack = At<Building>(TID.TID_BUILDING_BARRACK);
+        var footmen = new[] { Spawn(TID.TID_FOOTMAN, 61, 112), Spawn(TID.TID_FOOTMAN, 60, 114) };
+        Wait(() => footmen.All(f => f.isAttacking() && f.getTargetSys().getTarget() == barrack));
+        var centre = new Point(62, 118);
+        map.addSpell(BaseModel<SpellModel>.getByTID(TID.TID_SPELL_MOVE_TO_AREA, 1), centre); // cast on the ground
+        Wait(() => footmen.All(f => f.getCell().distSq(centre) <= 25), 300); // its inner circle
+        Wait(() => footmen.All(f => f.isAttacking() && f.getTargetSys().getTarget() == barrack), 300); // then on, as before
+        var storage = At<Building>(TID.TID_BUILDING_GOLD_STORAGE);
+        map.addSpell(BaseModel<SpellModel>.getByTID(TID.TID_SPELL_MOVE_TO_AREA, 1), storage.cell); // cast on a building
+        Assert.IsType<AttackBuildingSpell>(map.getSpells().Last());
+        Wait(() => footmen.All(f => f.isAttacking() && f.getTargetSys().getTarget() == storage), 900);
+    }
+
+    [Fact]
     public void PoisonTakesAShareOfTheUnitsHitPointsEachTickAndAHealAddsThemBackUpToItsMaximum()
     {
         EnterAttack();

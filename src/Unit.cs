@@ -919,6 +919,7 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
                 int id = AdminID.getNextValidID();
                 Unit myNewShifterFormUnit = battleMap.preSpawnUnitForBattle(newUnitModelRef, id, getTeam());
 
+                myNewShifterFormUnit.setCreatedFromSpell(true);
                 myNewShifterFormUnit.spawn(cell);
                 myNewShifterFormUnit.getSensorMem().setActive(sensoryMem.isActive());
                 myNewShifterFormUnit.getTargetSys().setActive(targSys.isActive());
@@ -930,8 +931,6 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
                 myNewShifterFormUnit.setHitPoints(scaledHP);
 
                 myNewShifterFormUnit.getAnimSys().setAnim(animSys.animName, orientation);
-
-                myNewShifterFormUnit.setCreatedFromSpell(true);
 
 
                 // Create new IPriorityQueue for new entity: send him a msg to revert its state in 'transformation.Duration'
@@ -1139,6 +1138,7 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
                 // Spawn again same unit
                 int id = AdminID.getNextValidID();
                 Unit oldUnit = battleMap.preSpawnUnitForBattle(oldUnitModelRef, id, getTeam());
+                oldUnit.setCreatedFromSpell(true);
                 oldUnit.spawn(cell);
                 oldUnit.getSensorMem().setActive(sensoryMem.isActive());
                 oldUnit.getTargetSys().setActive(targSys.isActive());

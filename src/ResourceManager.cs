@@ -12,7 +12,7 @@ public class ResourceManager
 
     /// <summary>
     /// Gems to buy an amount of a resource: straight lines between these (amount, gems) points, at least
-    /// 1 gem for any amount.
+    /// 1 gem for any amount. Gems cost their own number.
     /// </summary>
     private static readonly int[] BUY_AMOUNTS = { 0, 100, 1000, 10000, 100000, 1000000, 10000000 };
     private static readonly int[] BUY_GEMS = { 0, 1, 5, 25, 125, 600, 3000 };
@@ -108,9 +108,9 @@ public class ResourceManager
 
     public int gemsForResource(EResource resource, int amount)
     {
-        if (amount <= 0)
+        if (amount <= 0 || resource == EResource.GEMS)
         {
-            return 0;
+            return Math.Max(0, amount);
         }
         int i = 1;
         while (i < BUY_AMOUNTS.Length - 1 && amount > BUY_AMOUNTS[i])

@@ -136,11 +136,13 @@ public class VillageTests : GameWorld
         Assert.Equal(96, Res.getCurrentValue(EResource.GEMS));
         Assert.Equal("BuyResources", Sent("BuyResources", "\"60003\",\"750\"]"));
 
-        Res.setCurrentValue(EResource.GEMS, 0);
-        Upgrade(B("Gold Mine"));
+        // Missing gems cost their own number: 96 gems for the Builder Hut's 250 buy none, the gems dialog leads to the shop.
+        Host("click GUIManager/ShopButton", "click GUIManager/GUIShop/ArmyCategory", "click GUIManager/GUIShop/ShopDialog/Scroll/List/Builder Hut", "frames 3",
+            "click GUIManager/sharedConstructionButtons/Accept", "frames 3");
+        Assert.Contains("AmountText: 154", Host(Dialog));
         Host(Ok, "frames 3", "click GUIManager/GemsDialog/Dialog/Button", "frames 3");
         Assert.Contains("Header\n      Text: Treasure", Host("dump GUIManager/GUIShop").Replace("\r", ""));
-        Assert.False(B("Gold Mine").getController().isUpgrading());
+        Assert.Equal(("not sent", 96), (Sent("BuyResources", "\"60000\""), Res.getCurrentValue(EResource.GEMS)));
     }
 
     [Fact]

@@ -338,6 +338,7 @@ public class BattleMap : Singleton<BattleMap>, ITMemoryStream
                 Singleton<DataPersistent>.instance.getMainPlayer().getReplaySys().getMediaReplay().update(ref dt);
             }
         }
+        SingletonEntity<GlobalTimePlanner>.Instance.addBattleSec(dt);
         // The batch update runs in every scene mode. Attack-manager, projectile, trigger and wall
         // updates run only in Attack or Replay.
         battleBatchUpdate.update(dt);

@@ -1195,6 +1195,10 @@ public class GameStateVP400{
 		if(Singleton<SceneManager>.Instance.isAttack()){
 			Singleton<DataPersistent>.Instance.getMainPlayer().getReplaySys().setMediaRecorder(true);
 			prepareReplayLog(gameStateMeta, Singleton<DataPersistent>.Instance.getMainPlayer().getReplaySys());
+		}else if(Singleton<SceneManager>.Instance.isReplay()){
+			// The recording gave its log this id here: the replay takes it too, so the ids given out in the
+			// battle (a transformed unit's, ...) are the recording's.
+			AdminID.lastUsedID(gameStateMeta["i"].AsInt);
 		}
 	}
 	public static SimpleJSON.JSONArray unitProfilesToJsonNode(UnitProfiles uph){

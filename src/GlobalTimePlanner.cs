@@ -6,18 +6,22 @@ using UnityEngine;
 /// <summary>
 /// The game's clocks and its timers. World time (nowSec) is in server seconds: it starts from the
 /// device clock, is set from the server's time by startWithServerTimeSec, and moves on with the
-/// game time (Time.time), so it stands still while the application is paused. Battle time follows
-/// the game time. Timers (TimePlanner) are kept by id and run by Update, once a frame.
+/// game time (Time.time), so it stands still while the application is paused. Battle time is the
+/// sum of the battle map's steps (addBattleSec, once a frame; a replay's are the recorded ones), kept
+/// exactly in a double, so a replay's weapons, regulators and telegrams fall on the recording's frames
+/// whenever it plays. Timers (TimePlanner) are kept by id and run by Update, once a frame.
 /// </summary>
 public class GlobalTimePlanner : SingletonEntity<GlobalTimePlanner>
 {
     private double syncSec = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0;
     private float syncGameTime;
     private readonly List<TimePlanner> planners = new List<TimePlanner>();
+    private double battleSec;
 
     public float battleDt { get { return Time.deltaTime; } }
 
-    public double battleNowSec() { return Time.time; }
+    public double battleNowSec() { return battleSec; }
+    public void addBattleSec(float dt) { battleSec += dt; }
 
     public double nowSec() { return syncSec + (Time.time - syncGameTime); }
 

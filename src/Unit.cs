@@ -146,6 +146,7 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
 
 		// Set initial state, unit will not start to do anything till necessary
 		state = Status.spawn;
+		deadSec = 0.0f; // a pooled unit may have died in an earlier battle
 
 		// Set up other variables
 

@@ -34,6 +34,7 @@ public class ResourceManager
     public void setCurrentValue(EResource resource, int value)
     {
         currentValues[(int)resource] = Math.Max(0, value);
+        keepStoragesInStep(resource);
         notify(resource);
     }
 
@@ -61,6 +62,7 @@ public class ResourceManager
             value = Math.Max(old, maxValues[(int)resource]);
         }
         currentValues[(int)resource] = value;
+        keepStoragesInStep(resource);
         notify(resource);
         if (resource == EResource.EXPERIENCE && amount > 0)
         {
@@ -82,6 +84,19 @@ public class ResourceManager
         while (player.getPlayerInfo().getPlayerLevel() < level)
         {
             player.levelUp();
+        }
+    }
+
+    /// <summary>
+    /// The main player's stored resources, as they change, are given out anew to the storages of the village (a battle's
+    /// map holds the enemy's storages).
+    /// </summary>
+    private void keepStoragesInStep(EResource resource)
+    {
+        Player player = Singleton<DataPersistent>.Instance.getMainPlayer();
+        if (isStored(resource) && player != null && player.getResourceM() == this && Singleton<SceneManager>.Instance.isVillage())
+        {
+            distributeResourcesAmountStorages(resource);
         }
     }
 

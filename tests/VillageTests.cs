@@ -27,6 +27,7 @@ public class VillageTests : GameWorld
     static string Uid => DataPersistent.Instance.getMainPlayer().getPlayerInfo().getPlayerID();
     static Building B(string name) => BattleMap.Instance.getAllBuidings().Cast<Building>().First(b => b.buildingModel.Name == name);
     static ResourceManager Res => DataPersistent.Instance.getMainPlayer().getResourceM();
+    static int Store(string storage) => ((BuildingResource)B(storage)).getCollector().getAmount();
     static BattleMapGameEntity Stone => BattleMap.Instance.getEnvEntities().First(e => e.name == "Small Stone");
 
     // "tap X Y" at an entity's centre on the screen.
@@ -97,7 +98,7 @@ public class VillageTests : GameWorld
             Assert.Contains(shown, dialog);
         Host("click GUIManager/UpgradeDataDialog/Dialog/Footer/Button", "frames 3");
         Assert.True(storage.getController().isUpgrading());
-        Assert.Equal(250, Res.getCurrentValue(EResource.FOOD));
+        Assert.Equal((250, 250), (Res.getCurrentValue(EResource.FOOD), Store("Food Storage")));
         Assert.Equal("UpgradeBuilding", Sent("UpgradeBuilding", "\"3\",\"10004\",\"2\",\"44\",\"96\""));
         Wait(601);
         Assert.Equal((2, 4000, 15, 2), (storage.buildingModel.Level, Res.getMaxValue(EResource.GOLD), Res.getCurrentValue(EResource.EXPERIENCE), Res.getCurrentValue(EResource.BUILDER)));
@@ -230,6 +231,7 @@ public class VillageTests : GameWorld
         Village();
         Host(Tap(B("Gold Mine")), "frames 20");
         Assert.Contains("CurrentText: 1150", Host("dump GUIManager/HUD/GoldCounter"));
+        Assert.Equal(1150, Store("Gold Storage"));                         // the storage holds what the player has
         Assert.Equal("CollectResources", Sent("CollectResources", "\"2\"]"));
         // Room for 100 food: 100 goes to the storage, 350 stays in the collector; then the storage is full.
         var collector = (BuildingResource)B("Food Collector");

@@ -51,6 +51,7 @@ public static class Program
                 if (field == null) Console.WriteLine("no input field at " + w[1]);
                 else { field.text = line.Substring(line.IndexOf(w[1], 5) + w[1].Length).Trim(); PlayerLoop.RunFrame(); }
                 break;
+            case "pause": PlayerLoop.PauseFor(F(w[1])); break;
             case "dump": Dump(w.Length > 1 ? w[1] : null); break;
             case "quit": Application.Quit(); break;
             default: Console.WriteLine("unknown input line: " + line); break;

@@ -134,11 +134,11 @@ public class StartTests : GameWorld
 
         var clock = SingletonEntity<GlobalTimePlanner>.Instance;
         double before = clock.nowSec();
-        Pause(30);
+        Host("pause 30");                                               // the app in the background: no frame, only the real time passes
         Assert.Equal(30, clock.nowSec() - before, 1);                  // the paused time, once
         Assert.False(Wait(() => server.Lines().Contains("io disconnect uid=" + uid), 1000));
 
-        Pause(61);
+        Host("pause 61");
         Assert.True(Wait(() => VillageLoaded() && Count(server.Lines(), "POST /login uid=" + uid + " ") == 2));
         Assert.Contains("io disconnect uid=" + uid, server.Lines());
     }
@@ -232,17 +232,6 @@ public class StartTests : GameWorld
         PlayerLoop.RealTime = false;
         for (var clock = Stopwatch.StartNew(); !cond() && clock.ElapsedMilliseconds < ms; Thread.Sleep(30)) PlayerLoop.RunFrame();
         return cond();
-    }
-
-    // The application paused for that long: a paused app runs no frame, only the real time passes.
-    static void Pause(int seconds)
-    {
-        PlayerLoop.Pause(true);
-        PlayerLoop.RealTime = false;
-        Time.step = seconds;
-        PlayerLoop.RunFrame();
-        Time.step = 1f / 30;
-        PlayerLoop.Pause(false);
     }
 
     static void Notify(string body) =>

@@ -19,7 +19,7 @@ namespace UnityEngine
         static bool s_paused;
 
         /// <summary>When set (the host), a frame waits until its time has come on the wall clock, as a device's frames do,
-        /// so what runs outside the loop (the network) keeps pace with the game's time.</summary>
+        /// so what runs outside the loop (the network) keeps pace with the game's time (and a pause's, PauseFor).</summary>
         public static bool RealTime;
         static readonly System.Diagnostics.Stopwatch s_clock = new System.Diagnostics.Stopwatch();
 
@@ -31,7 +31,7 @@ namespace UnityEngine
             if (RealTime)
             {
                 if (!s_clock.IsRunning) s_clock.Start();
-                double wait = (Time.time + Time.step) * 1000 - s_clock.Elapsed.TotalMilliseconds;
+                double wait = (Time.realtimeSinceStartup + Time.step) * 1000 - s_clock.Elapsed.TotalMilliseconds;
                 if (wait > 0) System.Threading.Thread.Sleep((int)wait);
             }
             Time.Advance(false);
@@ -77,6 +77,20 @@ namespace UnityEngine
 
         /// <summary>OnApplicationPause(paused) on every live script.</summary>
         public static void Pause(bool paused) { s_paused = paused; foreach (var b in s_behaviours.ToArray()) if (b.isActiveAndEnabled && b._awake) b.Send("OnApplicationPause", paused); }
+
+        /// <summary>The app in the background for that many seconds, as a phone's when the player switches away: OnApplicationPause(true),
+        /// the real time passes with no frame (with RealTime, on the wall clock too), then OnApplicationPause(false).</summary>
+        public static void PauseFor(float seconds)
+        {
+            Pause(true);
+            if (RealTime)
+            {
+                if (!s_clock.IsRunning) s_clock.Start();
+                System.Threading.Thread.Sleep(TimeSpan.FromSeconds(seconds));
+            }
+            Time.Pass(seconds);
+            Pause(false);
+        }
 
         /// <summary>A clean world for the next test: every object destroyed, time, input and loaded placeholders reset.</summary>
         public static void Reset()

@@ -13,6 +13,7 @@ namespace UnityEngine
         public static float timeSinceLevelLoad => time - s_levelLoad;
         public static int frameCount { get; private set; }
         internal static void Advance(bool paused) { realtimeSinceStartup += step; if (paused) return; frameCount++; time += step; }
+        internal static void Pass(float seconds) => realtimeSinceStartup += seconds;
         internal static void Reset() { time = realtimeSinceStartup = 0; frameCount = 0; s_levelLoad = 0; }
     }
 

@@ -12,7 +12,7 @@ public class ResourceManager
 
     /// <summary>
     /// Gems to buy an amount of a resource: straight lines between these (amount, gems) points, at least
-    /// 1 gem for any amount.
+    /// 1 gem for any amount. Gems cost their own number.
     /// </summary>
     private static readonly int[] BUY_AMOUNTS = { 0, 100, 1000, 10000, 100000, 1000000, 10000000 };
     private static readonly int[] BUY_GEMS = { 0, 1, 5, 25, 125, 600, 3000 };
@@ -34,6 +34,7 @@ public class ResourceManager
     public void setCurrentValue(EResource resource, int value)
     {
         currentValues[(int)resource] = Math.Max(0, value);
+        keepStoragesInStep(resource);
         notify(resource);
     }
 
@@ -61,6 +62,7 @@ public class ResourceManager
             value = Math.Max(old, maxValues[(int)resource]);
         }
         currentValues[(int)resource] = value;
+        keepStoragesInStep(resource);
         notify(resource);
         if (resource == EResource.EXPERIENCE && amount > 0)
         {
@@ -82,6 +84,19 @@ public class ResourceManager
         while (player.getPlayerInfo().getPlayerLevel() < level)
         {
             player.levelUp();
+        }
+    }
+
+    /// <summary>
+    /// The main player's stored resources, as they change, are given out anew to the storages of the village (a battle's
+    /// map holds the enemy's storages).
+    /// </summary>
+    private void keepStoragesInStep(EResource resource)
+    {
+        Player player = Singleton<DataPersistent>.Instance.getMainPlayer();
+        if (isStored(resource) && player != null && player.getResourceM() == this && Singleton<SceneManager>.Instance.isVillage())
+        {
+            distributeResourcesAmountStorages(resource);
         }
     }
 
@@ -108,9 +123,9 @@ public class ResourceManager
 
     public int gemsForResource(EResource resource, int amount)
     {
-        if (amount <= 0)
+        if (amount <= 0 || resource == EResource.GEMS)
         {
-            return 0;
+            return Math.Max(0, amount);
         }
         int i = 1;
         while (i < BUY_AMOUNTS.Length - 1 && amount > BUY_AMOUNTS[i])

@@ -74,10 +74,16 @@ public class TelegramTests : TestWorld
         dispatcher.DispatchMsg(0.1, 0, 7, MessageType.Msg_UnitArrivedAtArmyCamp, null);
         var deleted = dispatcher.DispatchMsg(0.3, 0, 7, MessageType.Msg_UnitRemoved, null);
         dispatcher.DeleteMsg(deleted);
-        PlayerLoop.RunFrames(10);
+        BattleFrames(10);
         Assert.Equal(new[] { MessageType.Msg_UnitArrivedAtArmyCamp }, receiver.got);
-        PlayerLoop.RunFrames(10);
+        BattleFrames(10);
         Assert.Equal(new[] { MessageType.Msg_UnitArrivedAtArmyCamp, MessageType.Msg_BuildingRemoved }, receiver.got);
         EntityManager.Instance.removeEntity(receiver);
+    }
+
+    // Frames of a battle map, which moves the battle time (the telegrams' clock) on by its step each frame.
+    static void BattleFrames(int n)
+    {
+        for (int i = 0; i < n; i++) { GlobalTimePlanner.Instance.addBattleSec(Time.deltaTime); PlayerLoop.RunFrame(); }
     }
 }

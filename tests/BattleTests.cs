@@ -21,6 +21,8 @@ public class BattleTests : GameWorld
         StartVillage();
     }
 
+    int SpawnUnits() => Lines().Split('\n').Count(l => l.Contains("cmd SpawnUnit uid=ME"));
+
     string Lines() => System.Text.RegularExpressions.Regex.Replace(server.Lines().Substring(from), "uid=" + DataPersistent.Instance.getMainPlayer().getPlayerInfo().getPlayerID() + @"\b", "uid=ME");
 
     static BattleManager Battle => BattleMap.Instance.getAttackManager();
@@ -258,6 +260,9 @@ public class BattleTests : GameWorld
         int townHallLevels = BaseModel<BuildingModel>.getLevelCount(TID.TID_BUILDING_TOWN_HALL); // each spell of the book comes at one of them
         Assert.All(SpellModel.getAllExcelRows(), s => Assert.InRange(s.SpellHouseLevel, 1, townHallLevels));
         Host(Tap(30, 100), "frames 5");
+        Assert.True(RunUntil(() => SpawnUnits() > 0));
+        Host("frames 30");
+        int sent = SpawnUnits();                                          // the tapped footman's
         foreach (var (tid, x, y, kind) in new[] { (TID.TID_SPELL_EMPOWER, 30, 100, typeof(RageSpell)), (TID.TID_SPELL_FREEZE, 70, 70, typeof(SleepSpell)),
             (TID.TID_SPELL_SLEEP, 70, 70, typeof(SleepSpell)), (TID.TID_SPELL_RESURRECTION, 30, 100, typeof(ReviveSpell)),
             (TID.TID_SPELL_UNDETECTABLE_BUILDING, 70, 70, typeof(UndetectectableBuildingSpell)), (TID.TID_SPELL_MOVE_TO_AREA, 40, 100, typeof(MoveToAreaSpell)),
@@ -270,7 +275,7 @@ public class BattleTests : GameWorld
         Host("frames 60");
         Assert.True(map.getBuildingIgnoredAmount() > 0);                   // undetectable buildings
         Assert.Contains(map.getAttackerTeam().getUnits(), u => u.isCreatedFromSpell() && u.unitModel.Name == "Footman");
-        Assert.Single(Lines().Split('\n'), l => l.Contains("cmd SpawnUnit uid=ME")); // the tapped footman's: summoned ones are not sent
+        Assert.Equal(sent, SpawnUnits());                                  // summoned ones are not sent
         var invisibility = map.getSpells().OfType<UndetectectableBuildingSpell>().Single();
         MessageDispatcher.Instance.DispatchMsg(0.1, 0, invisibility.getID(), MessageType.Msg_DestroyEntity, 0, true); // it ends in a frame
         Host("frames 5");

@@ -822,8 +822,8 @@ public class TutorialDirector : Singleton<TutorialDirector>
 		HomeButton.SetActive(false);
 		_objectsToEnableGUI.Add(HomeButton);
 		_villageTrainArmy.setGUIObjects(_objectsToEnableGUI);
-		// The scene loads since the battle step hid the HUD show again what shows itself by scene (the shop and map
-		// buttons, the mana counter, ...): the list is hidden again once the village has loaded.
+		// The scene loads after the battle step (attack, world map, village) show again some of the objects that step
+		// hid (the shop and map buttons, the mana counter, ...): the list is hidden again once the village has loaded.
 		Singleton<SceneManager>.instance.OnBattleMapSceneWasLoaded += hideGUIObjectsAgain;
 
         TutorialEventModel TTstart = TutorialEventModel.FindByName("Village old guy 1 collect caravan");

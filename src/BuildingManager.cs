@@ -368,7 +368,9 @@ public class BuildingManager : Singleton<BuildingManager>
 			}
 			return;
 		}
-		if (!Singleton<GUIManager>.Instance.spendGems(this._gems, null))
+		// Missing gems are not bought with gems: their price is the whole cost, which the player does not hold, so
+		// spendGems opens the gems dialog.
+		if (!Singleton<GUIManager>.Instance.spendGems((num == EResource.GEMS) ? num2 : this._gems, null))
 		{
 			this.deleteBuildingIfCreating();
 			return;

@@ -137,13 +137,16 @@ public class VillageTests : GameWorld
         Assert.Equal(96, Res.getCurrentValue(EResource.GEMS));
         Assert.Equal("BuyResources", Sent("BuyResources", "\"60003\",\"750\"]"));
 
-        // Missing gems cost their own number: 96 gems for the Builder Hut's 250 buy none, the gems dialog leads to the shop.
+        // Missing gems are not bought with gems, even with the missing number held: 200 gems for the Builder Hut's 250
+        // buy none, nothing is placed, the gems dialog leads to the shop.
+        Res.setCurrentValue(EResource.GEMS, 200);
         Host("click GUIManager/HUD/Buttons/ShopButton", "click GUIManager/GUIShop/ArmyCategory", "click GUIManager/GUIShop/ShopDialog/Scroll/List/Builder Hut", "frames 3",
             "click GUIManager/sharedConstructionButtons/Accept", "frames 3");
-        Assert.Contains("AmountText: 154", Host(Dialog));
+        Assert.Contains("AmountText: 50", Host(Dialog));
         Host(Ok, "frames 3", "click GUIManager/GemsDialog/Dialog/Button", "frames 3");
         Assert.Contains("Header\n      Text: Treasure", Host("dump GUIManager/GUIShop").Replace("\r", ""));
-        Assert.Equal(("not sent", 96), (Sent("BuyResources", "\"60000\""), Res.getCurrentValue(EResource.GEMS)));
+        Assert.Equal(("not sent", 200, 1), (Sent("BuyResources", "\"60000\""), Res.getCurrentValue(EResource.GEMS),
+            BattleMap.Instance.getAllBuidings().Cast<Building>().Count(b => b.buildingModel.Name == "Builder Hut")));
     }
 
     [Fact]

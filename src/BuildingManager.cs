@@ -803,12 +803,12 @@ public class BuildingManager : Singleton<BuildingManager>
 			return;
 		}
 		IList<Building> allBuidingsByType = Singleton<BattleMap>.Instance.getAllBuidingsByType(tidBuildingStorageByResource);
-		// The first town hall, if any, also holds mana, so it joins the storages as one more
-		// target. The list returned by getAllBuidingsByType is added to in place.
+		// The first town hall, if any and if its row gives it mana room, also holds mana, so it joins the storages as
+		// one more target. The list returned by getAllBuidingsByType is added to in place.
 		if (resource == EResource.MANA)
 		{
 			IList<Building> allBuidingsByType2 = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_TOWN_HALL);
-			if (allBuidingsByType2.Count > 0)
+			if (allBuidingsByType2.Count > 0 && allBuidingsByType2[0].buildingModel.MaxMana > 0)
 			{
 				allBuidingsByType.Add(allBuidingsByType2[0]);
 			}

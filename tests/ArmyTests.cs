@@ -198,6 +198,7 @@ public class ArmyTests : GameWorld
         Assert.Equal(1, Res.getCurrentValue(EResource.MANA));
         Host("click " + Mana + "Production/FinishNowButton", Accept, "frames 3");
         Assert.Equal(19, Res.getCurrentValue(EResource.MANA));
+        Assert.Equal(19, ((BuildingResource)B("Mana Storage")).getCollector().getAmount());   // all of it: the town hall has no mana room
         Assert.Contains("NoProduction: No mana recharging", Dump(Mana + "NoProduction"));
 
         // The last mana costs 10 gold: with 4 held, the rest is bought with gems first.

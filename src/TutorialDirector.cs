@@ -808,6 +808,9 @@ public class TutorialDirector : Singleton<TutorialDirector>
 	/// </summary>
 	public void onFinishBattle() {
 		_battle.enabled = false;
+		// The world map's load shows again some of the objects the battle step hid (the mana counter, the
+		// achievements button): the list is hidden again once the map has loaded, as once the village has.
+		Singleton<SceneManager>.instance.OnMapSceneWasLoaded += hideGUIObjectsAgain;
 		
 		_bigMap.startBigMap();
 		CustomEventsSystem.sendEvent_tutorial_step02_goToMap();
@@ -834,6 +837,7 @@ public class TutorialDirector : Singleton<TutorialDirector>
 	
 	private void hideGUIObjectsAgain() {
 		Singleton<SceneManager>.instance.OnBattleMapSceneWasLoaded -= hideGUIObjectsAgain;
+		Singleton<SceneManager>.instance.OnMapSceneWasLoaded -= hideGUIObjectsAgain;
 		for (int i = 0; i < _objectsToEnableGUI.Count; i++)
 			_objectsToEnableGUI[i].SetActive(false);
 	}

@@ -240,6 +240,7 @@ public class ProgressTests : GameWorld
         Assert.DoesNotContain(Sent("EndBattle"), server.Lines());
         Host("click GUIManager/Battle/ReturnButton");
         Assert.True(RunUntil(() => Host("dump Tutorial/GUI").Contains("Text: Let's go home and get the village ready.")));
+        Assert.Empty(Shown().Intersect(Hidden.Append("ManaCounter").Append("AchievementsButton")));   // hidden on the map too
         Host("click GUIManager/HUD/Buttons/HomeButton");
         Assert.True(RunUntil(VillageLoaded));
         Assert.Equal("-4", SaveSys.getString("TUTURIAL_STEPS", ""));

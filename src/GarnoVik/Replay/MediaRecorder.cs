@@ -77,6 +77,7 @@ namespace GarnoVik.Replay
         private void recordStart(AttackItems items)
         {
             startTime = SingletonEntity<GlobalTimePlanner>.Instance.nowSec();
+            UnityEngine.Random.InitState(0);   // the replay seeds it so at its first frame too (MediaReplay.update)
             log["bi"]["ts"]["st"].AsDouble = startTime;
             log["bi"]["m"].AsInt = items.getStartMana();
 

@@ -43,6 +43,8 @@ namespace GarnoVik.Replay
             }
 
             JSONNode recorded = frames[frame];
+            if (frame == 0)
+                UnityEngine.Random.InitState(0);   // as the recording seeded it at its first frame
             dt = recorded["dt"].AsFloat;
 
             BattleMap battleMap = Singleton<BattleMap>.Instance;

@@ -187,10 +187,10 @@ public class BattleTests : GameWorld
     {
         Enter("pve1", "Attack", "EnterBattle");
         // Footmen at the cannon and one on the chicken trap (its chicken is a new unit), until two have died: a dead troop's
-        // unit comes back from the pool in the replay.
+        // unit comes back from the pool in the replay; then the defense army walks back to random cells of its camp.
         Host(Tap(140, 40), Tap(140, 42), Tap(142, 40), Tap(134, 132), "click GUIManager/Battle/Items/1", Tap(32, 100));
         Assert.True(RunUntil(() => BattleMap.Instance.getDeadCharacters().Count > 1, 2000));
-        Host("click GUIManager/Battle/EndButton");
+        Host("frames 300", "click GUIManager/Battle/EndButton");
         Assert.True(RunUntil(() => Lines().Contains("cmd EndBattle")));
         var attacked = Battle.getBattleController().getBattleInfo();
         var result = (attacked.getCurPercentageDestroyed(), attacked.getCurStars(), attacked.getCurResourceReward(EResource.GOLD));
@@ -203,7 +203,7 @@ public class BattleTests : GameWorld
         Assert.True(RunUntil(() => SceneManager.Instance.isReplay() && !SceneManager.Instance.isLoadingScene()));
         Assert.IsType<BattleReplayMode>(Battle.getBattleMode());
         var replayed = Battle.getBattleController();
-        output += Host("frames 500");
+        output += Host("frames 800");
         Assert.True(replayed.isBattleEnded());
         Assert.Equal(result, (replayed.getBattleInfo().getCurPercentageDestroyed(), replayed.getBattleInfo().getCurStars(), replayed.getBattleInfo().getCurResourceReward(EResource.GOLD)));
         Assert.DoesNotContain("differs from the recording", output);

@@ -21,11 +21,12 @@
 //                                            without an account) world.json's starting village with the node's id, name,
 //                                            level, crowns and cell; 404 no such node
 //   GET  /replay?i=<replay id>            -> 200 the long replay log kept for that id ({"meta",..,"dgs":..,"bi":..}); 404 none
-//   EndBattle [result] keeps the result's replay ("ry": {"sry" short log, "lry" long log}): the long log by its "i", the
-//     short log in the "ry" of the attacker (state 1, not seen) and of a defender with an account (state 0, alert); the
-//     attacker gets the loot "r.l" {"g","f","s"} and the mana left "ma", both the crowns "acr"/"dcr"; the attacker's troops
-//     "au" lose those put on the field ("u"; its army move home already carries the rest); the defender's node is no
-//     longer under attack ("ua" 0).
+//   EndBattle [result] keeps the result's replay ("ry": {"sry" short log, "lry" long log}): the long log under an id of its
+//     own ("r2", "r3", ..., written into the short logs as their "i"; the long log keeps its own "i"), the short log in the
+//     "ry" of the attacker (state 1, not seen) and of a defender with an account (state 0, alert); the attacker gets the
+//     loot "r.l" {"g","f","s"} and the mana left "ma", both the crowns "acr"/"dcr"; the attacker's troops "au" lose those
+//     put on the field ("u"; its army move home already carries the rest); the defender's node is no longer under attack
+//     ("ua" 0).
 //   world.json "replays": the long logs kept from the start ("dgs" left out: the starting village); the starting village's
 //     "ry" holds their short logs: a new player has none, and they become its own (defender "di"/"dn", the battle ended 10
 //     minutes before) at its first login after its village has loaded in full (UpdateAreaQuests), as attacks while it was away.
@@ -297,13 +298,14 @@ void runCmd(Player p, string cmd, string[] a)
             break;
         case "EndBattle":
             var result = JsonNode.Parse(a[0]);
-            var lry = result["ry"]["lry"];
-            replays[(string)lry["i"]] = lry.DeepClone();
+            var replayId = "r" + (replays.Count + 1); // a replay of its own: the long log's "i" is the same for like bases
+            replays[replayId] = result["ry"]["lry"].DeepClone();
             foreach (var (pid, seen) in new[] { ((string)result["ai"], "1"), ((string)result["di"], "0") })
             {
                 if (!players.TryGetValue(pid ?? "", out var who)) continue;
                 var sry = result["ry"]["sry"].DeepClone();
                 sry["s"] = seen;
+                sry["i"] = replayId;
                 who.state["ry"].AsArray().Add(sry);
                 who.state["pi"]["cr"] = (string)result[pid == p.uid ? "acr" : "dcr"];
             }

@@ -103,6 +103,9 @@ public class BigMap : Singleton<BigMap>
 
     private void onMapSceneWasLoaded()
     {
+        // The nodes live on, but a battle's or the village's load empties the entity registry: their timers find them again.
+        foreach (BigMapGraphNode node in getGraph().getNodes())
+            Singleton<EntityManager>.Instance.registerEntity(node);
         Point cell = cellWhenOpens;
         cellWhenOpens = null;
         if (cell == null)

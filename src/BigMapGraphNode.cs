@@ -644,9 +644,12 @@ public class BigMapGraphNode : GraphNodeEntity
     private bool setupTimerFor(TeleGramIndx indx, double ct, MessageType msgType, object extraInfo = null)
     {
         int idx = (byte)indx;
+        Telegram waiting = null;
         if (telegramHandler[idx] != null)
         {
-            Singleton<MessageDispatcher>.Instance.DeleteMsg(telegramHandler[idx]);
+            // A timer that ended while its node was out of the registry (a battle's load clears it) has no message left.
+            if (Singleton<MessageDispatcher>.Instance.FindMsg(telegramHandler[idx], ref waiting))
+                Singleton<MessageDispatcher>.Instance.DeleteMsg(telegramHandler[idx]);
             telegramHandler[idx] = null;
         }
         var remaining = SingletonEntity<GlobalTimePlanner>.Instance.remainingTimeSec(ct);

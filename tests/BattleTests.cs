@@ -81,6 +81,20 @@ public class BattleTests : GameWorld
         Assert.Contains("cmd SpawnUnit uid=ME args=[\"90001\",\"1\",\"30\",\"104\"]", Lines());
         Assert.Contains("io NodeUpdate uid=ME {\"i\":\"pve1\"", Lines());
         Host("click GUIManager/Battle/EndButton");
+
+        // The node's under-attack window (made short here) ends at home, where the battle's load has taken the node out of
+        // the registry; the next attack's window is set up again.
+        var graph = BigMap.Instance.getGraph();
+        var clock = SingletonEntity<GlobalTimePlanner>.Instance;
+        Assert.True(RunUntil(() => !clock.isComplete(graph.getNodeInfo("pve1").underAttack), 60));
+        Assert.True(graph.updateNodeById("pve1", new BigMapNodeInfo(graph.getNodeInfo("pve1")) { underAttack = clock.nowSec() + 5 }));
+        Host("click GUIManager/Battle/ReturnButton", "frames 30", "click GUIManager/HUD/Buttons/HomeButton");
+        Assert.True(RunUntil(VillageLoaded));
+        Assert.Contains("No receiver with id " + graph.getNode("pve1").getID(), Host("frames 300"));
+        Assert.True(graph.updateNodeById("pve1", new BigMapNodeInfo(graph.getNodeInfo("pve1")) { underAttack = clock.nowSec() + 15 }));
+        Host("click GUIManager/HUD/Buttons/MapButton");                  // the map's nodes get their timers again
+        Assert.True(RunUntil(() => SceneManager.Instance.isBigMapScene() && !SceneManager.Instance.isLoadingScene()));
+        Assert.DoesNotContain("No receiver with id", Host("frames 450"));
     }
 
     [Fact]

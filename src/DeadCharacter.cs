@@ -98,10 +98,11 @@ public class DeadCharacter : BattleMapGameEntity
 		while (count-- > 0) {
 			if (team.action == TeamAction.attacker && building != null) {
 				// Both branches spawn on this corpse's cell; a revive without a house building (the
-				// revive spell) spawns straight into the team.
+				// revive spell) spawns straight into the team, marked as made by the spell.
 				revivedUnits[count] = building.createUnitAt (AdminID.getNextValidID(), unitModel, cell, -2);
 			} else {
 				revivedUnits[count] = battleMap.preSpawnUnitForBattle (unitModel, AdminID.getNextValidID(), team);
+				revivedUnits[count].setCreatedFromSpell (true);
 				revivedUnits[count].spawn (cell);
 			}
 		}

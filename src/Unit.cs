@@ -256,13 +256,18 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
 	}
 
     /// <summary>
-    /// Teardown: the unit leaves the path manager, drops its goals, frees its grid cells, finalizes
-    /// its subsystems and ends up disabled.
+    /// Teardown: the unit leaves its house building's squad and the path manager, drops its goals,
+    /// frees its grid cells, finalizes its subsystems and ends up disabled. Its object goes back to
+    /// the pool, so a unit made later (of any team) from it is not taken for one of the squad.
     /// </summary>
     public override void finalize()
     {
         base.finalize();
 
+        if (buildingAssociated is HouseBuilding)
+        {
+            ((HouseBuilding)buildingAssociated).removeUnit(this);
+        }
         buildingAssociated = null;
 
         resetTelegrams();

@@ -33,9 +33,16 @@ public class BattleAITests : GameWorld
         var battle = UnityEngine.Object.FindObjectOfType<BattleMap>()?.getAttackManager();
         battle?.getBattleController().endTheBattle();
         battle?.onGameClose();
-        for (int n = -1, i = 0; i < 30 && n != server.Lines().Length; i++) { n = server.Lines().Length; System.Threading.Thread.Sleep(100); }
+        Sent();
         base.Dispose();
         ForgetStatics();
+    }
+
+    /// <summary>What the server has printed, once what the game sent has reached it (its lines stay still).</summary>
+    string Sent()
+    {
+        for (int n = -1, i = 0; i < 30 && n != server.Lines().Length; i++) { n = server.Lines().Length; System.Threading.Thread.Sleep(100); }
+        return server.Lines();
     }
 
     /// <summary>What a world leaves in the game's static pools and schedules (the game runs one world).</summary>
@@ -178,6 +185,7 @@ public class BattleAITests : GameWorld
     public void AKilledFootmanLeavesACorpseThatAReviveBringsBack()
     {
         var map = EnterAttack();
+        int spawnsBefore = Sent().Split('\n').Count(l => l.Contains("cmd SpawnUnit "));
         var footman = Spawn(TID.TID_FOOTMAN, 116, 30);
         Wait(() => footman.isDisabled());
         var corpse = map.getDeadCharacters().Single();
@@ -190,6 +198,27 @@ public class BattleAITests : GameWorld
         Wait(() => back.isReviving(), 5);
         Assert.True(back.getHealth() <= 45 - 22);
         Wait(() => back.isAlive(), 40);
+
+        // A defense army footman killed in its camp: Revive raises it into the attackers, where it fights as an attacker
+        // footman does, at the defenders (not at itself nor at its new side).
+        Send(At<DefenseArmy>(TID.TID_BUILDING_DEFENSE_ARMY).getSquad()[0], MessageType.Msg_TakeHitPoints, int.MaxValue);
+        Wait(() => map.getDeadCharacters().Any(c => c.getTeam() == map.getDefenderTeam()), 300);
+        var guard = map.getDeadCharacters().First(c => c.getTeam() == map.getDefenderTeam());
+        map.addSpell(BaseModel<SpellModel>.getByTID(TID.TID_SPELL_RESURRECTION, 1), guard.getCell());
+        Wait(() => !guard.isAlive(), 5);
+        var raised = map.getAttackerTeam().getUnits().Last();
+        Assert.Equal(guard.getCell(), raised.getCell());
+        var targets = new List<BattleMapGameEntity>(); // of every attacker, the raised ones (again, as they die) among them
+        Until(() =>
+        {
+            foreach (var u in map.getAttackerTeam().getUnits())
+                if (!u.isDead() && !u.isDisabled() && u.getTargetSys().getTarget() != null) targets.Add(u.getTargetSys().getTarget());
+            return false;
+        }, 300);
+        Assert.NotEmpty(targets);
+        Assert.All(targets, t => Assert.Same(map.getDefenderTeam(), t.getTeam()));
+        // Units made by the spell are not sent: the footman put down is the battle's only SpawnUnit.
+        Assert.Equal(1, Sent().Split('\n').Count(l => l.Contains("cmd SpawnUnit ")) - spawnsBefore);
     }
 
     // Job 1's rules.

@@ -185,7 +185,8 @@ public class BattleAITests : GameWorld
     public void AKilledFootmanLeavesACorpseThatAReviveBringsBack()
     {
         var map = EnterAttack();
-        int spawnsBefore = Sent().Split('\n').Count(l => l.Contains("cmd SpawnUnit "));
+        string spawnUnit = "cmd SpawnUnit uid=" + DataPersistent.Instance.getMainPlayer().getPlayerInfo().getPlayerID() + " ";
+        int spawnsBefore = Sent().Split('\n').Count(l => l.Contains(spawnUnit));
         var footman = Spawn(TID.TID_FOOTMAN, 116, 30);
         Wait(() => footman.isDisabled());
         var corpse = map.getDeadCharacters().Single();
@@ -218,7 +219,8 @@ public class BattleAITests : GameWorld
         Assert.NotEmpty(targets);
         Assert.All(targets, t => Assert.Same(map.getDefenderTeam(), t.getTeam()));
         // Units made by the spell are not sent: the footman put down is the battle's only SpawnUnit.
-        Assert.Equal(1, Sent().Split('\n').Count(l => l.Contains("cmd SpawnUnit ")) - spawnsBefore);
+        var spawns = Sent().Split('\n').Where(l => l.Contains(spawnUnit)).Skip(spawnsBefore);
+        Assert.True(spawns.Count() == 1, string.Join("\n", spawns));
     }
 
     // Job 1's rules.

@@ -27,14 +27,6 @@ public class BattleTests : GameWorld
 
     static BattleManager Battle => BattleMap.Instance.getAttackManager();
 
-    /// <summary>A battle left open is closed as the next scene would: its mode leaves the entities' static events.</summary>
-    public override void Dispose()
-    {
-        var map = UnityEngine.Object.FindObjectOfType<BattleMap>();
-        map?.getAttackManager()?.onGameClose();
-        base.Dispose();
-    }
-
     /// <summary>The village, then the world map: the node's option sends the army (scout), which arrives (the server's
     /// FinishNowMove event, without the wait), and the node's enter option opens its attack (scout) scene.</summary>
     void Enter(string node, string send, string enter, Action<Player> setUp = null)

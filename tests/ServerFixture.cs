@@ -59,10 +59,15 @@ public abstract class GameWorld : TestWorld
         // The game's GUI pools are static and made once (a device starts the game once): each test's new world makes them again.
         foreach (var f in typeof(PoolSystem).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public))
             if (f.FieldType == typeof(PrefabPool)) f.SetValue(null, null);
+        // So are the entities' static events, which a world quit in a battle leaves subscribed (a device's process ends).
+        foreach (var f in typeof(GarnoVik.BattleMapGameEntity).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+            if (typeof(Delegate).IsAssignableFrom(f.FieldType)) f.SetValue(null, null);
     }
 
+    /// <summary>A battle left open is closed as the next scene would: its mode leaves the entities' static events.</summary>
     public override void Dispose()
     {
+        UnityEngine.Object.FindObjectOfType<BattleMap>()?.getAttackManager()?.onGameClose();
         base.Dispose();
         PlayerLoop.RealTime = false;
     }

@@ -25,14 +25,12 @@ public class BattleAITests : GameWorld
         ForgetStatics();
     }
 
-    /// <summary>The battle ends (the server frees the camp) and closes as the next scene would (its mode leaves the
-    /// entities' static events); what it sent reaches the server before the next test looks.</summary>
+    /// <summary>The battle ends (the server frees the camp); what it sent reaches the server before the next test looks.</summary>
     public override void Dispose()
     {
         Console.SetOut(stdout);
         var battle = UnityEngine.Object.FindObjectOfType<BattleMap>()?.getAttackManager();
         battle?.getBattleController().endTheBattle();
-        battle?.onGameClose();
         Sent();
         base.Dispose();
         ForgetStatics();

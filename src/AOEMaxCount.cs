@@ -21,9 +21,8 @@ public class AOEMaxCount: AOE
         internal class CompareEntityProfile : System.Collections.Generic.IComparer<EntityProfile>
         {
             /// <summary>
-            /// Equal distances compare as 0, which SortedArray treats as duplicates. A second
-            /// entity at the same distance as one already kept may not be added, even though its id
-            /// is marked as seen.
+            /// Equal distances are ordered by entity id, since SortedArray treats a result of 0 as
+            /// a duplicate and would not add the second entity.
             /// </summary>
             public int Compare(EntityProfile x, EntityProfile y)
             {
@@ -35,6 +34,10 @@ public class AOEMaxCount: AOE
                 else if (x.tileDistTocenter < y.tileDistTocenter)
                 {
                     result = -1;
+                }
+                else
+                {
+                    result = x.entity.getID().CompareTo(y.entity.getID());
                 }
                 return result;
             }

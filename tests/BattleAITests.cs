@@ -426,6 +426,9 @@ public class BattleAITests : GameWorld
         Wait(() => squad.All(u => u.isDisabled()), 60);
         Assert.Equal(4, map.getDefenderTeam().getUnits().Count(u => u.unitModel.TID == TID.TID_CHICKEN));
         Wait(() => map.getDefenderTeam().getUnits().Count(u => u.unitModel.TID == TID.TID_FOOTMAN) == 4, 310);
+        var pair = new[] { SpawnDefender(TID.TID_FOOTMAN, 20, 140), SpawnDefender(TID.TID_FOOTMAN, 28, 140) }; // as far from the spell's centre
+        map.addSpell(BaseModel<SpellModel>.getByTID(TID.TID_SPELL_UNIT_TRANSFORM, 1), new Point(24, 140));
+        Wait(() => pair.All(u => u.isDisabled()), 60);
     }
 
     [Fact]

@@ -861,6 +861,7 @@ public class BattleMap : Singleton<BattleMap>, ITMemoryStream
 
     public void removeDeadCharacter(DeadCharacter dc)
     {
+        deadCharacters.Remove(dc);
         deadCharFactory.free(dc);
     }
 
@@ -1100,7 +1101,7 @@ public class BattleMap : Singleton<BattleMap>, ITMemoryStream
         for (int i = 0; i < buildings.Count; i++)
         {
             Point cpCell = GridExtensions.gridSpaceToGridSpace(buildings[i].cell, Constants.BATTLE_MAP_GRID_SPACE, Constants.BATTLE_MAP_HRCHY_GRID_SPACE);
-            if (TileUtils.cellInCellGroupEqual(cell.x, cell.y, buildings[i].cell.x, buildings[i].cell.y, buildings[i].buildingModel.Width, buildings[i].buildingModel.Height))
+            if (TileUtils.cellInCellGroupEqual(cell.x, cell.y, buildings[i].cell.x, buildings[i].cell.y, buildings[i].buildingModel.Width - 1, buildings[i].buildingModel.Height - 1))
             {
                 map.unblockFromCenter(buildings[i]);
                 if (buildings[i] is DefenseArmy)

@@ -195,6 +195,7 @@ public class BattleAITests : GameWorld
         Assert.Equal(TID.TID_FOOTMAN, back.unitModel.TID);
         Assert.Equal(corpse.getCell(), back.getCell());
         Wait(() => back.isReviving(), 5);
+        Assert.DoesNotContain(corpse, map.getDeadCharacters());
         Assert.True(back.getHealth() <= 45 - 22);
         Wait(() => back.isAlive(), 40);
 

@@ -458,12 +458,17 @@ public class BigMapGraphNode : GraphNodeEntity
         switch (msg.msg)
         {
             // When the shield ends, setState is run again to rebuild the quest subscriptions.
-            // OnQuestStart is removed first because setState adds it again when the node is not a
-            // quest target, and C# events would otherwise hold the handler twice.
+            // Whichever set setState added last (start, or claim and cancel) is removed first, since
+            // setState adds it again and C# events would otherwise hold the handler twice.
             case MessageType.Msg_BMNodeShieldFinish:
                 QuestSys qs = Singleton<DataPersistent>.Instance.getMainPlayer().getChapterPerArea().getQuestSys();
 				if(qStartReg)
 					qs.OnQuestStart -= onQuestStart;
+				if(qClaimAndCancelReg)
+				{
+					qs.OnQuestClaimed -= onQuestClaimed;
+					qs.OnQuestCancel -= onQuestCancel;
+				}
                 setState(qs);
                 if (OnShieldTimeChanged != null)
                     OnShieldTimeChanged(bigMapNodeInfo.shieldCompleteTime);
@@ -473,6 +478,11 @@ public class BigMapGraphNode : GraphNodeEntity
                 QuestSys qs1 = Singleton<DataPersistent>.Instance.getMainPlayer().getChapterPerArea().getQuestSys();
                 if(qStartReg)
 					qs1.OnQuestStart -= onQuestStart;
+				if(qClaimAndCancelReg)
+				{
+					qs1.OnQuestClaimed -= onQuestClaimed;
+					qs1.OnQuestCancel -= onQuestCancel;
+				}
                 setState(qs1);
                 if (OnRepairTimeChanged != null)
                     OnRepairTimeChanged(bigMapNodeInfo.repairCompleteTime);
@@ -630,6 +640,7 @@ public class BigMapGraphNode : GraphNodeEntity
         bigMapNodeInfo.clanIcon = newNodeInfo.clanIcon;
         bigMapNodeInfo.clanIconColor = newNodeInfo.clanIconColor;
         bigMapNodeInfo.lifes = newNodeInfo.lifes;
+        bigMapNodeInfo.stars = newNodeInfo.stars;
         bigMapNodeInfo.repairCompleteTime = newNodeInfo.repairCompleteTime;
     }
 

@@ -102,7 +102,7 @@ public class BigMapGraphNodeGUI : MonoBehaviour {
 		onUnderAttackTimeChanged(nodeInfo.underAttack);
 		onRingChangedHandler();
 		onNodeCrownsChanged(nodeInfo.crowns);
-		setupHonor();
+		setupHonor(nodeInfo.lifes);
 		onClanInfoChanged(node.getBigMapNodeInfo());
 		onNodeLifeChanged(node.getBigMapNodeInfo().lifes);
 		onRepairTimeChanged(nodeInfo.repairCompleteTime);
@@ -378,12 +378,12 @@ public class BigMapGraphNodeGUI : MonoBehaviour {
 		transform.Search<TMPro.TextMeshProUGUI>("NextAvaliableTime").text = TimeUtils.getTimeString(remaining, showSeconds: false);
 	}
 
-	void setupHonor() {
+	void setupHonor(int curLife) {
 		BigMapNodeInfo nodeInfo = node.getBigMapNodeInfo();
 		int honorPts = nodeInfo.honorPoints;
 		HonorModel hM = HonorModel.getHonorModel(honorPts);
-		// Only rebuilds when the honour band changes; init resets lastHonorModel to null so the
-		// first call always applies.
+		// Only rebuilds when the honour band changes; init and life changes reset lastHonorModel to
+		// null so those calls always apply.
 		if (hM == lastHonorModel) {
 			return;
 		}
@@ -393,8 +393,8 @@ public class BigMapGraphNodeGUI : MonoBehaviour {
 		if (isPVP) {
 			int maxHP = BaseModel<GlobalsModel>.FindByName("MAX_TOWN_HALL_LIVES").NumberValue;
 			// Honour decorations are hidden on a PVP base that has lost any life, that is when
-			// lifes is below MAX_TOWN_HALL_LIVES.
-			bool visible = !pvpIsDestroyed(nodeInfo);
+			// curLife is below MAX_TOWN_HALL_LIVES.
+			bool visible = !pvpIsDestroyed(curLife);
 			bool contains = !string.IsNullOrEmpty(hM.TitleText);
 			if (contains) {
 				honorTitleText.text = TextModel.findByNameAndReplaceLbs(hM.TitleText);
@@ -432,9 +432,9 @@ public class BigMapGraphNodeGUI : MonoBehaviour {
 		}
 	}
 
-	bool pvpIsDestroyed(BigMapNodeInfo nodeInfo) {
+	bool pvpIsDestroyed(int lifes) {
 		int maxHP = BaseModel<GlobalsModel>.FindByName("MAX_TOWN_HALL_LIVES").NumberValue;
-		return nodeInfo.lifes < maxHP;
+		return lifes < maxHP;
 	}
 
 	void onNodeLifeChanged(int curLife) {
@@ -446,7 +446,8 @@ public class BigMapGraphNodeGUI : MonoBehaviour {
 			SpriteInfo spriteInfo = SpriteCache<GarnoVikSpriteCache>.Instance.spriteInfo(nodeInfo.model.ExportNameBase);
 			bool isDestroyed = curLife < maxHP;
 			spriteR.sprite = SpriteCache<GarnoVikSpriteCache>.Instance.spriteFrameByName(isDestroyed ? nodeInfo.model.DestroyedExportName : nodeInfo.model.ExportName, spriteInfo.fileName);
-			setupHonor();
+			lastHonorModel = null;
+			setupHonor(curLife);
 		}
 	}
 

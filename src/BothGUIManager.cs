@@ -90,6 +90,7 @@ public class BothGUIManager : Singleton<BothGUIManager>
             if (_confirDialog.isVisible())
             {
                 _newData = data;
+                _confirDialog.OnHide -= showConfirmationDialogDelayed;
                 _confirDialog.OnHide += showConfirmationDialogDelayed;
             }
             else

@@ -25,6 +25,8 @@ public class BuildingControllerListeners : IListener {
 	private List<CanBuildListener> _canBuildListeners;
 	private List<BuildingLeftInARightPosition> _buildingLeftInARightPosition;
 	private List<SelectedListener> _selectedListeners;
+	private Timer _canBuildTimer;
+	private Timer _selectedTimer;
 
 	private List<StartUpgradeListener> _startUpgradeListeners;
 	private List<FinishUpgradeListener> _finishUpgradeListeners;
@@ -90,11 +92,11 @@ public class BuildingControllerListeners : IListener {
 	}
 	
 	public void executeCanBuildListenerInXSeconds(bool canBuild, float time){
-		// Fires once after 1000 ms on a timer thread, checking canBuild at that moment.
+		// Fires once after time seconds on a timer thread, checking canBuild at that moment.
 		TimerCallback timerCB = delegate(System.Object obj) {
 	            executeCBL();
 	    };
-	    new Timer(timerCB, null, 1000, Timeout.Infinite);
+	    _canBuildTimer = new Timer(timerCB, null, (int)(time * 1000), Timeout.Infinite);
 	}
 	
 	private void executeCBL(){
@@ -113,7 +115,7 @@ public class BuildingControllerListeners : IListener {
 	public void addSelectedListener(SelectedListener newListener, int priority = 1){
 		// Inserts at the priority index, which must lie within 0..Count or Insert throws. The
 		// first listener always goes to index 0.
-		if(_selectedListeners == null){
+		if(_selectedListeners == null || _selectedListeners.Count == 0){
 			_selectedListeners = new List<SelectedListener> ();
 			priority = 0;
 		}
@@ -142,13 +144,13 @@ public class BuildingControllerListeners : IListener {
 	}
 	
 	public void executeSelectedListenerInXSeconds(bool selected, float time){
-		// Selection is set at once; the listeners run 1000 ms later from a timer thread with the
+		// Selection is set at once; the listeners run time seconds later from a timer thread with the
 		// selection state at that time.
 		_battleMapEntityController.setSelected(selected, 0);
 		TimerCallback timerCB = delegate(System.Object obj) {
             executeSL();
     		};
-        new Timer(timerCB, null, 1000, Timeout.Infinite);
+        _selectedTimer = new Timer(timerCB, null, (int)(time * 1000), Timeout.Infinite);
 	}
 	
 	private void executeSL(){
@@ -255,7 +257,7 @@ public class BuildingControllerListeners : IListener {
     /// Adds the building left in A right position listener.
     /// </summary>
 	public void addBuildingLeftInARightPositionListener(BuildingLeftInARightPosition newListener, int priority = 1){
-		if(_buildingLeftInARightPosition == null){
+		if(_buildingLeftInARightPosition == null || _buildingLeftInARightPosition.Count == 0){
 			_buildingLeftInARightPosition = new List<BuildingLeftInARightPosition> ();
 			priority = 0;
 		}

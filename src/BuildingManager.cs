@@ -529,6 +529,7 @@ public class BuildingManager : Singleton<BuildingManager>
 		// whole wall check.
 		int num = (!this._checkSecondaryResources) ? this._lastCost : this._lastCost2;
 		EResource resource = (!this._checkSecondaryResources) ? this._lastRes : this._lastRes2;
+		this._checkSecondaryResources = false;
 		if (!Singleton<Requirements>.Instance.haveEnoughResourceMaximum(resource, num))
 		{
 			if (Singleton<GUIManager>.Instance != null)
@@ -652,6 +653,7 @@ public class BuildingManager : Singleton<BuildingManager>
 
 	public bool checkRepairEntity(BattleMapGameEntity entity)
 	{
+		this._workingWithWalls = false;
 		this._state = BuildingManager.BuildingMState.repairing;
 		this._currentEntity = entity;
 		BuildingModel buildingModel = entity.getCommonModel() as BuildingModel;

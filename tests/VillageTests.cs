@@ -171,6 +171,22 @@ public class VillageTests : GameWorld
     }
 
     [Fact]
+    public void ARepairAskedAfterAWallUpgradeFreesABuilderAndStarts()
+    {
+        Village();
+        Upgrade(B("Gold Storage"));
+        Upgrade(B("Food Storage"));
+        var walls = BattleMap.Instance.getAllBuidingsByType(TID.TID_BUILDING_WALL);
+        Host("frames 8", Tap(walls[0]), "frames 3", Btn + "ExpandWallSelectionButton", "frames 3", Btn + "UpgradeButton", "frames 11", "tap 640 700", "frames 8");
+        var hall = B("Town Hall");
+        Button(hall, "RepairTownHallButton");
+        Host("click GUIManager/BuildingDialogs/RepairDialog/Dialog/Content/Bot/Button", "frames 3");
+        Assert.Contains("All builders are busy", Host(Dialog));
+        Host(Ok, "frames 20");
+        Assert.True(hall.getController().isRepairing());
+    }
+
+    [Fact]
     public void AnUpgradeARemovalAndARepairCanBeCancelled()
     {
         Village();

@@ -52,7 +52,7 @@ public class BuildingTargetCross : BaseGameEntity {
 			setPos(entity.getCenter());
 			// Subscribed so that a battle ending mid-pulse still frees the marker; onComplete
 			// unsubscribes.
-			Singleton<BattleMap>.Instance.getAttackManager().getBattleController().OnEndBattle += onComplete;
+			Singleton<BattleMap>.Instance.getAttackManager().getBattleController().OnEndBattle += onEndBattle;
 			Singleton<CCActionManager>.Instance.AddAction(seq, myTransform, false);
 		}
 		actionsFinish = false;
@@ -66,7 +66,7 @@ public class BuildingTargetCross : BaseGameEntity {
 	private void onComplete()
 	{
 		actionsFinish = true;
-		Singleton<BattleMap>.Instance.getAttackManager().getBattleController().OnEndBattle -= onComplete;
+		Singleton<BattleMap>.Instance.getAttackManager().getBattleController().OnEndBattle -= onEndBattle;
 		PoolSystem.free("buildingTargetCrossPool", gameObject);
 		idToBuildingCross.Remove(idKey);
 		setPos(-1000,-1000);

@@ -52,11 +52,10 @@ public class CloudsController : MonoBehaviour
 
 	void Update()
 	{
-		// Instant mode pins elapsed at 1, which completes the lerp only when _timeToRemove is 1 or
-		// less.
+		// Instant mode pins elapsed at no less than _timeToRemove, which completes the lerp at once.
 		if(_playInstantly)
 		{
-			_elapsed = 1f;
+			_elapsed = Mathf.Max(1f, _timeToRemove);
 		}
 		else if(_firstTick)
 		{

@@ -286,7 +286,7 @@ public class EnvironmentFactory
 
         // Water is anchored at the cell's world position with a fixed x offset of 0.4125 and drawn
         // on the ground layer beneath items.
-        if(envEntity.envModel.TID == TID.TID_ENV_WATER)
+        if(envEntity.envModel.TID == TID.TID_ENV_WATER || envEntity.envModel.TID == TID.TID_ENV_EXTRA_PROTECTION_SPAWN_AREA)
         {
             Vector2 spritePosition = GridExtensions.gridSpaceToWorldSpace(cell, Constants.BATTLE_MAP_GRID_SPACE) + new Vector2(0.4125f, 0.0f);
             CSTransform.setPosition(spriteTransf, spritePosition);

@@ -158,12 +158,13 @@ public class GUIBuildingButton : MonoBehaviour
             transform.Find("ButtonPriceBG").gameObject.SetActive(true);
             SupportSys supportSys = Singleton<DataPersistent>.Instance.getMainPlayer().getSupportSys();
 
-            // Subscribing is not guarded, so each call adds another handler; hideButton removes
-            // only one per call.
+            // Removing first keeps a single handler however often this runs.
+            supportSys.OnUnitChange -= updataDataSupportButtonListener;
             supportSys.OnUnitChange += updataDataSupportButtonListener;
 
             // While housing space remains, a countdown to the next request runs every 0.5 s
             // starting now; when full, a static upper-case "full" label is shown instead.
+            CancelInvoke("updataDataSupportButtonRepeating");
             if (supportSys.getHousingSpaceAllUnits() < supportSys.getMaxHousingSpace())
             {
                 InvokeRepeating("updataDataSupportButtonRepeating", 0, 0.5f);
@@ -541,6 +542,11 @@ public class GUIBuildingButton : MonoBehaviour
         }
 
         CancelInvoke();
+
+        if (Singleton<DataPersistent>.Instance != null && Singleton<DataPersistent>.Instance.getMainPlayer() != null && Singleton<DataPersistent>.Instance.getMainPlayer().getSupportSys() != null)
+        {
+            Singleton<DataPersistent>.Instance.getMainPlayer().getSupportSys().OnUnitChange -= updataDataSupportButtonListener;
+        }
 
         removeResourceListener(_lastRes);
     }

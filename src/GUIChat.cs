@@ -725,6 +725,15 @@ public class GUIChat : MonoBehaviour
 		{
 			Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= onBattleMapLoaded;
 		}
+
+		if (Singleton<DataPersistent>.Instance != null)
+		{
+			Singleton<DataPersistent>.Instance.OnPlayerWasLoaded -= onPlayerLoad;
+			if (Singleton<DataPersistent>.Instance.getMainPlayer() != null)
+			{
+				Singleton<DataPersistent>.Instance.getMainPlayer().getClanSys().OnClanInfoChangeEvent -= onClanInfoChange;
+			}
+		}
 	}
 
 	public TextFilter getTextFilter()

@@ -19,7 +19,6 @@ public class GUIChatBubble : MonoBehaviour
 	private CanvasGroup _canvas;
 
 	private int _invokeIdHide = 0;
-	private int _invokeIdShow = 0;
 
 	private bool _fading = false;
 
@@ -209,11 +208,12 @@ public class GUIChatBubble : MonoBehaviour
 
 	public void show()
 	{
-		// While a hide is still fading, a retry of show() is scheduled one animation length later;
+		// While a hide is still fading, its pending deactivation is cancelled;
 		// the fade-in below still starts immediately.
 		if (_fading)
 		{
-			_invokeIdShow = SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), this._timeAnimation, new InvokeTimeFinish(show), this._timeAnimation).id;
+			SingletonEntity<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeIdHide);
+			_fading = false;
 		}
 
 		_canClick = true;
@@ -233,8 +233,6 @@ public class GUIChatBubble : MonoBehaviour
 		Singleton<CCActionManager>.Instance.RemoveAllActionsFromTarget(_canvas);
 		Singleton<CCActionManager>.Instance.AddAction(new CCActionFadeOutCanvasGroup(_timeAnimation, 1f, 0f), _canvas, false);
 
-		// Cancels any pending delayed show so it cannot reopen the bubble after this hide.
-		SingletonEntity<GlobalTimePlanner>.Instance.unRegisterPlanner(_invokeIdShow);
 		_invokeIdHide = SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), this._timeAnimation, new InvokeTimeFinish(hideDelayed), this._timeAnimation).id;
 	}
 

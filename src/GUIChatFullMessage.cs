@@ -174,8 +174,8 @@ public class GUIChatFullMessage : MonoBehaviour
 			_mainText.text = _message.text;
 		}
 
-		// Rebuilds the text with coordinates underlined and coloured. Matching runs on the raw
-		// text, so the highlighted output drops the bad-word filtering.
+		// Rebuilds the text with coordinates underlined and coloured. Matching runs on the
+		// displayed text, so the highlighted output keeps the bad-word filtering.
 		bool allTextUsed = true;
 
 		_modIndex = 0;
@@ -185,7 +185,7 @@ public class GUIChatFullMessage : MonoBehaviour
 
 		_positions = new List<Point>();
 
-		foreach (Match _match in _positionRegularExp.Matches(_message.text))
+		foreach (Match _match in _positionRegularExp.Matches(_mainText.text))
 		{
 			// Stays true only if no match was a valid cell; only then is the filtered text left as
 			// it is.
@@ -199,7 +199,7 @@ public class GUIChatFullMessage : MonoBehaviour
 		else
 		{
 			//we need to add the last part of the text
-			_tempText += _message.text.Substring(_lastIndex, _message.text.Length - _lastIndex);
+			_tempText += _mainText.text.Substring(_lastIndex, _mainText.text.Length - _lastIndex);
 			_mainText.text = _tempText;
 		}
 
@@ -246,10 +246,10 @@ public class GUIChatFullMessage : MonoBehaviour
 	/// </summary>
 	private bool replaceWithPositionButton(Match match)
 	{
-		string value = _message.text.Substring(match.Index, match.Length);
-		// Four-digit groups always fit int.Parse. A tab or newline separator would leave one part,
-		// since Split has only a space.
-		string[] parts = value.Split(new char[]{ ',', 'X', 'x', ' ', '.' });
+		string value = _mainText.text.Substring(match.Index, match.Length);
+		// Four-digit groups always fit int.Parse. The separators split here are the same as in
+		// the pattern, including any whitespace.
+		string[] parts = Regex.Split(value, @"[,\.xX\s]");
 
 		Point point = new Point(int.Parse(parts[0]), int.Parse(parts[1]));
 
@@ -260,9 +260,9 @@ public class GUIChatFullMessage : MonoBehaviour
 
 		_positions.Add(point);
 
-		_tempText += _message.text.Substring(_lastIndex, (match.Index - _lastIndex));
+		_tempText += _mainText.text.Substring(_lastIndex, (match.Index - _lastIndex));
 		_tempText += "<u><color=#00F4FFFF>";
-		_tempText += _message.text.Substring(match.Index, match.Length);
+		_tempText += _mainText.text.Substring(match.Index, match.Length);
 		_tempText += "</color></u>";
 
 		// Next copy starts after this match; e.g. "go 12,34 now" sets _lastIndex to 8.
@@ -305,6 +305,8 @@ public class GUIChatFullMessage : MonoBehaviour
 			string finalText = "<color=" + GUIChat.CHAT_CLAN_STATUS_COLOR + ">" + TextModel.findByNameAndReplaceLbs(_message.getTID(), new KeyValuePair<string, string>[] { keyValuePair, keyValuePair2 });
 			_mainText.text = finalText;
 		}
+
+		_button.interactable = false;
 
 	}
 

@@ -271,6 +271,9 @@ public class SocialRuleTests : TestWorld
         row.updateData(Message("no cell here, shit"), new TextFilter());
         Assert.Equal("no cell here, ****", Text(row));
         Assert.Empty(row.getAllPoints());
+        row.updateData(Message("shit, go 12\\t34"), new TextFilter());             // filtered, and a tab between the numbers
+        Assert.Equal("****, go <u><color=#00F4FFFF>12\t34</color></u>", Text(row));
+        Assert.Equal(new[] { (12, 34) }, row.getAllPoints().Select(p => (p.x, p.y)));
     }
 
     static ChatMessageInfo Message(string text) => new ChatMessageInfo(SimpleJSON.JSONNode.Parse("{\"pi\":\"7\",\"pn\":\"Bea\",\"tx\":\"" + text + "\",\"ty\":\"TID_TYPE_CHAT_MSG_NORMAL\"}"));

@@ -467,14 +467,14 @@ public class GUIInfoDataField : MonoBehaviour
                 BuildingModel building = model as BuildingModel;
                 if (building != null)
                 {
-                    // The raw value may be negative, so only the shown amount uses its absolute
-                    // value; the gain below is still worked out from the signed raw values.
-                    fieldAmountF = building.IceSpeedInc;
+                    // The raw value may be negative, so both the shown amount and the gain below
+                    // use absolute values.
+                    fieldAmountF = Mathf.Abs(building.IceSpeedInc);
                     charSuffix = "%";
                     fieldAmount = Mathf.Abs(fieldAmountF).ToString();
                     if (isUpgrading)
                     {
-                        fieldUpgradeAmountF = (model.getNextLevel() as BuildingModel).IceSpeedInc;
+                        fieldUpgradeAmountF = Mathf.Abs((model.getNextLevel() as BuildingModel).IceSpeedInc);
                     }
                 }
                 else
@@ -482,12 +482,12 @@ public class GUIInfoDataField : MonoBehaviour
                     TrapModel trap = model as TrapModel;
                     if (trap != null)
                     {
-                        fieldAmountF = trap.IceSpeedInc;
+                        fieldAmountF = Mathf.Abs(trap.IceSpeedInc);
                         charSuffix = "%";
                         fieldAmount = Mathf.Abs(fieldAmountF).ToString();
                         if (isUpgrading)
                         {
-                            fieldUpgradeAmountF = (model.getNextLevel() as TrapModel).IceSpeedInc;
+                            fieldUpgradeAmountF = Mathf.Abs((model.getNextLevel() as TrapModel).IceSpeedInc);
                         }
                     }
                 }
@@ -498,12 +498,12 @@ public class GUIInfoDataField : MonoBehaviour
                 building = model as BuildingModel;
                 if (building != null)
                 {
-                    fieldAmountF = building.IceAttackSpeedInc;
+                    fieldAmountF = Mathf.Abs(building.IceAttackSpeedInc);
                     charSuffix = "%";
                     fieldAmount = Mathf.Abs(fieldAmountF).ToString();
                     if (isUpgrading)
                     {
-                        fieldUpgradeAmountF = (model.getNextLevel() as BuildingModel).IceAttackSpeedInc;
+                        fieldUpgradeAmountF = Mathf.Abs((model.getNextLevel() as BuildingModel).IceAttackSpeedInc);
                     }
                 }
                 else
@@ -511,12 +511,12 @@ public class GUIInfoDataField : MonoBehaviour
                     TrapModel trap = model as TrapModel;
                     if (trap != null)
                     {
-                        fieldAmountF = trap.IceAttackSpeedInc;
+                        fieldAmountF = Mathf.Abs(trap.IceAttackSpeedInc);
                         charSuffix = "%";
                         fieldAmount = Mathf.Abs(fieldAmountF).ToString();
                         if (isUpgrading)
                         {
-                            fieldUpgradeAmountF = (model.getNextLevel() as TrapModel).IceAttackSpeedInc;
+                            fieldUpgradeAmountF = Mathf.Abs((model.getNextLevel() as TrapModel).IceAttackSpeedInc);
                         }
                     }
                 }

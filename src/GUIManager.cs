@@ -203,7 +203,7 @@ public class GUIManager : Singleton<GUIManager> {
 		if (BothGUIManager.Instance != null) {
 			GUIElement dialog = Singleton<BothGUIManager>.Instance.getConfirmationDialog ();
 
-			if (exclude != dialog) {
+			if (dialog != null && exclude != dialog) {
 
 				// The flag is false at this point, so this just takes the confirmation dialog's
 				// visibility.

@@ -84,9 +84,9 @@ public class GUIResearchLabInfoDialog : GUIBuildingDialog
  
         icon = "gui/Dialogs/Icons/atk";
         // The bar value is attack speed times damage, rounded, shown as DPS, e.g. 1.5 × 20 = 30;
-        // next is raw Damage, so it is not on the same scale.
+        // next and max use the same product, so all three are on the same scale.
         value = Mathf.RoundToInt(infoUnit.AttackSpeed * infoUnit.Damage);
-        next = unitNext.Damage;
+        next = Mathf.RoundToInt(unitNext.AttackSpeed * unitNext.Damage);
         max = Mathf.RoundToInt(unitMax.AttackSpeed * unitMax.Damage);
         unitName = "Damage:";
         _bar[_barIndex++].updateData(unitName, icon, value, max, next, _isUpgrade, " DPS");
@@ -216,7 +216,7 @@ public class GUIResearchLabItemInfoDialog : GUIBuildingDialog
  
         icon = "gui/Dialogs/Icons/atk";
         value = Mathf.RoundToInt(infoUnit.AttackSpeed * infoUnit.Damage);
-        next = unitNext.Damage;
+        next = Mathf.RoundToInt(unitNext.AttackSpeed * unitNext.Damage);
         max = Mathf.RoundToInt(unitMax.AttackSpeed * unitMax.Damage);
         unitName = "Damage:";
         _bar[_barIndex++].updateData(unitName, icon, value, max, next, _isUpgrade, " DPS");

@@ -12,6 +12,12 @@ public class GUISceneActivationManaCounter : GUISceneActivation
 
         BattleMapGameEntity.BuildingSpawnEvent += onBuildingSpawn;
     }
+
+    protected override void OnDestroy()
+    {
+        BattleMapGameEntity.BuildingSpawnEvent -= onBuildingSpawn;
+        base.OnDestroy();
+    }
     public override void sceneLoaded()
     {
         base.sceneLoaded();
@@ -51,7 +57,7 @@ public class GUISceneActivationManaCounter : GUISceneActivation
         //Unregister event:
         Building firstSpellHouse = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_SPELL_HOUSE)[0];
 
-        firstSpellHouse.getController().getListeners().addFinishUpgradeListener(onFinishBuildSpellHouse);
+        firstSpellHouse.getController().getListeners().removeFinishUpgradeListener(onFinishBuildSpellHouse);
 
         // After the first finished spell house, new spawns are no longer watched.
         BattleMapGameEntity.BuildingSpawnEvent -= onBuildingSpawn;

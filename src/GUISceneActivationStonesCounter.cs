@@ -67,6 +67,10 @@ public class GUISceneActivationStonesCounter : GUISceneActivation
         {
             Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().removeListener(EResource.STONES, onChangeInStones);
         }
+        if (Singleton<DataPersistent>.Instance != null)
+        {
+            Singleton<DataPersistent>.Instance.OnPlayerWasLoaded -= onPlayerLoaded;
+        }
         base.OnDestroy();
     }
 }

@@ -80,8 +80,10 @@ public class GUITeleportButton : GUISceneActivation
                 CCSequence _arrowSecuence = new CCSequence(_arrowAction, _arrowAction2);
                 CCRepeatForever _arrowRepeat = new CCRepeatForever(_arrowSecuence);
 
-                // Earlier actions are not removed here, so showing twice adds a second looping
-                // action to the same arrow.
+                // Earlier actions are removed and the arrow is put back at its start point, so
+                // showing twice keeps a single looping action on the arrow.
+                Singleton<CCActionManager>.Instance.RemoveAllActionsFromTarget(_arrow);
+                _arrow.transform.position = _initialPos;
                 Singleton<CCActionManager>.Instance.AddAction(_arrowRepeat, _arrow, false);
             }
             else
@@ -166,6 +168,7 @@ public class GUITeleportButton : GUISceneActivation
         base.OnDestroy();
         Singleton<DataPersistent>.Instance.OnPlayerWasLoaded -= onPlayerLoad;
         // _teleport is null if no main player ever loaded.
-        _teleport.OnStateChanged -= handleOnStateChanged;
+        if (_teleport != null)
+            _teleport.OnStateChanged -= handleOnStateChanged;
     }
 }

@@ -559,16 +559,19 @@ public class GameStateVP400{
 				JSONNode unitNode = queue[j];
 				TID tid = (TID)unitNode["t"].AsInt;
 				int lvl = unitNode["l"].AsInt;
-				// Each queued unit gets a fresh ID, registered right away.
-				int id = AdminID.getNextValidID();
-				AdminID.lastUsedID(id);
-				if(isFirstUnit){
-					isFirstUnit = false;
-					int timeLeft = unitQueues[i]["tl"].AsInt;
-					double ct = unitQueues[i]["ct"].AsDouble;
-					UPM.addProduction(buildingID, 1, id, tid, lvl, timeLeft, ct, false);
-				}else{
-					UPM.addProduction(buildingID, 1, id, tid, lvl, -1, -1, false);
+				int unitCount = unitNode["c"].AsInt;
+				for(int k = 0; k < unitCount; k++){
+					// Each queued unit gets a fresh ID, registered right away.
+					int id = AdminID.getNextValidID();
+					AdminID.lastUsedID(id);
+					if(isFirstUnit){
+						isFirstUnit = false;
+						int timeLeft = unitQueues[i]["tl"].AsInt;
+						double ct = unitQueues[i]["ct"].AsDouble;
+						UPM.addProduction(buildingID, 1, id, tid, lvl, timeLeft, ct, false);
+					}else{
+						UPM.addProduction(buildingID, 1, id, tid, lvl, -1, -1, false);
+					}
 				}
 			}
 		}
@@ -1441,8 +1444,10 @@ public class GameStateVP400{
 			}
 			// j only grows for new cells, so it ends as the number of distinct filled slots. That
 			// count is passed as nNodes, and slots past it are not read.
-			if(!alreadyExists)
+			if(!alreadyExists){
+				nodeInfosWhoseKeysPointAtPointIndices[new Point(p.x, p.y)] = j;
 				j++;
+			}
 		}
 		// Only the first nNodes entries of infoArr are handed to the graph. The rest of the array
 		// stays null.

@@ -32,6 +32,12 @@ public class ManaResourceCounter : ResourceCounter
     /// </summary>
     private void onBuildingSpawn(Building building)
     {
+        if (this == null)
+        {
+            BattleMapGameEntity.BuildingSpawnEvent -= onBuildingSpawn;
+            return;
+        }
+
         if (building.getCommonModel().getTID() == TID.TID_BUILDING_SPELL_HOUSE)
         {
             building.getController().getListeners().addFinishUpgradeListener(onFinishBuildSpellHouse);
@@ -52,7 +58,7 @@ public class ManaResourceCounter : ResourceCounter
         //Unregister event:
         Building firstSpellHouse = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_SPELL_HOUSE)[0];
 
-        firstSpellHouse.getController().getListeners().addFinishUpgradeListener(onFinishBuildSpellHouse);
+        firstSpellHouse.getController().getListeners().removeFinishUpgradeListener(onFinishBuildSpellHouse);
 
         // After that, new spawns are no longer watched.
         BattleMapGameEntity.BuildingSpawnEvent -= onBuildingSpawn;

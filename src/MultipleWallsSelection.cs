@@ -219,7 +219,7 @@ public class MultipleWallsSelection
 		// with it by index.
 		_lastCorrectPos = new List<Point>();
 		
-		for (int i = _wallsSelected.Count - 1; i >= 0; i--)
+		for (int i = 0; i < _wallsSelected.Count; i++)
 		{
 			_wallsSelected[i].getController().setSelected(true);
 			_lastCorrectPos.Add( _wallsSelected[i].getCell() );
@@ -356,7 +356,8 @@ public class MultipleWallsSelection
 	}
 
 	/// <summary>
-	/// Placing the walls blocks the grid and shows them as buildable even when a check failed.
+	/// Placing the walls blocks the grid and shows them as buildable even when a check failed,
+	/// unless a rotation will put them back.
 	/// finishRotation then either sends the new cells or puts the walls back, and only after a
 	/// rotation.
 	/// </summary>
@@ -387,7 +388,10 @@ public class MultipleWallsSelection
             _wallsSelected[i].getController().setCanBuild(true);
         }
 
-        blockGrid( true );
+        if (_lastCanBuild || !_rotate)
+        {
+            blockGrid( true );
+        }
         Singleton<TouchController>.Instance.getTouchOnBattleMapEntity().setBuildingSelBlockedInMap( true );
         finishRotation(_lastCanBuild);
 

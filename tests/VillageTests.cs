@@ -287,6 +287,10 @@ public class VillageTests : GameWorld
         Host(Tap(walls[0]), "frames 3", Btn + "ExpandWallSelectionButton", Btn + "ExpandWallSelectionButton", "frames 3");
         Assert.Equal(3, walls.Count(w => w.getController().isSelected()));
         Assert.Contains("Name: 3X Wall", Host("dump GUIManager/NameText0"));
+        // Turned once the run would leave the map's margin: letting go puts each wall back on its own cell.
+        Host(Btn + "RotateWallSelectionButton", "frames 3", "tap 640 700", "frames 3");
+        Assert.Equal("60,28 64,28 68,28", string.Join(" ", walls.Take(3).Select(w => w.getCell().x + "," + w.getCell().y)));
+        Host(Tap(walls[0]), "frames 3", Btn + "ExpandWallSelectionButton", Btn + "ExpandWallSelectionButton", "frames 3");
         // Turned twice about the first wall the run points the other way; letting go keeps it there.
         Host(Btn + "RotateWallSelectionButton", Btn + "RotateWallSelectionButton", "frames 3", "tap 640 700", "frames 3");
         Assert.Equal("56,28 52,28", walls[1].getCell().x + "," + walls[1].getCell().y + " " + walls[2].getCell().x + "," + walls[2].getCell().y);

@@ -277,6 +277,20 @@ public class PlayerExpCounter : ResourceCounter
         Singleton<CCActionManager>.Instance.AddAction(_lv_anim, _levelText.transform, false);
     }
 
+    private void OnDestroy()
+    {
+        if (StartGameFlow.reLoading || GameApplication.quitting)
+        {
+            return;
+        }
+        Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= updateData;
+        Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= addListenersToclan;
+        if (Singleton<DataPersistent>.Instance.getMainPlayer() != null)
+        {
+            Singleton<DataPersistent>.Instance.getMainPlayer().getClanSys().OnClanInfoChangeEvent -= updateClanInfo;
+        }
+    }
+
     public void clickInExp()
     {
         if (_aditionalInfo.isActiveAndEnabled)

@@ -25,6 +25,9 @@ public static class PoolSystem
 	//---- MovableItemLines pool ----
 	public static PrefabPool movableItemLinePrefabPool;
 
+	//---- UnitAnimatorSystem prefab pool ----
+	public static PrefabPool animSysPrefabPool;
+
 	//---- AudioSource pool ----/
 	public static PrefabPool audioSourcePrefabPool;
 	
@@ -168,8 +171,8 @@ public static class PoolSystem
 
 	public static void initAnimSysPool(GameObject refPrefab, Transform container)
 	{
-		movableItemLinePrefabPool = createPrefabPool(refPrefab, 20, 0, container);
-		Singleton<LoadPoolsAsync>.Instance.addPool(movableItemLinePrefabPool,5,0);
+		animSysPrefabPool = createPrefabPool(refPrefab, 20, 0, container);
+		Singleton<LoadPoolsAsync>.Instance.addPool(animSysPrefabPool,5,0);
 	}
 
 	public static void initAudioSourcePrefabPool(GameObject refPrefab, Transform container)
@@ -294,8 +297,16 @@ public static class PoolSystem
 			criticalDamageFloatingNumberPrefabPool.clear();
 		if (movableItemLinePrefabPool != null)
 			movableItemLinePrefabPool.clear();
+		if (animSysPrefabPool != null)
+			animSysPrefabPool.clear();
 		if (audioSourcePrefabPool != null)
 			audioSourcePrefabPool.clear();
+		if (buildingCellPrefabPool != null)
+			buildingCellPrefabPool.clear();
+		if (buildingConstructionPolesPrefabPool != null)
+			buildingConstructionPolesPrefabPool.clear();
+		if (guiGUIChatPosButtonPrefabPool != null)
+			guiGUIChatPosButtonPrefabPool.clear();
 		if (guiInventoryActiveItemPrefabPool != null)
 			guiInventoryActiveItemPrefabPool.clear();
 		if (guiInventoryItemPrefabPool != null)

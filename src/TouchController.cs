@@ -189,7 +189,7 @@ public class TouchController : Singleton<TouchController>
 		int count = UnityEngine.Input.touchCount;
 		Touch touch;
 
-		while( _finger < count )
+		while( _finger < count && _index < _touches.Length )
 		{
 			touch = UnityEngine.Input.GetTouch(_finger);
 
@@ -332,7 +332,7 @@ public class TouchController : Singleton<TouchController>
         if (_touchDelegates.Count > 0)
         {
             int i = 0;
-            for (; i < _touchDelegates.Count && touchDelegate.getPriority() > _touchDelegates[i].getPriority(); ++i) { }
+            for (; i < _touchDelegates.Count && touchDelegate.getPriority() >= _touchDelegates[i].getPriority(); ++i) { }
             _touchDelegates.Insert(i, touchDelegate);
         }
         else

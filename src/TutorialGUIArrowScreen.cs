@@ -133,14 +133,19 @@ public class TutorialGUIArrowScreen : TutorialGUI
 		setPosition(position + _offset);
 		_lastPos = _objetive.position;
 
-		// Polls about every frame; the poll cancels itself once the target can no longer be found
-		// by name.
+		// Polls about every frame; the poll cancels itself once following stops (stopFollow or a
+		// hide) or the target can no longer be found by name.
 		InvokeRepeating("checkIfMoveObjetive", 0.001f, 0.001f);
 	}
 	public void checkIfMoveObjetive()
 	{
+		if (_following == false)
+		{
+			CancelInvoke("checkIfMoveObjetive");
+			return;
+		}
 		//If lost objetive, find him
-		if (_following == false || _objetive == null)
+		if (_objetive == null)
 		{
 			GameObject obj = GameObject.Find(_objetiveName);
 			if (obj != null)

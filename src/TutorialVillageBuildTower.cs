@@ -463,7 +463,7 @@ public class TutorialVillageBuildTower : MonoBehaviour
 		}
 
 		_shopScroll = vetticalView.parent.GetComponent<UnityEngine.UI.ScrollRect>();
-		// Horizontal scrolling stays locked until finishEvent32 turns it back on.
+		// Horizontal scrolling stays locked until finishEvent31 or finishEvent32 turns it back on.
 		_shopScroll.horizontal = false;
 
 		// Arrow up to the Tower button gui
@@ -582,6 +582,9 @@ public class TutorialVillageBuildTower : MonoBehaviour
 	{
 		_tutDir.showArrowWorld(false, 0f, true);
 
+		if(_shopScroll != null)
+			_shopScroll.horizontal = true;
+
 		finishTutorialBuildTower();
 	}
 
@@ -592,8 +595,8 @@ public class TutorialVillageBuildTower : MonoBehaviour
 
 	public void finishEvent32()
 	{
-		// Only this path turns horizontal scrolling back on. It expects step 27 to have already
-		// set _shopScroll.
+		// This path turns horizontal scrolling back on, as does finishEvent31. It expects step 27
+		// to have already set _shopScroll.
 		_shopScroll.horizontal = true;
 
 		finishTutorialBuildTower();

@@ -193,11 +193,14 @@ public class TutorialVillageTrainArmy : MonoBehaviour {
 			unitsInProduction = unitsCount_ + Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(EResource.POBLATION) >=
 				Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getMaxValue(EResource.POBLATION);
 		} else {
-			// Assumes at least one barrack exists; index 0 throws otherwise. A barrack without a
+			// Stays null while no barrack exists. A barrack without a
 			// controller is treated as not ready and is looked up again next frame.
-			_barrack = (Barrack)Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK)[0];
-			if( _barrack.getController() == null ) {
-				_barrack = null;
+			List<Building> barracks_ = Singleton<BattleMap>.Instance.getAllBuidingsByType(TID.TID_BUILDING_BARRACK);
+			if( barracks_.Count > 0 ) {
+				_barrack = (Barrack)barracks_[0];
+				if( _barrack.getController() == null ) {
+					_barrack = null;
+				}
 			}
 		}
 
@@ -218,6 +221,8 @@ public class TutorialVillageTrainArmy : MonoBehaviour {
 		// First match wins, so earlier events take priority over later ones in the same frame.
 		if (_event09) {
 			_currentEvent = Events.EVENT09;
+		} else if (_event10 && !caravanGone) {
+			_currentEvent = Events.EVENT10;
 		} else if (_event11) {
 			_currentEvent = Events.EVENT11;
 		} else if (_event12 && _barrackButtonsEnabled && poblationFull && !caravanRemoving) {

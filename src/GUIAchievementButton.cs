@@ -19,6 +19,12 @@ public class GUIAchievementButton : GUISceneActivation {
 		DataPersistent.Instance.OnPlayerWasLoaded += onPlayerLoaded;
 	}
 
+	protected override void OnDestroy(){
+		if (DataPersistent.Instance != null)
+			DataPersistent.Instance.OnPlayerWasLoaded -= onPlayerLoaded;
+		base.OnDestroy ();
+	}
+
 	void onPlayerLoaded(Player p, bool mainP){
 
 		if(mainP){

@@ -115,12 +115,13 @@ public class PlayerExpCircleCounter : ResourceCounter
         Singleton<CCActionManager>.Instance.AddAction(_lv_anim, _currentResourceText.transform, false);
     }
 
-    private void OnDestroy()
+    protected override void OnDestroy()
     {
         if (StartGameFlow.reLoading || GameApplication.quitting)
         {
             return;
         }
+        base.OnDestroy();
         // Stops the XP tick so it never runs on a destroyed object.
         CancelInvoke("updateValue");
         Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().removeListener(_resource, changeValues);

@@ -277,12 +277,13 @@ public class PlayerExpCounter : ResourceCounter
         Singleton<CCActionManager>.Instance.AddAction(_lv_anim, _levelText.transform, false);
     }
 
-    private void OnDestroy()
+    protected override void OnDestroy()
     {
         if (StartGameFlow.reLoading || GameApplication.quitting)
         {
             return;
         }
+        base.OnDestroy();
         Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= updateData;
         Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= addListenersToclan;
         if (Singleton<DataPersistent>.Instance.getMainPlayer() != null)

@@ -49,6 +49,16 @@ public class ResourceCounter : MonoBehaviour
         _listening.addListener(_resource, changeValues);
     }
 
+    protected virtual void OnDestroy()
+    {
+        if (GarnoVik.Loading.StartGameFlow.reLoading || GameApplication.quitting)
+            return;
+        Singleton<SceneManager>.Instance.OnBattleMapSceneWasLoaded -= sceneloaded;
+        Singleton<DataPersistent>.Instance.OnPlayerWasLoaded -= onPlayerLoaded;
+        if (_listening != null)
+            _listening.removeListener(_resource, changeValues);
+    }
+
     /// <summary>A map scene has loaded: the counter shows the main player's value at once.</summary>
     protected virtual void sceneloaded()
     {

@@ -59,12 +59,12 @@ public class BattleAttackMode : BattleScoutMode
 	
 	private void onBattleMapSceneWasLoaded() {
 		if(!Singleton<GameInfo>.Instance.playingTutorial) {
-			Point nodeOws = Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getPlayerInfo().getMapCell();
+			Point battleMapPlayerCell = Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getPlayerInfo().getMapCell();
 			
 			JSONNode json = JSONNode.Parse("{}").AsObject;
 				json["i"] = Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getPlayerInfo().getPlayerID();
-				json["m"]["x"] = nodeOws.x.ToString();
-				json["m"]["y"] = nodeOws.y.ToString();
+				json["m"]["x"] = battleMapPlayerCell.x.ToString();
+				json["m"]["y"] = battleMapPlayerCell.y.ToString();
 				// Marks the node as busy until 240 seconds from now; the value is whole seconds
 				// sent as text, e.g. now 1000.7 gives "1240".
 				json["n"]["ua"] = ((int)(SingletonEntity<GlobalTimePlanner>.Instance.nowSec()+240)).ToString();
@@ -413,13 +413,13 @@ public class BattleAttackMode : BattleScoutMode
 		battleResult["r"]["f"] = foodStolenNet.ToString();
 		battleResult["r"]["s"] = stonesStolen.ToString();
 		
-		JSONNode jbr = JSONNode.Parse("{}").AsObject;
+		JSONNode lootNode = JSONNode.Parse("{}").AsObject;
 		
-		battleResult["r"]["l"] =  jbr;
+		battleResult["r"]["l"] =  lootNode;
 		
-		jbr["g"] = goldToAdd.ToString();
-		jbr["f"] = foodToAdd.ToString();
-		jbr["s"] = stonesToAdd.ToString();
+		lootNode["g"] = goldToAdd.ToString();
+		lootNode["f"] = foodToAdd.ToString();
+		lootNode["s"] = stonesToAdd.ToString();
 		
 		// Every chest writes to the same keys, so with several chests only the last one enumerated
 		// is sent.

@@ -116,11 +116,11 @@ public class BigMapGraphNodeGUI : MonoBehaviour {
 		string str = newName;
 		// A non-empty capturedId replaces the player name with the captured name in brackets, for
 		// example "(Name)".
-		bool hasBier = !string.IsNullOrEmpty(node.getBigMapNodeInfo().capturedId);
-		if (hasBier) {
+		bool isCaptured = !string.IsNullOrEmpty(node.getBigMapNodeInfo().capturedId);
+		if (isCaptured) {
 			str = "(" + node.getBigMapNodeInfo().capturedName + ")";
 		}
-		bool visible = node.getBigMapNodeInfo().model.ShowName || hasBier;
+		bool visible = node.getBigMapNodeInfo().model.ShowName || isCaptured;
 		Transform nameTextT = nameText.transform;
 		nameText.text = str;
 		//tweak to align the name and force a new position
@@ -134,7 +134,7 @@ public class BigMapGraphNodeGUI : MonoBehaviour {
 		BigMapNodeInfo nodeInfo = node.getBigMapNodeInfo();
 		Player p = Singleton<DataPersistent>.Instance.getMainPlayer();
 		bool isMainPlayer = nodeInfo.ID == p.getPlayerInfo().getPlayerID();
-		bool isBierNode = !string.IsNullOrEmpty(node.getBigMapNodeInfo().capturedId);
+		bool isCaptured = !string.IsNullOrEmpty(node.getBigMapNodeInfo().capturedId);
 		// The main player's name and captured nodes are always shown; other nodes follow the
 		// model's ShowName flag.
 		bool visible = isMainPlayer || !string.IsNullOrEmpty(nodeInfo.capturedId);
@@ -202,11 +202,11 @@ public class BigMapGraphNodeGUI : MonoBehaviour {
 	}
 
 	void onSelectedChangedHandler(bool selected) {
-		bool hasBier = !string.IsNullOrEmpty(node.getBigMapNodeInfo().capturedId);
+		bool isCaptured = !string.IsNullOrEmpty(node.getBigMapNodeInfo().capturedId);
 		// PVP and captured nodes keep their name visible even when not selected, but coordinates
 		// show only while a non-quest node is selected.
 		bool visible = selected && !node.getBigMapNodeInfo().model.isQuestGuy();
-		visible = visible || node.getBigMapNodeInfo().model.isPVP() || hasBier;
+		visible = visible || node.getBigMapNodeInfo().model.isPVP() || isCaptured;
 		bool showTile = selected && !node.getBigMapNodeInfo().model.isQuestGuy(); //tile not shown in quest nodes.
 
 		tileText.renderer.enabled = tileText.enabled = showTile;
@@ -280,10 +280,10 @@ public class BigMapGraphNodeGUI : MonoBehaviour {
 		BigMapNodeInfo nodeInfo = node.getBigMapNodeInfo();
 		bool isMainPlayer = nodeInfo.ID == Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID();
 		bool isQuestNode = node.isQuestBadgeTarget();
-		bool isBierNode = !string.IsNullOrEmpty(nodeInfo.capturedId);
+		bool isCaptured = !string.IsNullOrEmpty(nodeInfo.capturedId);
 		// The ring appears for the main player, a quest-badge target or a captured node; the ring
 		// colour is only set when it will be shown.
-		bool visible = isMainPlayer || isQuestNode || isBierNode;
+		bool visible = isMainPlayer || isQuestNode || isCaptured;
 
 		if (visible) {
 			if (isMainPlayer) {

@@ -282,10 +282,10 @@ public class GameStateVP400{
 				DefenseArmy da = (DefenseArmy)building;
 				JSONArray defStates = gameState["bm"]["du"].AsArray;
 				for(int i = 0; i < defStates.Count; i++){
-					JSONNode da2Node = defStates[i];
-					int id = da2Node["i"].AsInt;
+					JSONNode defenseUnitNode = defStates[i];
+					int id = defenseUnitNode["i"].AsInt;
 					if(id == da.getID()){
-						TID tid = (TID)da2Node["t"].AsInt;
+						TID tid = (TID)defenseUnitNode["t"].AsInt;
 						// The unit level comes from the battle map owner's research, not from the
 						// stored data.
 						int unitLvl = Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getReserachInfo().getLevel(tid);
@@ -459,8 +459,8 @@ public class GameStateVP400{
 			buildingNode["v"].AsInt = br.getCollector().getAmount();
 		}
 	}
-	protected void loadAttackUnits(JSONNode AUFANode, AttackSys attackSys){
-		JSONArray arr = AUFANode.AsArray;
+	protected void loadAttackUnits(JSONNode attackUnitsNode, AttackSys attackSys){
+		JSONArray arr = attackUnitsNode.AsArray;
 		int nUnits = 0;
 		for(int i = 0; i < arr.Count; i++) {
 			JSONNode node = arr[i]; 

@@ -62,9 +62,9 @@ public class SwapVisibilityHelper
         enableDisableMemorizingBehavior(sr, visible);
         var can = target.GetComponent<Canvas>();
         enableDisableMemorizingBehavior(can, visible);
-        var uibashos = target.GetComponents<UIBehaviour>();
-        for(int _i=0;_i<uibashos.Length;++_i)
-            enableDisableMemorizingBehavior(uibashos[_i], visible);
+        var uiBehaviours = target.GetComponents<UIBehaviour>();
+        for(int _i=0;_i<uiBehaviours.Length;++_i)
+            enableDisableMemorizingBehavior(uiBehaviours[_i], visible);
     }
     /// <summary>
     /// On hide, a behaviour that is already disabled is remembered by instance id and left alone;
@@ -152,13 +152,13 @@ public class SwapVisibilityHelper
             can.enabled = visible;
             
         }
-        var uibashos = target.GetComponents<UIBehaviour>();
-        for (int _i = 0; _i < uibashos.Length; ++_i)
+        var uiBehaviours = target.GetComponents<UIBehaviour>();
+        for (int _i = 0; _i < uiBehaviours.Length; ++_i)
         {
             // ContentSizeFitter is never toggled by this variant.
-            if(uibashos[_i] is ContentSizeFitter)
+            if(uiBehaviours[_i] is ContentSizeFitter)
                 continue;
-            uibashos[_i].enabled = visible;
+            uiBehaviours[_i].enabled = visible;
         }
     }
 

@@ -159,16 +159,16 @@ public class TutorialGUIHandScreenHoldBarbarianButton : TutorialGUI
 		CCSequence effect = new CCSequence(delay, fadeOut);
 		CCActionManager.Instance.AddAction(effect, _wave, false);
 
-		Animation spAnimCt1rl = _wave.GetComponent<Animation>();
-		spAnimCt1rl.Play();
+		Animation waveAnimation = _wave.GetComponent<Animation>();
+		waveAnimation.Play();
 	}
 	public void finishWave()
 	{
 		CCActionManager.Instance.RemoveAllActionsFromTarget(_wave);
 		_wave.gameObject.SetActive(false);
 
-		Animation spAnimCt1rl = _wave.GetComponent<Animation>();
-		spAnimCt1rl.Stop();
+		Animation waveAnimation = _wave.GetComponent<Animation>();
+		waveAnimation.Stop();
 	}
 
 	public void repeatAnim()

@@ -89,7 +89,7 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
 
     private bool createdFromSpell;
 
-    private Effect _____debugEffectBeam;
+    private Effect _debugEffectBeam;
 
     /// <summary>
     /// Each slot holds the handle of a delayed message that is still pending, so it can be found,
@@ -809,8 +809,8 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
                     int id = AdminID.getNextValidID();
                     attackSys.instantiateUnit(id, newUnitModelRef.TID, newUnitModelRef.Level, bAssoc.getID());
 
-                    Unit hperoe = (Unit)Singleton<EntityManager>.Instance.getEntityFromID(id);
-                    hperoe.spawn(myCell);
+                    Unit newUnit = (Unit)Singleton<EntityManager>.Instance.getEntityFromID(id);
+                    newUnit.spawn(myCell);
                 }
                 return true;
             }
@@ -988,17 +988,17 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
                     animSys.addAction(UnitAnim.GettingPosses, 0.0f);
         
                     setAnimAndOr("idle", orientation);
-                    _____debugEffectBeam = battleMap.addEffectAndPlay("ray", possesionTime);
+                    _debugEffectBeam = battleMap.addEffectAndPlay("ray", possesionTime);
 
-                    Transform effRtra = _____debugEffectBeam.getEffectImage().transform;
+                    Transform beamTransform = _debugEffectBeam.getEffectImage().transform;
                     BattleMapGameEntity ent = (BattleMapGameEntity)Singleton<EntityManager>.Instance.getEntityFromID(entityPosessorId);
                     float rot = Vector2Utils.angleDegree(ent.getPos(), getPos());
                     // The beam sits halfway between the two centers, raised by 0.1, scaled to 40
                     // times their distance and turned by the angle between them.
-                    effRtra.setPosition(ent.getCenter() + (getCenter() - ent.getCenter()) / 2.0f + new Vector2(0.0f, 0.1f));
+                    beamTransform.setPosition(ent.getCenter() + (getCenter() - ent.getCenter()) / 2.0f + new Vector2(0.0f, 0.1f));
                     Vector2 scale = getPos() - ent.getPos();
-                    effRtra.setScale(Utils.fastMagnitude(scale.x, scale.y) * 40.0f, 4.0f);
-                    effRtra.setRotationZ(rot);
+                    beamTransform.setScale(Utils.fastMagnitude(scale.x, scale.y) * 40.0f, 4.0f);
+                    beamTransform.setRotationZ(rot);
                 }
                 // Tell possesor he is got it!
                 Singleton<MessageDispatcher>.Instance.DispatchMsg(0.0f, ID, msg.sender, messageForPossesor,
@@ -1109,9 +1109,9 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
                     becomeStatic(false);
                     animSys.finishAction(UnitAnim.GettingPosses);
 
-                    if (_____debugEffectBeam != null)
+                    if (_debugEffectBeam != null)
                     {
-                        battleMap.getEffectManager().removeEffect(_____debugEffectBeam);
+                        battleMap.getEffectManager().removeEffect(_debugEffectBeam);
                     }
                 }
                 return true;
@@ -1185,8 +1185,8 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
                         // Search telegram for more pow-er-ful poison... and stop old posion telegram
                         if (Singleton<MessageDispatcher>.Instance.FindMsg(telegramHandler[(int)TelegramIndx.poison], ref tel))
                         {
-                            BuildingModel polish = (BuildingModel)tel.extraInfo;
-                            if (polish.Level < poisonTower.Level)
+                            BuildingModel runningPoisonTower = (BuildingModel)tel.extraInfo;
+                            if (runningPoisonTower.Level < poisonTower.Level)
                             {
                                 Singleton<MessageDispatcher>.Instance.DeleteMsg(telegramHandler[(int)TelegramIndx.poison]);
                                 telegramHandler[(int)TelegramIndx.poison] = null;
@@ -1497,9 +1497,9 @@ public class Unit : BattleMapGameEntity, ITMemoryStream
                 Singleton<MessageDispatcher>.Instance.DispatchMsg(0.0f, 0, entityPosessorId, MessageType.Msg_YouFailPossessingMe,
                 0, true, true);
 
-                if (_____debugEffectBeam != null)
+                if (_debugEffectBeam != null)
                 {
-                    battleMap.getEffectManager().removeEffect(_____debugEffectBeam);
+                    battleMap.getEffectManager().removeEffect(_debugEffectBeam);
                 }
             }
 

@@ -100,20 +100,20 @@ public class BuildingManager : Singleton<BuildingManager>
 
 	public void addCurrentEntity()
 	{
-		bool flag = false;
+		bool fromItem = false;
 		DefenseBuilding defenseBuilding = this._currentEntity as DefenseBuilding;
 		if (defenseBuilding != null)
 		{
-			flag = defenseBuilding.isFromItem();
+			fromItem = defenseBuilding.isFromItem();
 		}
 		// Entities from items skip the cost checks and start their upgrade straight away; the
 		// others go through checkUpgradeEntity, which starts the upgrade itself and returns false
 		// when it shows a dialog instead.
-		if (!flag && !this.checkUpgradeEntity(this._currentEntity, true))
+		if (!fromItem && !this.checkUpgradeEntity(this._currentEntity, true))
 		{
 			return;
 		}
-		if (flag)
+		if (fromItem)
 		{
 			this.startUpgrade(this._currentEntity, true, true);
 		}
@@ -127,14 +127,14 @@ public class BuildingManager : Singleton<BuildingManager>
 		Singleton<GUIManager>.Instance.updateShopData();
 		// Read before _currentEntity is cleared; after a wall is placed, another wall ghost is
 		// created next to it while the wall limit allows.
-		bool flag2 = this._currentEntity.getCommonModel().getTID() == TID.TID_BUILDING_WALL;
+		bool placedWall = this._currentEntity.getCommonModel().getTID() == TID.TID_BUILDING_WALL;
 		Point cell = this._currentEntity.cell;
 		Singleton<GUIManager>.instance.showSharedConfirmationButtons(this._currentEntity, false);
 		// Clearing these first stops the createNewEntity call below from deleting the wall that
 		// was just placed.
 		this._currentEntity = null;
 		this._newEntity = false;
-		if (flag2)
+		if (placedWall)
 		{
 			BuildingModel byTID = BaseModel<BuildingModel>.getByTID(TID.TID_BUILDING_WALL, 1);
 			if (Singleton<Requirements>.Instance.haveEnoughBuildingAmount(byTID))
@@ -199,36 +199,36 @@ public class BuildingManager : Singleton<BuildingManager>
 		this._state = (creating ? BuildingManager.BuildingMState.creating : BuildingManager.BuildingMState.upgrading);
 		this._currentEntity = entity;
 		EResource resourceCost = entity.getCommonModel().getResourceCost();
-		int num;
+		int cost;
 		if (this._state == BuildingManager.BuildingMState.creating)
 		{
-			num = entity.getCommonModel().getCost();
+			cost = entity.getCommonModel().getCost();
 		}
 		else
 		{
-			num = entity.getCommonModel().getUpgradeCost();
+			cost = entity.getCommonModel().getUpgradeCost();
 		}
-		if (!Singleton<Requirements>.Instance.haveEnoughResource(resourceCost, num))
+		if (!Singleton<Requirements>.Instance.haveEnoughResource(resourceCost, cost))
 		{
-			this.notEnoughResource(resourceCost, num, new GUIConfirmationDialog.AcceptButton(this.getResourceAndUpgrade));
+			this.notEnoughResource(resourceCost, cost, new GUIConfirmationDialog.AcceptButton(this.getResourceAndUpgrade));
 			return false;
 		}
 		if (this._state == BuildingManager.BuildingMState.creating)
 		{
-			num = entity.getCommonModel().getCost2();
+			cost = entity.getCommonModel().getCost2();
 		}
 		else
 		{
-			num = entity.getCommonModel().getUpgradeCost2();
+			cost = entity.getCommonModel().getUpgradeCost2();
 		}
 		// A secondary cost of zero means the item needs only one resource.
-		if (num > 0)
+		if (cost > 0)
 		{
 			resourceCost = entity.getCommonModel().getResourceCost2();
-			if (!Singleton<Requirements>.Instance.haveEnoughResource(resourceCost, num))
+			if (!Singleton<Requirements>.Instance.haveEnoughResource(resourceCost, cost))
 			{
 				this._checkSecondaryResources = true;
-				this.notEnoughResource(resourceCost, num, new GUIConfirmationDialog.AcceptButton(this.getResourceAndUpgrade));
+				this.notEnoughResource(resourceCost, cost, new GUIConfirmationDialog.AcceptButton(this.getResourceAndUpgrade));
 				return false;
 			}
 		}
@@ -321,41 +321,41 @@ public class BuildingManager : Singleton<BuildingManager>
 		{
 			Singleton<GUIManager>.Instance.hideDialog();
 		}
-		EResource num;
+		EResource resource;
 		ResourceModel resourceModel;
-		int num2;
+		int cost;
 		// _checkSecondaryResources picks which of the two costs the dialog was for. It is reset
 		// here, so a second shortfall sets it again in checkUpgradeEntity.
 		if (!this._checkSecondaryResources)
 		{
-			num = this._currentEntity.getCommonModel().getResourceCost();
+			resource = this._currentEntity.getCommonModel().getResourceCost();
 			resourceModel = BaseModel<ResourceModel>.FindByName(this._currentEntity.getCommonModel().getBuildResource(), 1);
 			if (this._state == BuildingManager.BuildingMState.creating)
 			{
-				num2 = this._currentEntity.getCommonModel().getCost();
+				cost = this._currentEntity.getCommonModel().getCost();
 			}
 			else
 			{
-				num2 = this._currentEntity.getCommonModel().getUpgradeCost();
+				cost = this._currentEntity.getCommonModel().getUpgradeCost();
 			}
 		}
 		else
 		{
-			num = this._currentEntity.getCommonModel().getResourceCost2();
+			resource = this._currentEntity.getCommonModel().getResourceCost2();
 			resourceModel = BaseModel<ResourceModel>.FindByName(this._currentEntity.getCommonModel().getBuildResource2(), 1);
 			if (this._state == BuildingManager.BuildingMState.creating)
 			{
-				num2 = this._currentEntity.getCommonModel().getCost2();
+				cost = this._currentEntity.getCommonModel().getCost2();
 			}
 			else
 			{
-				num2 = this._currentEntity.getCommonModel().getUpgradeCost2();
+				cost = this._currentEntity.getCommonModel().getUpgradeCost2();
 			}
 			this._checkSecondaryResources = false;
 		}
 		// The purchase is refused when the total cost exceeds what the storages can hold. Buying
 		// would not help, so a building still being created is discarded instead.
-		if (!Singleton<Requirements>.Instance.haveEnoughResourceMaximum(num, num2))
+		if (!Singleton<Requirements>.Instance.haveEnoughResourceMaximum(resource, cost))
 		{
 			if (this._state == BuildingManager.BuildingMState.creating)
 			{
@@ -370,24 +370,24 @@ public class BuildingManager : Singleton<BuildingManager>
 		}
 		// Missing gems are not bought with gems: their price is the whole cost, which the player does not hold, so
 		// spendGems opens the gems dialog.
-		if (!Singleton<GUIManager>.Instance.spendGems((num == EResource.GEMS) ? num2 : this._gems, null))
+		if (!Singleton<GUIManager>.Instance.spendGems((resource == EResource.GEMS) ? cost : this._gems, null))
 		{
 			this.deleteBuildingIfCreating();
 			return;
 		}
 		// The gems buy only the shortfall: e.g. a cost of 500 with 320 held buys 180. The purchase
 		// is sent to the server and then applied to the local value, so the re-check below passes.
-		int num3 = num2 - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(num);
+		int missing = cost - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(resource);
 		GarnoVik.Game.Client.sendCmd(CMD.BuyResources, this, new string[]
 		{
 			((int)resourceModel.TID).ToString(),
-			num3.ToString()
+			missing.ToString()
 		});
-		Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(num, num3, null);
+		Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(resource, missing, null);
 		// A pre-creating entity still has to be placed through addCurrentEntity; every other case
 		// re-runs the check that led to the purchase, so the builder check still applies.
-		bool flag = this._currentEntity.getController().isPreCreating();
-		if (!flag && (this._state == BuildingManager.BuildingMState.creating || this._state == BuildingManager.BuildingMState.upgrading))
+		bool preCreating = this._currentEntity.getController().isPreCreating();
+		if (!preCreating && (this._state == BuildingManager.BuildingMState.creating || this._state == BuildingManager.BuildingMState.upgrading))
 		{
 			this.checkUpgradeEntity(this._currentEntity, this._state == BuildingManager.BuildingMState.creating);
 		}
@@ -395,7 +395,7 @@ public class BuildingManager : Singleton<BuildingManager>
 		{
 			this.checkRemoveEntity(this._currentEntity);
 		}
-		else if (flag)
+		else if (preCreating)
 		{
 			this.addCurrentEntity();
 		}
@@ -527,10 +527,10 @@ public class BuildingManager : Singleton<BuildingManager>
 		}
 		// Buys only the shortfall of whichever of the two wall totals was short, then re-runs the
 		// whole wall check.
-		int num = (!this._checkSecondaryResources) ? this._lastCost : this._lastCost2;
+		int cost = (!this._checkSecondaryResources) ? this._lastCost : this._lastCost2;
 		EResource resource = (!this._checkSecondaryResources) ? this._lastRes : this._lastRes2;
 		this._checkSecondaryResources = false;
-		if (!Singleton<Requirements>.Instance.haveEnoughResourceMaximum(resource, num))
+		if (!Singleton<Requirements>.Instance.haveEnoughResourceMaximum(resource, cost))
 		{
 			if (Singleton<GUIManager>.Instance != null)
 			{
@@ -544,13 +544,13 @@ public class BuildingManager : Singleton<BuildingManager>
 			this.deleteBuildingIfCreating();
 			return;
 		}
-		int num2 = num - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(resource);
+		int missing = cost - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(resource);
 		GarnoVik.Game.Client.sendCmd(CMD.BuyResources, this, new string[]
 		{
 			ResourceManager.EResourceToTID(resource).ToStringAsInt(),
-			num2.ToString()
+			missing.ToString()
 		});
-		Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(resource, num2, null);
+		Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(resource, missing, null);
 		this.checkUpgradeWalls();
 	}
 
@@ -560,10 +560,10 @@ public class BuildingManager : Singleton<BuildingManager>
 		{
 			Singleton<GUIManager>.Instance.hideDialog();
 		}
-		EResource num = this._currentEntity.getCommonModel().getResourceCost();
+		EResource resource = this._currentEntity.getCommonModel().getResourceCost();
 		ResourceModel resourceModel = BaseModel<ResourceModel>.FindByName(this._currentEntity.getCommonModel().getResourceCostStr(), 1);
 		int cost = this._currentEntity.getCommonModel().getCost();
-		if (!Singleton<Requirements>.Instance.haveEnoughResourceMaximum(num, cost))
+		if (!Singleton<Requirements>.Instance.haveEnoughResourceMaximum(resource, cost))
 		{
 			if (Singleton<GUIManager>.Instance != null)
 			{
@@ -577,13 +577,13 @@ public class BuildingManager : Singleton<BuildingManager>
 			this.deleteBuildingIfCreating();
 			return;
 		}
-		int num2 = cost - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(num);
+		int missing = cost - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(resource);
 		GarnoVik.Game.Client.sendCmd(CMD.BuyResources, this, new string[]
 		{
 			((int)resourceModel.TID).ToString(),
-			num2.ToString()
+			missing.ToString()
 		});
-		Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(num, num2, null);
+		Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(resource, missing, null);
 		this.checkRemoveEntity(this._currentEntity);
 		Singleton<GUIManager>.Instance.showButtons(this._currentEntity, false);
 	}
@@ -628,8 +628,8 @@ public class BuildingManager : Singleton<BuildingManager>
 			this.checkUpgradeWalls();
 			return;
 		}
-		bool flag = this._currentEntity.getController().isPreCreating();
-		if (!flag && (this._state == BuildingManager.BuildingMState.creating || this._state == BuildingManager.BuildingMState.upgrading))
+		bool preCreating = this._currentEntity.getController().isPreCreating();
+		if (!preCreating && (this._state == BuildingManager.BuildingMState.creating || this._state == BuildingManager.BuildingMState.upgrading))
 		{
 			this.checkUpgradeEntity(this._currentEntity, this._state == BuildingManager.BuildingMState.creating);
 			return;
@@ -639,7 +639,7 @@ public class BuildingManager : Singleton<BuildingManager>
 			this.checkRemoveEntity(this._currentEntity);
 			return;
 		}
-		if (flag)
+		if (preCreating)
 		{
 			this.addCurrentEntity();
 			return;
@@ -707,13 +707,13 @@ public class BuildingManager : Singleton<BuildingManager>
 			this.deleteBuildingIfCreating();
 			return;
 		}
-		int num = repairCost - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(resourceCost);
+		int missing = repairCost - Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().getCurrentValue(resourceCost);
 		GarnoVik.Game.Client.sendCmd(CMD.BuyResources, this, new string[]
 		{
 			ResourceManager.EResourceToTID(resourceCost).ToStringAsInt(),
-			num.ToString()
+			missing.ToString()
 		});
-		Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(resourceCost, num, null);
+		Singleton<DataPersistent>.Instance.getMainPlayer().getResourceM().modifyCurrentValue(resourceCost, missing, null);
 		this.checkRepairEntity(this._currentEntity);
 	}
 
@@ -754,9 +754,9 @@ public class BuildingManager : Singleton<BuildingManager>
 		}
 		if (this._amountUnitByTID.ContainsKey(buildingTid))
 		{
-			int num = this._amountUnitByTID[buildingTid];
-			num++;
-			this._amountUnitByTID[buildingTid] = num;
+			int count = this._amountUnitByTID[buildingTid];
+			count++;
+			this._amountUnitByTID[buildingTid] = count;
 		}
 		else
 		{
@@ -784,11 +784,11 @@ public class BuildingManager : Singleton<BuildingManager>
 	/// </summary>
 	public void removeEntityCount(TID buildingTid)
 	{
-		int num;
-		if (this._amountUnitByTID.TryGetValue(buildingTid, out num))
+		int count;
+		if (this._amountUnitByTID.TryGetValue(buildingTid, out count))
 		{
-			num--;
-			this._amountUnitByTID[buildingTid] = num;
+			count--;
+			this._amountUnitByTID[buildingTid] = count;
 		}
 	}
 
@@ -822,7 +822,7 @@ public class BuildingManager : Singleton<BuildingManager>
 		List<BuildingResource> list = new List<BuildingResource>(allBuidingsByType.Count);
 		// Smallest max capacity among the storages; it is computed here but nothing below reads
 		// it.
-		int num = 2147483647;
+		int minCapacity = 2147483647;
 		for (int i = 0; i < allBuidingsByType.Count; i++)
 		{
 			BuildingResource buildingResource = (BuildingResource)allBuidingsByType[i];
@@ -831,47 +831,47 @@ public class BuildingManager : Singleton<BuildingManager>
 			// Every storage is emptied before redistribution, so the amount passed in is the new
 			// total, not an addition.
 			collector.setAmount(0);
-			if (maxCapacity < num)
+			if (maxCapacity < minCapacity)
 			{
-				num = maxCapacity;
+				minCapacity = maxCapacity;
 			}
 			list.Add(buildingResource);
 		}
 		list.Sort(new Comparison<BuildingResource>(this.orderByCapacity));
 		// Even share of what is left over the storages not yet capped, floored; e.g. 1000 over 3
 		// gives 333 each, and the remainder goes out one unit at a time below.
-		int num2 = Mathf.FloorToInt((float)amount / (float)list.Count);
+		int share = Mathf.FloorToInt((float)amount / (float)list.Count);
 		// Iteration cap on the distribution loop; once it runs past zero the loop stops early and
 		// an error is logged.
-		int num3 = 80;
-		int num4 = 0;
-		while (num4 < list.Count)
+		int triesLeft = 80;
+		int index = 0;
+		while (index < list.Count)
 		{
-			Collector collector = list[num4].getCollector();
-			if (collector.canAdd(num2))
+			Collector collector = list[index].getCollector();
+			if (collector.canAdd(share))
 			{
-				list[num4].addToCollector(num2, false);
-				amount -= num2;
-				num4++;
+				list[index].addToCollector(share, false);
+				amount -= share;
+				index++;
 			}
 			else
 			{
 				// A storage that cannot hold the even share is filled to its maximum and dropped
 				// from the list, and the share is recomputed over the rest. Because the list is
 				// sorted by ascending capacity, the smaller storages are capped first.
-				list[num4].addToCollector(collector.getMaxCapacity(), false);
+				list[index].addToCollector(collector.getMaxCapacity(), false);
 				amount -= collector.getMaxCapacity();
-				list.RemoveAt(num4);
+				list.RemoveAt(index);
 				// When this removal empties the list, the float division is by zero; the loop then
 				// ends because the count is zero, so the result is never added.
-				num2 = Mathf.FloorToInt((float)amount / (float)list.Count);
+				share = Mathf.FloorToInt((float)amount / (float)list.Count);
 			}
-			if (num3-- < 0)
+			if (triesLeft-- < 0)
 			{
 				break;
 			}
 		}
-		if (num3 < 0)
+		if (triesLeft < 0)
 		{
 			Debug.LogError("error at distritube items");
 		}
@@ -879,12 +879,12 @@ public class BuildingManager : Singleton<BuildingManager>
 		// list. If more units remain than storages, the rest are not placed.
 		if (amount > 0)
 		{
-			int num5 = 0;
-			while (amount > 0 && num5 < list.Count)
+			int i = 0;
+			while (amount > 0 && i < list.Count)
 			{
-				list[num5].addToCollector(1, false);
+				list[i].addToCollector(1, false);
 				amount--;
-				num5++;
+				i++;
 			}
 		}
 	}
@@ -950,10 +950,10 @@ public class BuildingManager : Singleton<BuildingManager>
 		{
 			return true;
 		}
-		int num = 160;
-		int num2 = 180;
+		int numCols = Constants.BATTLE_MAP_GRID_SPACE.numCols;
+		int numRows = Constants.BATTLE_MAP_GRID_SPACE.numRows;
 		// E.g. for a 3x3 entity, x must be 8..149 and y must be 28..169.
-		if (cellBuildSel.x < 8 || cellBuildSel.y < 28 || cellBuildSel.x > num - buildSelecSize.x - 8 || cellBuildSel.y > num2 - buildSelecSize.y - 8)
+		if (cellBuildSel.x < 8 || cellBuildSel.y < 28 || cellBuildSel.x > numCols - buildSelecSize.x - 8 || cellBuildSel.y > numRows - buildSelecSize.y - 8)
 		{
 			return false;
 		}

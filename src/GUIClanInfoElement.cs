@@ -98,8 +98,8 @@ public class GUIClanInfoElement : MonoBehaviour
 		_countryAndCrown.text = text;
 		// The cap is read again on every refresh. Example: 12 members and a cap of 50 shows
 		// "12/50".
-		int num = BaseModel<GlobalsModel>.FindByName("CLAN_MAX_MEMBERS").NumberValue;
-		_memberAmount.text = _clanInfo.numMembers + "/" + num;
+		int maxMembers = BaseModel<GlobalsModel>.FindByName("CLAN_MAX_MEMBERS").NumberValue;
+		_memberAmount.text = _clanInfo.numMembers + "/" + maxMembers;
 		_crownsAmount.text = _clanInfo.crowns.ToString();
 	}
 

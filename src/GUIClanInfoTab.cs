@@ -235,8 +235,8 @@ public class GUIClanInfoTab : MonoBehaviour
 		_totalCrownsText.text = _clanInfo.crowns.ToString();
 		_countryText.text = _countries.getCountries()[_clanInfo.country];
 		_crownsReqText.text = _clanInfo.reqCrowns.ToString();
-		int num = BaseModel<GlobalsModel>.FindByName("CLAN_MAX_MEMBERS").NumberValue;
-		_numMembersText.text = _clanInfo.numMembers + "/" + num;
+		int maxMembers = BaseModel<GlobalsModel>.FindByName("CLAN_MAX_MEMBERS").NumberValue;
+		_numMembersText.text = _clanInfo.numMembers + "/" + maxMembers;
 		_descriptionText.text = _clanInfo.description;
 		string playerID = Singleton<DataPersistent>.Instance.getMainPlayer().getPlayerInfo().getPlayerID();
 		int role;
@@ -309,11 +309,11 @@ public class GUIClanInfoTab : MonoBehaviour
 	private bool isInClan(string playerId, List<ClanInfo.ClanMemberInfo> members, out int role)
 	{
 		role = -1;
-		for (int num = members.Count - 1; num >= 0; num--)
+		for (int i = members.Count - 1; i >= 0; i--)
 		{
-			if (members[num].id == playerId)
+			if (members[i].id == playerId)
 			{
-				role = members[num].role;
+				role = members[i].role;
 				return true;
 			}
 		}
@@ -341,8 +341,8 @@ public class GUIClanInfoTab : MonoBehaviour
 				_allUserInfo[i].gameObject.SetActive(false);
 			}
 		}
-		int num = _clanMembers.Count - 1;
-		_scroll.SetNumElements(num + 1);
+		int lastIndex = _clanMembers.Count - 1;
+		_scroll.SetNumElements(lastIndex + 1);
 		_scroll.moveTop();
 	}
 
@@ -526,22 +526,22 @@ public class GUIClanInfoTab : MonoBehaviour
 	public void clickInPromote(GUIClanUserInfo userInfo)
 	{
 		_playerInfoMenu.hide();
-		int num = userInfo.getUserInfo().role + 1;
-		if (num == 4)
+		int newRole = userInfo.getUserInfo().role + 1;
+		if (newRole == ClanInfo.LEADER_ROLE)
 		{
 			replaceLeaderConfirmation();
 			// This is set after the dialog opens. confirmChangeLeader reads it only once the
 			// player accepts, so it is already set by then.
 			_userInfoToPromote = userInfo;
 		}
-		else if (_clanInfo.canPromote(num))
+		else if (_clanInfo.canPromote(newRole))
 		{
-			Singleton<GUIManager>.Instance.getChat().specialMsgPromotedClan(userInfo.getUserInfo().name, ClanRoleModel.getRoleByID(num).ClanRoleName);
+			Singleton<GUIManager>.Instance.getChat().specialMsgPromotedClan(userInfo.getUserInfo().name, ClanRoleModel.getRoleByID(newRole).ClanRoleName);
 			// No reply callback is used, so the row and chat are updated locally without waiting
 			// for the server.
-			Client.sendCmd(CMD.ChangeClanRole, _clanInfo.id, userInfo.getUserInfo().id, num.ToString());
-			userInfo.updateRole(num);
-			Singleton<BothGUIManager>.Instance.showMessage(TID.TID_CLAN_CONFIRMATION_PROMOTE, Color.white, "<current>", userInfo.getUserInfo().name, "<count>", ClanRoleModel.getRoleByID(num).Name);
+			Client.sendCmd(CMD.ChangeClanRole, _clanInfo.id, userInfo.getUserInfo().id, newRole.ToString());
+			userInfo.updateRole(newRole);
+			Singleton<BothGUIManager>.Instance.showMessage(TID.TID_CLAN_CONFIRMATION_PROMOTE, Color.white, "<current>", userInfo.getUserInfo().name, "<count>", ClanRoleModel.getRoleByID(newRole).Name);
 		}
 		else
 		{
@@ -581,16 +581,16 @@ public class GUIClanInfoTab : MonoBehaviour
 	public void clickInDemote(GUIClanUserInfo userInfo)
 	{
 		_playerInfoMenu.hide();
-		int num = userInfo.getUserInfo().role - 1;
-		int num2 = 4;
-		while (!_clanInfo.canPromote(num) && num2-- >= 0)
+		int newRole = userInfo.getUserInfo().role - 1;
+		int triesLeft = 4;
+		while (!_clanInfo.canPromote(newRole) && triesLeft-- >= 0)
 		{
-			num--;
+			newRole--;
 		}
-		Singleton<GUIManager>.Instance.getChat().specialMsgDemotedClan(userInfo.getUserInfo().name, ClanRoleModel.getRoleByID(num).ClanRoleName);
-		Client.sendCmd(CMD.ChangeClanRole, _clanInfo.id, userInfo.getUserInfo().id, num.ToString());
-		userInfo.updateRole(num);
-		Singleton<BothGUIManager>.Instance.showMessage(TID.TID_CLAN_CONFIRMATION_DEMOTE, Color.white, "<current>", userInfo.getUserInfo().name, "<count>", ClanRoleModel.getRoleByID(num).Name);
+		Singleton<GUIManager>.Instance.getChat().specialMsgDemotedClan(userInfo.getUserInfo().name, ClanRoleModel.getRoleByID(newRole).ClanRoleName);
+		Client.sendCmd(CMD.ChangeClanRole, _clanInfo.id, userInfo.getUserInfo().id, newRole.ToString());
+		userInfo.updateRole(newRole);
+		Singleton<BothGUIManager>.Instance.showMessage(TID.TID_CLAN_CONFIRMATION_DEMOTE, Color.white, "<current>", userInfo.getUserInfo().name, "<count>", ClanRoleModel.getRoleByID(newRole).Name);
 	}
 
 	public void clickInKickOut(GUIClanUserInfo userInfo)

@@ -120,8 +120,7 @@ public class GUIInfoDialog : GUIBuildingDialog
             }
 
             var resourceString = "Hitpoints:";
-            string subheader = string.Empty;
-            _bar[_barIndex++].updateData(resourceString, icon, current, last, next, _isUpgrade, subheader);
+            _bar[_barIndex++].updateData(resourceString, icon, current, last, next, _isUpgrade, string.Empty);
         }
 
         // The main bar shows current as progress against last when not upgrading; in upgrade mode
@@ -179,9 +178,8 @@ public class GUIInfoDialog : GUIBuildingDialog
 
                 currentString = "Storage:";
 
-                string subheader1 = string.Empty;
                 // Argument order is current, last, next, unlike the local declaration order.
-                _bar[_barIndex++].updateData(currentString, icon, current, last, next, _isUpgrade, subheader1);
+                _bar[_barIndex++].updateData(currentString, icon, current, last, next, _isUpgrade, string.Empty);
                 break;
             // Collectors fill two bars, capacity then production, so together with hit points all
             // three slots are used.
@@ -208,8 +206,7 @@ public class GUIInfoDialog : GUIBuildingDialog
                 }
 
                 currentString = "Capacity:";
-                string subheader131 = string.Empty;
-                _bar[_barIndex++].updateData(currentString, icon, current, last, next, _isUpgrade, subheader131);
+                _bar[_barIndex++].updateData(currentString, icon, current, last, next, _isUpgrade, string.Empty);
 
                 currentString = entity.getCommonModel().getResourceProduced().ToString().ToLower();
                 icon = "gui/Dialogs/Icons/" + currentString + "Production";
@@ -222,8 +219,7 @@ public class GUIInfoDialog : GUIBuildingDialog
                 last = lastLevel.ResourcePerHour;
 
                 currentString = "Production:";
-                string subheader11 = "Per Hour";
-                _bar[_barIndex++].updateData(currentString, icon, current, last, next, _isUpgrade, subheader11);
+                _bar[_barIndex++].updateData(currentString, icon, current, last, next, _isUpgrade, "Per Hour");
                 break;
             case TID.TID_BUILDING_BARRACK:
                 currentString = EResource.POBLATION.ToString().ToLower();
@@ -256,8 +252,7 @@ public class GUIInfoDialog : GUIBuildingDialog
                 }
 
                 var title = "Production:";
-                string subheader2 = string.Empty;
-                _bar[_barIndex++].updateData(title, icon, current, last, next, _isUpgrade, subheader2);
+                _bar[_barIndex++].updateData(title, icon, current, last, next, _isUpgrade, string.Empty);
                 break;
             case TID.TID_BUILDING_DEFENSE_ARMY:
                 icon = "gui/Dialogs/Icons/troops";
@@ -274,9 +269,8 @@ public class GUIInfoDialog : GUIBuildingDialog
                 next = defenseNextLevel.HousingSpace;
                 last = defenseLastLevel.HousingSpace;
 
-                var tileSubheader = "Troops:";
-                string whereToPlace2 = string.Empty;
-                _bar[_barIndex++].updateData(tileSubheader, icon, current, last, next, _isUpgrade, whereToPlace2);
+                var troopsTitle = "Troops:";
+                _bar[_barIndex++].updateData(troopsTitle, icon, current, last, next, _isUpgrade, string.Empty);
                 break;
             case TID.TID_BUILDING_ARMY_CAMP:
                 currentString = entity.getCommonModel().getResourceProduced().ToString().ToLower();
@@ -303,8 +297,7 @@ public class GUIInfoDialog : GUIBuildingDialog
                 }
 
                 currentString = "Troops:";
-                string whereToPlace22 = string.Empty;
-                _bar[_barIndex++].updateData(currentString,icon, current, last, next, _isUpgrade,whereToPlace22);
+                _bar[_barIndex++].updateData(currentString,icon, current, last, next, _isUpgrade, string.Empty);
                 break;
             case TID.TID_BUILDING_ARCHER_TOWER:
             case TID.TID_BUILDING_WAVE_TOWER:
@@ -322,8 +315,6 @@ public class GUIInfoDialog : GUIBuildingDialog
                 last = Mathf.RoundToInt(bLastLevel.Damage / bLastLevel.AttackSpeed);
 
                 var offense = "Damage:";
-                string subheader3 = string.Empty;
-                // The " DPS" literal is what gets passed, not subheader3.
                 _bar[_barIndex++].updateData(offense, icon, current, last, next, _isUpgrade, " DPS");
                 break;
         }

@@ -221,9 +221,9 @@ public class StartTests : GameWorld
     static bool Skip(Func<bool> cond, int seconds)
     {
         PlayerLoop.RealTime = false;
-        Time.step = 1;
+        Time.captureDeltaTime = 1;
         try { return RunUntil(cond, seconds); }
-        finally { Time.step = 1f / 30; }
+        finally { Time.captureDeltaTime = 1f / 30; }
     }
 
     // Frames of 1/30 s each about 1/30 s apart (game time is ahead of the wall clock after a Skip), until cond or ms pass.

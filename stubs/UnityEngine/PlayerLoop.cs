@@ -31,7 +31,7 @@ namespace UnityEngine
             if (RealTime)
             {
                 if (!s_clock.IsRunning) s_clock.Start();
-                double wait = (Time.realtimeSinceStartup + Time.step) * 1000 - s_clock.Elapsed.TotalMilliseconds;
+                double wait = (Time.realtimeSinceStartup + Time.captureDeltaTime) * 1000 - s_clock.Elapsed.TotalMilliseconds;
                 if (wait > 0) System.Threading.Thread.Sleep((int)wait);
             }
             Time.Advance(false);

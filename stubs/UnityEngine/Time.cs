@@ -1,18 +1,18 @@
-// Stand-in for UnityEngine.Time, Screen, Application and RuntimePlatform (Unity engine): game time advanced one fixed step per frame by the player loop.
+// Stand-in for UnityEngine.Time, Screen, Application and RuntimePlatform (Unity engine): game time advanced one fixed step (captureDeltaTime) per frame by the player loop.
 namespace UnityEngine
 {
     public static class Time
     {
         /// <summary>Seconds added per frame (not a Unity member; settable).</summary>
-        public static float step = 1f / 30f;
+        public static float captureDeltaTime = 1f / 30f;
         static float s_levelLoad;
-        public static float deltaTime => step;
+        public static float deltaTime => captureDeltaTime;
         public static float time { get; private set; }
         /// <summary>Game time and the time a pause took (which game time leaves out, as in Unity).</summary>
         public static float realtimeSinceStartup { get; private set; }
         public static float timeSinceLevelLoad => time - s_levelLoad;
         public static int frameCount { get; private set; }
-        internal static void Advance(bool paused) { realtimeSinceStartup += step; if (paused) return; frameCount++; time += step; }
+        internal static void Advance(bool paused) { realtimeSinceStartup += captureDeltaTime; if (paused) return; frameCount++; time += captureDeltaTime; }
         internal static void Pass(float seconds) => realtimeSinceStartup += seconds;
         internal static void Reset() { time = realtimeSinceStartup = 0; frameCount = 0; s_levelLoad = 0; }
     }

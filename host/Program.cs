@@ -1,6 +1,6 @@
 // The start: plays the Unity host's part for the game in src/ and no more. It makes the scene's root objects
 // (blank placeholders, as scenes are not written), runs the engine stand-in's player loop and turns the lines
-// on standard input into the player's input (shared/DESIGN.md, "The host's input lines").
+// on standard input into the player's input (README.md, "The host's input lines").
 using System;
 using System.Text;
 using UnityEngine;

@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 8: units, defenses, projectiles, traps and status effects in an attack on the base the server sends, ticked by
+/// Units, defenses, projectiles, traps and status effects in an attack on the base the server sends, ticked by
 /// BattleMap.Update. Units are put down as BattleMap.tryToSpawnUnit does (preSpawnUnitForBattle, spawnUnitInBattle,
 /// which starts the battle). The base: town hall (68,72), gold mine (44,72), gold storage (44,96), archer tower
 /// (44,48, reach 40), cannon (116,48, reach 36), the defense army (92,72) with 4 footmen, walls (60..76,28), a bomb (56,62),

@@ -6,7 +6,7 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issues 9 and 10: attack and scout an enemy base from the world map, spells, the end of a battle, replays and the defense alert.</summary>
+/// <summary>Attack and scout an enemy base from the world map, spells, the end of a battle, replays and the defense alert.</summary>
 public class BattleTests : GameWorld
 {
     readonly int from;

@@ -17,7 +17,7 @@ public static partial class Scene
         {
             var dialog = c.GetComponent<GUIAchievementDialog>();
             var rows = c.transform.Find("Dialog/Content/Bot/Scroll").gameObject.AddComponent<UIInfiniteScroll>();
-            rows.content = (RectTransform)rows.transform.Find("Content").gameObject.AddComponent<RectTransform>();
+            rows.content = rows.transform.Find("Content").gameObject.AddComponent<RectTransform>();
             for (int i = 0; i < 5; i++) rows.content.Find("Achievement" + i).gameObject.AddComponent<GUIAchievementElement>();
             rows.onUpdateElement.AddListener(dialog.updateScroll);
             foreach (Transform row in rows.content)

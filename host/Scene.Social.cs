@@ -101,7 +101,7 @@ public static partial class Scene
     static UIInfiniteScroll Scroll(GameObject root, string path, string rowName, int rows, System.Type row)
     {
         var scroll = root.transform.Find(path).gameObject.AddComponent<UIInfiniteScroll>();
-        scroll.content = (RectTransform)scroll.transform.Find("Content").gameObject.AddComponent<RectTransform>();
+        scroll.content = scroll.transform.Find("Content").gameObject.AddComponent<RectTransform>();
         for (int i = 0; i < rows; i++) scroll.content.Find(rowName + i).gameObject.AddComponent(row);
         return scroll;
     }

@@ -162,8 +162,7 @@ public class Barrack : Building
     /// </summary>
     public void finishNow()
     {
-        double sec;
-        for (int n = unitsWithRoom(out sec); n > 0; n--)
+        for (int n = unitsWithRoom(out _); n > 0; n--)
         {
             Singleton<UnitProductionManager>.Instance.finishOneUnitOfTheProductionInProgress(getID());
         }

@@ -127,7 +127,7 @@ public class BuildingAnimatorSystem
         if (_scheduled)
             return;
         _scheduled = true;
-        Singleton<CCActionManager>.Instance.AddAction(new Ticker(this), _owner != null ? (object)_owner : this);
+        Singleton<CCActionManager>.Instance.AddAction(new Ticker(this), _owner != null ? _owner : this);
     }
 
     public void finalize()

@@ -23,8 +23,7 @@ public class GUIShop : GUIElement
         _dialog = transform.Search<GUIShopDialog>("ShopDialog");
         foreach (string category in CATEGORIES)
         {
-            string name = category;
-            transform.Search<Button>(category + "Category").onClick.AddListener(() => clickInShopButton(name, true));
+            transform.Search<Button>(category + "Category").onClick.AddListener(() => clickInShopButton(category, true));
         }
         _GUIManager.setGUIShop(this);
     }

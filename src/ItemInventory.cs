@@ -20,14 +20,14 @@ public class ItemInventory
 
     public ItemInventory()
     {
-        int size = (int)BaseModel<GlobalsModel>.FindByName("ITEM_INVENTORY_SLOTS").NumberValue;
+        int size = BaseModel<GlobalsModel>.FindByName("ITEM_INVENTORY_SLOTS").NumberValue;
         for (int i = 0; i < size; i++)
             slots.Add(newEmpty());
         indexStartLocked = size;
         for (EItemCategory cat = EItemCategory.UNITS; cat != EItemCategory.SIZE; cat++)
         {
             GlobalsModel max = BaseModel<GlobalsModel>.FindByName("ITEM_MAX_ACTIVE_" + cat);
-            activeItems[cat] = new ItemCategory(cat, max == null ? 0 : (int)max.NumberValue);
+            activeItems[cat] = new ItemCategory(cat, max == null ? 0 : max.NumberValue);
         }
     }
 

@@ -79,8 +79,7 @@ public class ResourceManager
         {
             return;
         }
-        int level, remainingXP;
-        PowerLevelExperienceModel.getLevelAndRemainingXP(getCurrentValue(EResource.EXPERIENCE), out level, out remainingXP);
+        PowerLevelExperienceModel.getLevelAndRemainingXP(getCurrentValue(EResource.EXPERIENCE), out int level, out _);
         while (player.getPlayerInfo().getPlayerLevel() < level)
         {
             player.levelUp();

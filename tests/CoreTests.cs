@@ -14,7 +14,7 @@ public class CoreTests : TestWorld
         Assert.Same(cannon2, BaseModel<BuildingModel>.FindByName("Cannon", 2));
         Assert.Equal(TID.TID_BUILDING_GOLD_MINE, BaseModel<BuildingModel>.findByProperty("BuildingClass", "Resource").TID);
         Assert.Null(BaseModel<BuildingModel>.getByTID(TID.TID_BUILDING_CANNON, 9));
-        Assert.Equal(3, (int)BaseModel<GlobalsModel>.FindByName("MAX_TOWN_HALL_LIVES").NumberValue);
+        Assert.Equal(3, BaseModel<GlobalsModel>.FindByName("MAX_TOWN_HALL_LIVES").NumberValue);
     }
 
     [Fact]

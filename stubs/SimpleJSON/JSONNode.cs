@@ -146,10 +146,9 @@ namespace SimpleJSON
             int start = i;
             while (i < s.Length && "+-.0123456789eEtrufalsn".IndexOf(s[i]) >= 0) i++;
             string tok = s.Substring(start, i - start);
-            double d;
             if (tok == "true" || tok == "false") return new JSONData(tok, JSONData.Kind.Bool);
             if (tok == "null") return new JSONData("null", JSONData.Kind.Null);
-            if (tok.Length > 0 && double.TryParse(tok, NumberStyles.Float, CultureInfo.InvariantCulture, out d)) return new JSONData(tok, JSONData.Kind.Number);
+            if (tok.Length > 0 && double.TryParse(tok, NumberStyles.Float, CultureInfo.InvariantCulture, out _)) return new JSONData(tok, JSONData.Kind.Number);
             throw new FormatException("JSON Parse: unexpected '" + c + "' at " + start);
         }
 

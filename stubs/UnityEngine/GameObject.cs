@@ -97,7 +97,7 @@ namespace UnityEngine
                         else if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && !ft.IsAbstract && ft.Assembly == typeof(GameObject).Assembly)
                         {
                             var child = _transform.Find(f.Name).gameObject;
-                            f.SetValue(c, ft == typeof(GameObject) ? child : (object)child.GetComponent(ft));
+                            f.SetValue(c, ft == typeof(GameObject) ? child : child.GetComponent(ft));
                         }
                     }
             }

@@ -127,8 +127,7 @@ namespace GarnoVik.Replay
             log["bi"]["r"]["s"].AsInt = info.getCurResourceReward(EResource.STONES);
 
             BigMapNodeModel node = ((BattleScoutMode)attackManager.getBattleMode()).getNodeInfo().model;
-            int attackerAfter, defenderAfter;
-            BattleUtils.calculateCrownsAfterBattle(node, attackerCrowns, defenderCrowns, info.getCurStars(), out attackerAfter, out defenderAfter);
+            BattleUtils.calculateCrownsAfterBattle(node, attackerCrowns, defenderCrowns, info.getCurStars(), out _, out int defenderAfter);
             log["bi"]["cr"].AsInt = defenderCrowns - defenderAfter;
 
             log["di"] = log["dgs"]["pi"]["pid"].Value;

@@ -23,23 +23,23 @@ public static class Program
     public static void Run(string line)
     {
         if (line.Length == 0 || line.StartsWith("#")) return;
-        string[] w = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        switch (w[0])
+        string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        switch (words[0])
         {
-            case "frames": PlayerLoop.RunFrames(int.Parse(w[1])); break;
-            case "key": PlayerLoop.PressKey(Enum.Parse<KeyCode>(w[1])); PlayerLoop.RunFrame(); break;
+            case "frames": PlayerLoop.RunFrames(int.Parse(words[1])); break;
+            case "key": PlayerLoop.PressKey(Enum.Parse<KeyCode>(words[1])); PlayerLoop.RunFrame(); break;
             case "tap":
-                PlayerLoop.TouchDown(0, F(w[1]), F(w[2])); PlayerLoop.RunFrame();
-                PlayerLoop.TouchUp(0, F(w[1]), F(w[2])); PlayerLoop.RunFrame();
+                PlayerLoop.TouchDown(0, ParseFloat(words[1]), ParseFloat(words[2])); PlayerLoop.RunFrame();
+                PlayerLoop.TouchUp(0, ParseFloat(words[1]), ParseFloat(words[2])); PlayerLoop.RunFrame();
                 break;
             case "drag":
-                PlayerLoop.TouchDown(0, F(w[1]), F(w[2])); PlayerLoop.RunFrame();
+                PlayerLoop.TouchDown(0, ParseFloat(words[1]), ParseFloat(words[2])); PlayerLoop.RunFrame();
                 for (int i = 1; i <= 5; i++)
                 {
-                    PlayerLoop.TouchMove(0, F(w[1]) + (F(w[3]) - F(w[1])) * i / 5, F(w[2]) + (F(w[4]) - F(w[2])) * i / 5);
+                    PlayerLoop.TouchMove(0, ParseFloat(words[1]) + (ParseFloat(words[3]) - ParseFloat(words[1])) * i / 5, ParseFloat(words[2]) + (ParseFloat(words[4]) - ParseFloat(words[2])) * i / 5);
                     PlayerLoop.RunFrame();
                 }
-                PlayerLoop.TouchUp(0, F(w[3]), F(w[4])); PlayerLoop.RunFrame();
+                PlayerLoop.TouchUp(0, ParseFloat(words[3]), ParseFloat(words[4])); PlayerLoop.RunFrame();
                 break;
             case "click":
                 var button = Find(line.Substring(6).Trim())?.GetComponent<Button>(); // the path may hold spaces ("Unit Footman")
@@ -47,18 +47,18 @@ public static class Program
                 else { button.onClick.Invoke(); PlayerLoop.RunFrame(); }
                 break;
             case "type":
-                var field = Find(w[1])?.GetComponent<InputField>();
-                if (field == null) Console.WriteLine("no input field at " + w[1]);
-                else { field.text = line.Substring(line.IndexOf(w[1], 5) + w[1].Length).Trim(); PlayerLoop.RunFrame(); }
+                var field = Find(words[1])?.GetComponent<InputField>();
+                if (field == null) Console.WriteLine("no input field at " + words[1]);
+                else { field.text = line.Substring(line.IndexOf(words[1], 5) + words[1].Length).Trim(); PlayerLoop.RunFrame(); }
                 break;
-            case "pause": PlayerLoop.PauseFor(F(w[1])); break;
-            case "dump": Dump(w.Length > 1 ? w[1] : null); break;
+            case "pause": PlayerLoop.PauseFor(ParseFloat(words[1])); break;
+            case "dump": Dump(words.Length > 1 ? words[1] : null); break;
             case "quit": Application.Quit(); break;
             default: Console.WriteLine("unknown input line: " + line); break;
         }
     }
 
-    static float F(string s) => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
+    static float ParseFloat(string s) => float.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
 
     static GameObject Find(string path) => GameObject.Find(path);
 

@@ -282,10 +282,10 @@ public class GameStateVP400{
 				DefenseArmy da = (DefenseArmy)building;
 				JSONArray defStates = gameState["bm"]["du"].AsArray;
 				for(int i = 0; i < defStates.Count; i++){
-					JSONNode da2Node = defStates[i];
-					int id = da2Node["i"].AsInt;
+					JSONNode defenseUnitNode = defStates[i];
+					int id = defenseUnitNode["i"].AsInt;
 					if(id == da.getID()){
-						TID tid = (TID)da2Node["t"].AsInt;
+						TID tid = (TID)defenseUnitNode["t"].AsInt;
 						// The unit level comes from the battle map owner's research, not from the
 						// stored data.
 						int unitLvl = Singleton<DataPersistent>.Instance.getPlayerOfTheBattleMap().getReserachInfo().getLevel(tid);
@@ -459,8 +459,8 @@ public class GameStateVP400{
 			buildingNode["v"].AsInt = br.getCollector().getAmount();
 		}
 	}
-	protected void loadAttackUnits(JSONNode AUFANode, AttackSys attackSys){
-		JSONArray arr = AUFANode.AsArray;
+	protected void loadAttackUnits(JSONNode attackUnitsNode, AttackSys attackSys){
+		JSONArray arr = attackUnitsNode.AsArray;
 		int nUnits = 0;
 		for(int i = 0; i < arr.Count; i++) {
 			JSONNode node = arr[i]; 
@@ -559,16 +559,19 @@ public class GameStateVP400{
 				JSONNode unitNode = queue[j];
 				TID tid = (TID)unitNode["t"].AsInt;
 				int lvl = unitNode["l"].AsInt;
-				// Each queued unit gets a fresh ID, registered right away.
-				int id = AdminID.getNextValidID();
-				AdminID.lastUsedID(id);
-				if(isFirstUnit){
-					isFirstUnit = false;
-					int timeLeft = unitQueues[i]["tl"].AsInt;
-					double ct = unitQueues[i]["ct"].AsDouble;
-					UPM.addProduction(buildingID, 1, id, tid, lvl, timeLeft, ct, false);
-				}else{
-					UPM.addProduction(buildingID, 1, id, tid, lvl, -1, -1, false);
+				int unitCount = unitNode["c"].AsInt;
+				for(int k = 0; k < unitCount; k++){
+					// Each queued unit gets a fresh ID, registered right away.
+					int id = AdminID.getNextValidID();
+					AdminID.lastUsedID(id);
+					if(isFirstUnit){
+						isFirstUnit = false;
+						int timeLeft = unitQueues[i]["tl"].AsInt;
+						double ct = unitQueues[i]["ct"].AsDouble;
+						UPM.addProduction(buildingID, 1, id, tid, lvl, timeLeft, ct, false);
+					}else{
+						UPM.addProduction(buildingID, 1, id, tid, lvl, -1, -1, false);
+					}
 				}
 			}
 		}
@@ -1441,8 +1444,10 @@ public class GameStateVP400{
 			}
 			// j only grows for new cells, so it ends as the number of distinct filled slots. That
 			// count is passed as nNodes, and slots past it are not read.
-			if(!alreadyExists)
+			if(!alreadyExists){
+				nodeInfosWhoseKeysPointAtPointIndices[new Point(p.x, p.y)] = j;
 				j++;
+			}
 		}
 		// Only the first nNodes entries of infoArr are handed to the graph. The rest of the array
 		// stays null.

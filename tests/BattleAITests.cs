@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Issue 8: units, defenses, projectiles, traps and status effects in an attack on the base the server sends, ticked by
+/// Units, defenses, projectiles, traps and status effects in an attack on the base the server sends, ticked by
 /// BattleMap.Update. Units are put down as BattleMap.tryToSpawnUnit does (preSpawnUnitForBattle, spawnUnitInBattle,
 /// which starts the battle). The base: town hall (68,72), gold mine (44,72), gold storage (44,96), archer tower
 /// (44,48, reach 40), cannon (116,48, reach 36), the defense army (92,72) with 4 footmen, walls (60..76,28), a bomb (56,62),
@@ -195,6 +195,7 @@ public class BattleAITests : GameWorld
         Assert.Equal(TID.TID_FOOTMAN, back.unitModel.TID);
         Assert.Equal(corpse.getCell(), back.getCell());
         Wait(() => back.isReviving(), 5);
+        Assert.DoesNotContain(corpse, map.getDeadCharacters());
         Assert.True(back.getHealth() <= 45 - 22);
         Wait(() => back.isAlive(), 40);
 
@@ -426,6 +427,9 @@ public class BattleAITests : GameWorld
         Wait(() => squad.All(u => u.isDisabled()), 60);
         Assert.Equal(4, map.getDefenderTeam().getUnits().Count(u => u.unitModel.TID == TID.TID_CHICKEN));
         Wait(() => map.getDefenderTeam().getUnits().Count(u => u.unitModel.TID == TID.TID_FOOTMAN) == 4, 310);
+        var pair = new[] { SpawnDefender(TID.TID_FOOTMAN, 20, 140), SpawnDefender(TID.TID_FOOTMAN, 28, 140) }; // as far from the spell's centre
+        map.addSpell(BaseModel<SpellModel>.getByTID(TID.TID_SPELL_UNIT_TRANSFORM, 1), new Point(24, 140));
+        Wait(() => pair.All(u => u.isDisabled()), 60);
     }
 
     [Fact]

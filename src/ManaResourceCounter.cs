@@ -13,6 +13,12 @@ public class ManaResourceCounter : ResourceCounter
         BattleMapGameEntity.BuildingSpawnEvent += onBuildingSpawn;
     }
 
+    protected override void OnDestroy()
+    {
+        BattleMapGameEntity.BuildingSpawnEvent -= onBuildingSpawn;
+        base.OnDestroy();
+    }
+
     /// <summary>
     /// Unlike the scene activation version, this hides or shows the counter on every load, even
     /// when it is already inactive.
@@ -32,12 +38,6 @@ public class ManaResourceCounter : ResourceCounter
     /// </summary>
     private void onBuildingSpawn(Building building)
     {
-        if (this == null)
-        {
-            BattleMapGameEntity.BuildingSpawnEvent -= onBuildingSpawn;
-            return;
-        }
-
         if (building.getCommonModel().getTID() == TID.TID_BUILDING_SPELL_HOUSE)
         {
             building.getController().getListeners().addFinishUpgradeListener(onFinishBuildSpellHouse);

@@ -13,10 +13,12 @@ public class AoEDamageAndSuicideShoot : AoEWeapon.IAoEOnShoot
         if (aoeWeapon.isUnit)
         {
             id = aoeWeapon.unitOwner.getID();
+            new AOE(aoeWeapon.unitOwner, aoeWeapon.profile, MessageType.Msg_TakeHitPoints, aoeWeapon.damage);
         }
         else
         {
             id = aoeWeapon.buildingOwner.getID();
+            new AOE(aoeWeapon.buildingOwner, aoeWeapon.profile, MessageType.Msg_TakeHitPoints, aoeWeapon.damage);
         }
 
 

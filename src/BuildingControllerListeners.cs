@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System.Threading;
 
 /// <summary>
 /// Lists are created on first add. A null list means nothing is registered, and execute calls then
@@ -25,8 +24,6 @@ public class BuildingControllerListeners : IListener {
 	private List<CanBuildListener> _canBuildListeners;
 	private List<BuildingLeftInARightPosition> _buildingLeftInARightPosition;
 	private List<SelectedListener> _selectedListeners;
-	private Timer _canBuildTimer;
-	private Timer _selectedTimer;
 
 	private List<StartUpgradeListener> _startUpgradeListeners;
 	private List<FinishUpgradeListener> _finishUpgradeListeners;
@@ -92,11 +89,8 @@ public class BuildingControllerListeners : IListener {
 	}
 	
 	public void executeCanBuildListenerInXSeconds(bool canBuild, float time){
-		// Fires once after time seconds on a timer thread, checking canBuild at that moment.
-		TimerCallback timerCB = delegate(System.Object obj) {
-	            executeCBL();
-	    };
-	    _canBuildTimer = new Timer(timerCB, null, (int)(time * 1000), Timeout.Infinite);
+		// Fires once after time seconds from the time planner (main thread), checking canBuild at that moment.
+		SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), time, new InvokeTimeFinish(executeCBL), time);
 	}
 	
 	private void executeCBL(){
@@ -144,13 +138,10 @@ public class BuildingControllerListeners : IListener {
 	}
 	
 	public void executeSelectedListenerInXSeconds(bool selected, float time){
-		// Selection is set at once; the listeners run time seconds later from a timer thread with the
-		// selection state at that time.
+		// Selection is set at once; the listeners run time seconds later from the time planner (main
+		// thread) with the selection state at that time.
 		_battleMapEntityController.setSelected(selected, 0);
-		TimerCallback timerCB = delegate(System.Object obj) {
-            executeSL();
-    		};
-        _selectedTimer = new Timer(timerCB, null, (int)(time * 1000), Timeout.Infinite);
+		SingletonEntity<GlobalTimePlanner>.Instance.createAndRegisterTimePlanerNow(AdminID.getNextValidID(), time, new InvokeTimeFinish(executeSL), time);
 	}
 	
 	private void executeSL(){

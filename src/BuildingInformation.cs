@@ -18,7 +18,7 @@ public class BuildingInformation {
 		return building.buildingModel.Name;
 	}
 	public string getLevel(){
-		return building.buildingModel.Name;
+		return building.buildingModel.Level.ToString();
 	}
 	
 	

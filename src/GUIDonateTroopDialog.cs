@@ -450,13 +450,9 @@ public class GUIDonateTroopDialog : GUIDialog {
 			Point newCell = new Point();
 			BigMapExtensions.getCellFromRequest(ref newCell, cl);
 			// The target must still be on the cell shown when the dialog opened. Otherwise the
-			// send is cancelled.
+			// send is cancelled, whichever answer came first.
 			if(newCell.x == -1 || newCell.y == -1 || newCell.x != _playerCell.x || newCell.y != _playerCell.y) {
-				// With the counter at 1 or less, the other answer has already passed, and this
-				// mismatch is dropped without cancelling.
-				if(_requestWaiting > 1) {
-					cancelRequest(true);
-				}
+				cancelRequest(true);
 			}
 			else {
 				_requestWaiting--;

@@ -154,7 +154,7 @@ public class GUIInfoDialog : GUIBuildingDialog
                     current = br.getCollector().getMaxCapacity();
 
                     // Only one storage field is set per level, so the first non-zero one wins:
-                    // gold, then food, then mana. A stone-only level would end with 0.
+                    // gold, then food, then mana, then stone.
                     next = nextLevel.MaxStoredGold;
                     if (next == 0)
                     {
@@ -163,6 +163,10 @@ public class GUIInfoDialog : GUIBuildingDialog
                     if (next == 0)
                     {
                         next = nextLevel.MaxMana;
+                    }
+                    if (next == 0)
+                    {
+                        next = nextLevel.MaxStoredStone;
                     }
 
                     last = lastLevel.MaxStoredGold;
@@ -173,6 +177,10 @@ public class GUIInfoDialog : GUIBuildingDialog
                     if (last == 0)
                     {
                         last = lastLevel.MaxMana;
+                    }
+                    if (last == 0)
+                    {
+                        last = lastLevel.MaxStoredStone;
                     }
                 }
 

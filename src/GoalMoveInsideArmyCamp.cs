@@ -8,6 +8,7 @@ public class GoalMoveInsideArmyCamp : GoalComposite
 {
     Point cell = new Point();
     Point oldCell = new Point();
+    bool waiting;
     EntityLocalArea armycampLocalArea;
     public GoalMoveInsideArmyCamp(Unit pUnit) : base(pUnit, GoalType.goal_move_inside_army_camp)
     {
@@ -25,7 +26,8 @@ public class GoalMoveInsideArmyCamp : GoalComposite
         this.status = Goal.GoalResults.active;
         removeAllSubgoals();
         // Roughly even chance of waiting versus walking.
-        if (Utils.randBool() == doStatic)
+        waiting = Utils.randBool() == doStatic;
+        if (waiting)
         {
             owner.becomeStatic(true);
             owner.getAnimSys().setAnim("idle", 0);
@@ -46,9 +48,9 @@ public class GoalMoveInsideArmyCamp : GoalComposite
         activateIfInactive();
         this.status = processSubgoals();
         
-        // Squared distance, so below 16 means closer than 4 cells; e.g. 3 cells off gives 9 and
-        // completes.
-        if(owner.cell.distSq(cell) < 16)
+        // A walk completes closer than 4 cells to its cell (squared distance below 16; e.g. 3 cells
+        // off gives 9); a wait ends with its wait goal.
+        if(!waiting && owner.cell.distSq(cell) < 16)
         {
             this.status = Goal.GoalResults.completed;
         }

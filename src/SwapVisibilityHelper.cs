@@ -28,14 +28,14 @@ public class SwapVisibilityHelper
     /// </summary>
     public void setVisible(Transform target, bool visible)
     {
+        // A repeated call with the same state does nothing, so hiding twice keeps the memory of the
+        // first hide and never records the behaviours this helper itself disabled as hidden on purpose.
+        if (this.visible == visible)
+            return;
         // we may change our holded layer
         // while no other layer is not visible.
         if(!visible)
             nonVisibleMem.Clear();
-        // A repeated call with the same state does nothing, so hiding twice never records the
-        // behaviours this helper itself disabled as hidden on purpose.
-        if (this.visible == visible)
-            return;
 
         this.visible = visible;
         setVisibleRecurisveMemorizing(target, visible);

@@ -256,6 +256,7 @@ namespace GarnoVik.Game
             {
                 action.OnActionComplete -= removeAction;
                 setState(State.peekReq);
+                this.actions.Remove(action);
             }
             else
             {

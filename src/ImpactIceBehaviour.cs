@@ -27,12 +27,15 @@ public class ImpactIceBehaviour  : Projectile.IProjImpactBehaviour
         Debug.Log("dev check recycle id. Look the code from impactDamageBehavior");
         if (projectile.damageRadius == 0)
         {
-            // This path has no null or ID check on entityTarget, unlike the damage path.
-            Singleton<MessageDispatcher>.Instance.DispatchMsg(0,
-                                                     projectile.shooter.getID(),
-                                                     projectile.entityTarget.getID(),
-                                                     MessageType.Msg_StartRage,
-                                                     prof, true, true);
+            // The ID check skips a target object that has since been reused by another entity, as in the damage path.
+            if (projectile.entityTarget != null && projectile.entityTarget.getID() == projectile.entityTargetId)
+            {
+                Singleton<MessageDispatcher>.Instance.DispatchMsg(0,
+                                                         projectile.shooter.getID(),
+                                                         projectile.entityTarget.getID(),
+                                                         MessageType.Msg_StartRage,
+                                                         prof, true, true);
+            }
         }
         else
         {

@@ -8,17 +8,17 @@ public class AoEDamageAndSuicideShoot : AoEWeapon.IAoEOnShoot
 
     public void onShoot(AoEWeapon aoeWeapon)
     {
+        new AoEDamageShoot().onShoot(aoeWeapon);
+
         int id = 0;
 
         if (aoeWeapon.isUnit)
         {
             id = aoeWeapon.unitOwner.getID();
-            new AOE(aoeWeapon.unitOwner, aoeWeapon.profile, MessageType.Msg_TakeHitPoints, aoeWeapon.damage);
         }
         else
         {
             id = aoeWeapon.buildingOwner.getID();
-            new AOE(aoeWeapon.buildingOwner, aoeWeapon.profile, MessageType.Msg_TakeHitPoints, aoeWeapon.damage);
         }
 
 
